@@ -1,0 +1,6 @@
+using UnityEngine.Events;
+
+namespace com.mirifen.fw.core.facebook
+{
+	public class FacebookResponseEvent : UnityEvent<FacebookResponseData> {}
+}

@@ -1,0 +1,25 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace JalraNix
+{
+    /// <summary>
+    /// App-wide Debugging API
+    /// Central point for Tracing 
+    /// </summary>
+    public static class AppDebug
+    {
+        public static void Log(string message, string tracePrefix = "")
+        {
+        }
+
+        public static void LogWarning(string message, string tracePrefix = "")
+        {
+        }
+
+        public static void LogError(string message, string tracePrefix = "")
+        {
+        }
+ 
+    }
+}

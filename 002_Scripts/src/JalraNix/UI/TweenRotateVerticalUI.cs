@@ -1,0 +1,46 @@
+using UnityEngine;
+
+namespace JalraNix.UI
+{
+    [RequireComponent(typeof(RectTransform))]
+    public class TweenRotateVerticalUI : TweenBase
+    {
+        public float RotateTo = 90.0f;
+        private float _rotateFrom;
+
+        private RectTransform _rectTransform = null;
+
+        protected override void InitTween()
+        {
+            _tweenParams.TweenEventId = _TweenEventId;
+
+            if (_rectTransform == null)
+                _rectTransform = GetComponent<RectTransform>();
+
+            if (_rectTransform == null)
+                TraceError("There is no RectTransform component attached to " + transform.name);
+            else
+                _rotateFrom = _rectTransform.localRotation.eulerAngles.y;
+        }
+
+        protected override void TweenStart(bool reverse = false)
+        {
+            float toValue = reverse ? _rotateFrom : RotateTo;
+
+            CancelTween(_tweenParams.TweenUniqueId);
+            _tweenParams.TweenEventId = _TweenEventId;
+
+            LTDescr tween = LeanTween.rotateAroundLocal(_rectTransform, Vector3.up, toValue, _Duration)
+                .setDelay(_StartDelay)
+                .setEase(_TweenEaseType);
+
+            SetEventHandlers(tween);
+            _tweenParams.TweenUniqueId = tween.uniqueId;
+        }
+
+        protected override void TweenStop()
+        {
+            CancelTween(_tweenParams.TweenUniqueId);
+        }
+    }
+}
