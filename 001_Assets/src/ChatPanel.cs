@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using JalraNix;
 using JalraNix.UI;
-using JalraNix.Attributes.AudioClip;
 using JalraNix.Utilities;
 
 public class ChatPanel : MonoActorBase

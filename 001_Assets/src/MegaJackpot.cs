@@ -28,7 +28,7 @@ public class MegaJackpot : MonoActorBase {
 
     public void Hide()
     {
-        if(_isStarted) StopCoroutine("ToggleJackpots");
+        if(_isStarted) StopCoroutine("CoToggleJackpots");
         _isStarted = false;
         ClearFields();
         this.gameObject.SetActive(false);

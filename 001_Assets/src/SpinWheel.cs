@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
 using JalraNix;
-using JalraNix.Attributes.AudioClip;
 using JalraNix.UI;
 using TMPro;
 

@@ -779,14 +779,14 @@ public class GameScreen : GameManagerBase
     private void SetRandomDisconnection()
     {
         int dcnSeconds = UnityEngine.Random.Range(55, 120) * 60;
-        _nextDisconnection = ObviMex.GetTimeAdd(DateTime.Now, dcnSeconds, ObviMex.TimeIntervals.SECOND);
+        _nextDisconnection = ObviMex.GetTimeAdd(DateTime.Now, dcnSeconds, ObviMex.TimeIntervals.SECONDS);
         TraceLog(string.Concat(">>> NEXT DISCONNECTION : ", ObviMex.DateToStr(_nextDisconnection, "yyyy-MM-dd HH:mm:ss")));
     }
 
     //-----------------------------------------------------------------
     private bool IsTimeToDisconnect()
     {
-        return ObviMex.GetTimeDiff(_nextDisconnection, DateTime.Now, ObviMex.TimeIntervals.SECOND) > 0;
+        return ObviMex.GetTimeDiff(_nextDisconnection, DateTime.Now, ObviMex.TimeIntervals.SECONDS) > 0;
     }
 
     //-----------------------------------------------------------------
@@ -2311,7 +2311,7 @@ public class GameScreen : GameManagerBase
             switch (responseData.Action)
             {
                 case SidekickScreen.Actions.QUICK_BUY:
-                    _notificationManager.ProcessOrder(productId: productId, quantity: 1, showUi: true, onProcessComplete: (prodId) =>
+                    _notificationManager.ProcessOrder(productId: productId, quantity: 1, quickBuy: true, onSuccess: (prodId) =>
                     {
                         GameProduct gameProduct = _gameDataManager.GameProducts.GetData(prodId);
                         _appFramework.AddItemToInventory(gameProduct.ItemId, 1);
@@ -2322,7 +2322,7 @@ public class GameScreen : GameManagerBase
                     break;
 
                 case SidekickScreen.Actions.USE_SIDEKICK:
-                    _notificationManager.ProcessOrder(productId: productId, quantity: 1, showUi: false, onProcessComplete: (prodId) =>
+                    _notificationManager.ProcessOrder(productId: productId, quantity: 1, quickBuy: false, onSuccess: (prodId) =>
                     {
                         GameProduct gameProduct = _gameDataManager.GameProducts.GetData(prodId);
                         UserItem userItem = _userDataManager.UserItems.GetData(gameProduct.ItemId);
@@ -2336,7 +2336,7 @@ public class GameScreen : GameManagerBase
                     break;
 
                 case SidekickScreen.Actions.SIDEKICK:
-                    _notificationManager.ProcessOrder(productId: productId, quantity: 1, showUi: false, onProcessComplete: (prodId) =>
+                    _notificationManager.ProcessOrder(productId: productId, quantity: 1, quickBuy: false, onSuccess: (prodId) =>
                     {
                         float currentCoins = _userDataManager.GetUserProfile().GetUserStats().GameCurrency;
                         GameProduct gameProduct = _gameDataManager.GameProducts.GetData(prodId);
@@ -2641,7 +2641,7 @@ public class GameScreen : GameManagerBase
     {
         bool canRaiseTongits = false;
         CardController.ActionStates tongitsState = _CardController.GetTongitsState();
-        if (tongitsState != CardController.ActionStates.UNKNOWN_STATE)
+        if (tongitsState != CardController.ActionStates.IDLE)
         {
             bool isJokerGame = _gameState.GameSetting.DeckType == GameSettings.DeckTypes.JOKERS;
             bool isNormalTongits = tongitsState == CardController.ActionStates.TONGITS_NORMAL;
@@ -3177,8 +3177,8 @@ public class GameScreen : GameManagerBase
             _roundsPlayed = 0;
             canContinue = false;
             _inGameAdsManager.ShowStaticInterstitial(InGameAdsManager.AdTypes.GAME_BREAK,
-                onAdClose: ProcessNotificationsAndContinue,
-                onAdFail: ProcessNotificationsAndContinue);
+                onSuccess: ProcessNotificationsAndContinue,
+                onFailure: ProcessNotificationsAndContinue);
         }
 
         if (canContinue) { ProcessNotificationsAndContinue(); }
@@ -3543,11 +3543,11 @@ public class GameScreen : GameManagerBase
     {
         if (!IsTutorialMode() && !_gameState.GameSetting.IsTournamentGame())
         {
-            _appFramework.ShowInGameShop(onPurchase: (purchasedProductId) =>
+            _appFramework.ShowInGameShop(onPurchaseSuccess: (purchasedProductId) =>
             {
                 ProcessNotifications(null, true);
             },
-            onContinue: () => { OnViewProfile(1, 3); }, category: category);
+            onVipBenefits: () => { OnViewProfile(1, 3); }, onFreeGold: null, category: category);
         }
     }
 
@@ -3655,7 +3655,7 @@ public class GameScreen : GameManagerBase
             if (spinIndex >= 0)
             {
                 int betAmount = _gameState.GameSetting.BetAmount;
-                string normalSpinCode = _gameDataManager.GetHitterSpinCodeForBetAmount(betAmount);
+                string normalSpinCode = _gameDataManager.GetHitterSpinCodeForBetAmount(betAmount, false);
                 string specialSpinCode = _gameDataManager.GetHitterSpinCodeForBetAmount(betAmount, true);
                 GameProduct normalSpin = _gameDataManager.GetProductByCode(normalSpinCode);
                 GameProduct specialSpin = _gameDataManager.GetProductByCode(specialSpinCode);
@@ -3740,7 +3740,7 @@ public class GameScreen : GameManagerBase
     private void ProcessHitterSpin(int productId)
     {
         TraceLog("ProcessHitterSpin");
-        _notificationManager.ProcessOrder(productId: productId, quantity: 1, showUi: false, onProcessComplete: null);
+        _notificationManager.ProcessOrder(productId: productId, quantity: 1, quickBuy: false, onSuccess: null);
     }
 
     //-----------------------------------------------------------------

@@ -5,7 +5,6 @@ using TMPro;
 using UnityEngine.UI;
 using UnityEngine;
 using UnityEngine.Events;
-using Utilities.UI;
 
 public class SendReportPopup : PopupBase
 {

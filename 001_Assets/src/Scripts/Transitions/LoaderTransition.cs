@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using TMPro;
 using JalraNix;
 using JalraNix.UI;
-using JalraNix.Debugging;
 #endregion
 
 public class LoaderTransition : TransitionBase

@@ -634,7 +634,7 @@ public class AppFramework : AppFrameworkBase<AppFramework>
 		_transitionManager.HideTransition("FADER", animate);
 	}
 
-	private void FadeOut(bool animate = true)
+	public void FadeOut(bool animate = true)
 	{
 		_transitionManager.ShowTransition("FADER", animate);
 	}

@@ -5,7 +5,6 @@ using UnityEngine.Events;
 using TMPro;
 using JalraNix;
 using JalraNix.UI;
-using JalraNix.Debugging;
 #endregion
 
 public class CountdownTransition : TransitionBase

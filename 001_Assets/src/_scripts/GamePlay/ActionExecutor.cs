@@ -109,7 +109,7 @@ public class ActionExecutor : MonoActorBase
 
     public void ActionDone(bool noDelay = true, float minDelay = 0.4f, float maxDelay = 1.0f)
     {
-        UpdateGameAction(GameAction.ExecutionStatus.DONE, noDelay ? 0.0f : UnityEngine.Random.Range(minDelay, maxDelay));
+        UpdateGameAction(GameAction.ExecutionStatus.SUCCESFUL, noDelay ? 0.0f : UnityEngine.Random.Range(minDelay, maxDelay));
     }
 
     public void ActionFailed(bool noDelay = true, float minDelay = 0.4f, float maxDelay = 1.0f)

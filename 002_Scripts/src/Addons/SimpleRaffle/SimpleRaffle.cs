@@ -71,7 +71,7 @@ namespace JalraNix.Addons.SimpleRaffle
 
 		public List<RaffleGame> GetRaffleGames() 
 		{ 
-			return _raffleGames.GetDataList(DataManager<int, RaffleGame>.Field.KEY); 
+			return _raffleGames.GetDataList((int)DataManager<int, RaffleGame>.Field.KEY); 
 		}
 
 		public RaffleGame GetRaffleGameById(int raffleId) 
@@ -88,7 +88,7 @@ namespace JalraNix.Addons.SimpleRaffle
 		{
 			List<RaffleWinner> winners = new List<RaffleWinner>();
 			
-			foreach(RaffleWinner winner in _raffleWinners.GetDataList(DataManager<int, RaffleWinner>.Field.VALUE))
+			foreach(RaffleWinner winner in _raffleWinners.GetDataList((int)DataManager<int, RaffleWinner>.Field.VALUE))
 			{
 				if(winner.RaffleId == raffleId)
 				{
@@ -143,7 +143,7 @@ namespace JalraNix.Addons.SimpleRaffle
 		{
 			RaffleWinner winner			= null;
 
-			foreach(RaffleWinner entry in _raffleWinners.GetDataList(DataManager<int, RaffleWinner>.Field.VALUE))
+			foreach(RaffleWinner entry in _raffleWinners.GetDataList((int)DataManager<int, RaffleWinner>.Field.VALUE))
 			{
 				if(entry.RaffleId == raffleId)
 				{
@@ -159,7 +159,7 @@ namespace JalraNix.Addons.SimpleRaffle
 		{
 			RaffleWinner winner					= null;
 
-			foreach(RaffleWinner entry in _raffleWinners.GetDataList(DataManager<int, RaffleWinner>.Field.KEY))
+			foreach(RaffleWinner entry in _raffleWinners.GetDataList((int)DataManager<int, RaffleWinner>.Field.KEY))
 			{
 				if(entry.AcctId == acctId && entry.Status == 0)
 				{
@@ -185,7 +185,7 @@ namespace JalraNix.Addons.SimpleRaffle
 			int raffleId 				= raffleGame.RaffleId;
 
 			DateTime lastRaffleEntry	= JalraNix.Utilities.ObviMex.StrToDate(AppPrefs.GetString( GetLastRaffleEntryKey(raffleId), "1970-01-01 00:00:00" ));
-			int elapsedMinutes 			= JalraNix.Utilities.ObviMex.GetTimeDiff(lastRaffleEntry, DateTime.Now, 
+			long elapsedMinutes 			= JalraNix.Utilities.ObviMex.GetTimeDiff(lastRaffleEntry, DateTime.Now, 
 																		JalraNix.Utilities.ObviMex.TimeIntervals.MINUTES);
 
 			if((elapsedMinutes > raffleGame.CooldownMins || raffleGame.CooldownMins == 0) )

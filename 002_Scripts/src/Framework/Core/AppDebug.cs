@@ -11,14 +11,17 @@ namespace JalraNix
     {
         public static void Log(string message, string tracePrefix = "")
         {
+            Debug.Log(tracePrefix + " : " + message);
         }
 
         public static void LogWarning(string message, string tracePrefix = "")
         {
+            Debug.LogWarning(tracePrefix + " : " + message);
         }
 
         public static void LogError(string message, string tracePrefix = "")
         {
+            Debug.LogError(tracePrefix + " : " + message);
         }
  
     }

@@ -20,6 +20,15 @@ namespace JalraNix
         public const int SORT_ASC = 1;
         public const int SORT_DESC = 2;
 
+        /// <summary>
+        /// Which field orders a data list: the keys (ascending), or none (values as they were put).
+        /// </summary>
+        public enum Field
+        {
+            VALUE = SORT_NONE,
+            KEY = SORT_ASC
+        }
+
         #endregion
         //-----------------------------------------------------------------
 

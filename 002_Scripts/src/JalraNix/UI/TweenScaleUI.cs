@@ -46,7 +46,7 @@ namespace JalraNix.UI
         {
             CancelTween(_tweenParams.TweenUniqueId);
 
-            if (_rectTransform != null && _TweenMode != TweenMode.LOOP)
+            if (_rectTransform != null && _TweenMode != TweenType.LOOP)
                 _rectTransform.localScale = _ScaleFrom;
         }
     }

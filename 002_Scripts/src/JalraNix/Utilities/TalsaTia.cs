@@ -15,7 +15,7 @@ namespace JalraNix.Utilities
          * @param T[] elements: the element list
          * @return T: a random element from the element list
          */
-        public static T GetRandomElement<T>(T[] elements)
+        public static T GetRandomElement<T>(this T[] elements)
         {
             return elements[UnityEngine.Random.Range(0, elements.Length)];
         }
@@ -47,7 +47,7 @@ namespace JalraNix.Utilities
          * @param Array<T> elements: the element array
          * @return Array<T>: the list of shuffled elements
          */
-        public static T[] ShuffleElements<T>(T[] elements)
+        public static T[] ShuffleElements<T>(this T[] elements)
         {
             // make a copy of the array to shuffle
             T[] shuffled = (T[])elements.Clone();

@@ -2,6 +2,12 @@ using JalraNix.Entities;
 
 public class GameItem : GameItemBase
 {
+	public enum GameItemCategories
+	{
+		CHIP = 1,
+		GAME = 2
+	}
+
 	public int ItemGroup { get; set; }
 
 	public int BonusHP { get; set; }

@@ -2,6 +2,11 @@ using JalraNix.Entities;
 
 public class GameMembership : GameMembershipBase
 {
+	public enum GameMembershipCategories
+	{
+		VIP = 2
+	}
+
 	public int MaxReferrals { get; set; }
 
 	public int MaxGifts { get; set; }

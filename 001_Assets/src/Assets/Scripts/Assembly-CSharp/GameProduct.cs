@@ -10,6 +10,22 @@ public class GameProduct : GameProductBase
 		FACEBOOK
 	}
 
+	public enum GameProductStoreIds
+	{
+		STORE_REGULAR = 1
+	}
+
+	public enum GameProductCategories
+	{
+		VIP = 3,
+		SERVICE = 4
+	}
+
+	public enum Categories
+	{
+		IAP = 2
+	}
+
 	public string PromoText;
 
 	public GameProduct()

@@ -67,7 +67,7 @@ public class UserBonus : UserBonusBase
 
 	public bool IsStatusOverriden()
 	{
-		return base.Status > 20;
+		return base.Status >= 20;
 	}
 
 	public bool IsDaily()

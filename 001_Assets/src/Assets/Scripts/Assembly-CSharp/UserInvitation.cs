@@ -8,6 +8,11 @@ public class UserInvitation
 		DENIED
 	}
 
+	public static class InvitationStatus
+	{
+		public const InvitationState SENT = InvitationState.INVITED;
+	}
+
 	public int FromAcctId { get; set; }
 
 	public int ToAcctId { get; set; }

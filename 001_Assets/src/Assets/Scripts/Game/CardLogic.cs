@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class CardLogic
 {
-    public enum GroupMethods { DEFAULT=60, RANK=61, SUIT=62, BEST=63, SECRETS=64, MANUAL=65 };
+    public enum GroupMethods { DEFAULT=60, RANK=61, SUIT=62, BEST=63, SECRETS=64, MANUAL=65, EXCLUDE=GROUP_DEFAULT };
     public enum Suits { SPADE = 0, HEART = 1, CLUB = 2, DIAMOND = 3 };
 
     public const byte AREA_DEFAULT = 80;
@@ -18,6 +18,19 @@ public class CardLogic
     public const byte AREA_P4DROP = 88;
     public const byte AREA_DECKPILE = 89;
     public const byte AREA_DUMPPILE = 90;
+
+    public enum CardAreas : byte
+    {
+        P1_HAND = AREA_P1HAND,
+        P2_HAND = AREA_P2HAND,
+        P3_HAND = AREA_P3HAND,
+        P1_DROP = AREA_P1DROP,
+        P2_DROP = AREA_P2DROP,
+        P3_DROP = AREA_P3DROP,
+        DECK_PILE = AREA_DECKPILE,
+        DUMP_PILE = AREA_DUMPPILE,
+        VIEW_DUMP
+    }
 
     public const byte GROUP_MARKER = 96;
     public const byte GROUP_SKIPS1 = 97;
@@ -614,7 +627,7 @@ public class CardLogic
         foreach (int i in encodedIndeces)
         {
             int groupId = DecodeCardGroupId(i, true);
-            if (r_groupIds.IndexOf(groupId) == -1 && groupId != AREA_DEFAULT)
+            if (r_groupIds.IndexOf(groupId) == -1 && groupId != GROUP_DEFAULT)
             {
                 r_groupIds.Add(groupId);
             }

@@ -8,6 +8,8 @@ namespace JalraNix
     /// </summary>
     public class ParticleFxManager : MonoSingletonBase<ParticleFxManager>
     {
+        public enum ParticleFXs { CHALLENGE, FIGHT_HIT, FOLD, FIREWORKS }
+
         //-----------------------------------------------------------------
 
         #region Private Vars
@@ -38,7 +40,7 @@ namespace JalraNix
 
         #region Public Methods
 
-        public void SpawnFX(string fxKey, Vector3 pos, float startDelay = 0)
+        public void SpawnFX(string fxKey, Vector3 pos = default(Vector3), float startDelay = 0)
         {
             LinkExternalManagers();
 

@@ -67,7 +67,7 @@ namespace JalraNix
         /// <summary>
         /// Spawn is called by ObjectPoolManager clients to instantiate monobehaviours that are based on pooled game objects
         /// </summary>
-        public GameObject Spawn(string poolKey, Vector3 pos, string serializedData = "", bool useIndexedName = false, UnityAction<string, string> onAction = null)
+        public GameObject Spawn(string poolKey, Vector3 pos = default(Vector3), string serializedData = "", bool useIndexedName = false, UnityAction<string, string> onAction = null)
         {
             GameObject obj = null;
 

@@ -720,7 +720,7 @@ public class GameLogic
                                 fight = true;
                             }
                             break;
-                        case PlayerState.AggressivenessLevels.MEDIUM:
+                        case PlayerState.AggressivenessLevels.MED:
                         case PlayerState.AggressivenessLevels.LOW:
                         default:
                             if (handsValue1 > 20 && handsValue2 > 20 && handsValue <= 30 && endGameStatus >= 11)
@@ -760,7 +760,10 @@ public class GameLogic
                 if (CardLogic.DecodeCardIndex(meldCypher) == dumpTopIdx)
                 {
                     chowGroupId = CardLogic.DecodeCardGroupId(meldCypher, false);
-                    chowIndeces = CardLogic.DetachGroupById(newMeldIndeces, chowGroupId, true, true);
+                    if (CardLogic.IsMeld(CardLogic.DetachGroupById(newMeldIndeces, chowGroupId, true)))
+                    {
+                        chowIndeces = CardLogic.DetachGroupById(newMeldIndeces, chowGroupId, true, true);
+                    }
                     break;
                 }
             }
@@ -1535,7 +1538,7 @@ public class GameLogic
         {
             winnerResult.SecretsPayoutUnits += winnerSecrets;
             winnerResult.SecretsScore += winnerSecrets;
-            result.SecretsPayoutUnits = -winnerSecrets;
+            result.SecretsPayoutUnits -= winnerSecrets;
         }
 
         if (loserSecrets > 0)

@@ -421,7 +421,7 @@ public class NotificationManager : MonoSingletonBase<NotificationManager>
 		case SmartFoxManager.ServerResultCodes.GIFT_ALREADY_SENT:
 		case SmartFoxManager.ServerResultCodes.GIFT_LIMIT_REACHED:
 		case SmartFoxManager.ServerResultCodes.TONG_JAR_EMPTY:
-		case SmartFoxManager.ServerResultCodes.ACCOUNT_RESTRICTED_SHORT:
+		case SmartFoxManager.ServerResultCodes.ACCOUNT_RESTRICTED:
 			ShowServerError (errorCode, true);
 			break;
 		default:
@@ -713,7 +713,7 @@ public class NotificationManager : MonoSingletonBase<NotificationManager>
 		if (onSuccess != null) {
 			_onGameAction.AddListener (onSuccess);
 		}
-		_smartFoxManager.GameOperation (SmartFoxManager.GameOperationCodes.CONTINUE_GAME);
+		_smartFoxManager.GameOperation (SmartFoxManager.GameOperationCodes.CONTINUE_GAME, false);
 	}
 
 	public void ProcessGame (UnityAction onSuccess)
@@ -723,7 +723,7 @@ public class NotificationManager : MonoSingletonBase<NotificationManager>
 		if (onSuccess != null) {
 			_onGameAction.AddListener (onSuccess);
 		}
-		_smartFoxManager.GameOperation (SmartFoxManager.GameOperationCodes.PROCESS_GAME);
+		_smartFoxManager.GameOperation (SmartFoxManager.GameOperationCodes.PROCESS_GAME, false);
 	}
 
 	public void RelayGameActionsToServer (GameAction gameAction)
@@ -1020,7 +1020,7 @@ public class NotificationManager : MonoSingletonBase<NotificationManager>
 				mustProcess = false;
 				sendNotificationUpdate = false;
 				updateData.Clear ();
-				TraceLog ("Bonus Name=" + gameBonus.Name + " BonusId=" + userBonus.BonusId + " Status=" + userBonus.Status + " Units=" + userBonus.BonusUnits + " WaitTime:" + ObviMex.GetTimeDiff (userBonus.BonusDate, userBonus.ServerDate, ObviMex.TimeIntervals.SECOND) + "s");
+				TraceLog ("Bonus Name=" + gameBonus.Name + " BonusId=" + userBonus.BonusId + " Status=" + userBonus.Status + " Units=" + userBonus.BonusUnits + " WaitTime:" + ObviMex.GetTimeDiff (userBonus.BonusDate, userBonus.ServerDate, ObviMex.TimeIntervals.SECONDS) + "s");
 				if (gameBonus.Interval > 0) {
 					intervalUnits = 1;
 					if (userBonus.IsMega ()) {
@@ -1979,7 +1979,7 @@ public class NotificationManager : MonoSingletonBase<NotificationManager>
 		ShowAlert (title, content, buttonCaption, onAcknowledge, true);
 	}
 
-	public void ShowAlert (string title, string content, string acknowledgeButtonLabel, UnityAction onAcknowledge = null, bool showInfo = false)
+	public void ShowAlert (string title, string content, string acknowledgeButtonLabel = "OK", UnityAction onAcknowledge = null, bool showInfo = false)
 	{
 		ModalPopup.PopupParams popupParams = new ModalPopup.PopupParams {
 			Title = title,
@@ -2561,7 +2561,7 @@ public class NotificationManager : MonoSingletonBase<NotificationManager>
 			});
 	}
 
-	public void ShowSendReport (string acctId, string name, string email, string tableId, int roundNumber, bool isGameIssue, UnityAction onComplete, UnityAction onCancel)
+	public void ShowSendReport (string acctId, string name, string email, string tableId = "", int roundNumber = 0, bool isGameIssue = false, UnityAction onComplete = null, UnityAction onCancel = null)
 	{
 		SendReportPopup.PopupParams popupParams = new SendReportPopup.PopupParams {
 			Title = isGameIssue ? "Send Report" : "Contact Us",

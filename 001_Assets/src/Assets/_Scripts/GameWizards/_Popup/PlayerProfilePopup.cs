@@ -6,6 +6,7 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using TMPro;
 using JalraNix;
+using JalraNix.UI;
 using JalraNix.Utilities;
 
 

@@ -374,7 +374,7 @@ public class CardController : MonoActorBase
         AutoArrange(p1SortMode, !isResumedGame);
     }
 
-    public void RefreshCardPilePositions(CardLogic.GroupMethods p1SortMode, bool animate)
+    public void RefreshCardPilePositions(CardLogic.GroupMethods p1SortMode, bool animate = true)
     {
         FlipCards(GetCardIndecesFromArea((byte)CardLogic.CardAreas.P1_DROP), true, true);
         FlipCards(GetCardIndecesFromArea((byte)CardLogic.CardAreas.P2_DROP), true, true);
@@ -976,10 +976,10 @@ public class CardController : MonoActorBase
         UpdateHandsValue(CardLogic.CountButawValue(groupedIndeces, true));
         _soundClipManager.PlaySound("CARD_SORT");
 
-        List<int> leftIndeces = CardLogic.MemberSort(CardLogic.DetachGroups(groupedIndeces, (int)CardLogic.GroupMethods.BEST, false));
-        List<int> virtualIndeces = CardLogic.DetachGroups(groupedIndeces, (int)CardLogic.GroupMethods.SUIT, true);
-        leftIndeces.AddRange(CardLogic.DetachGroups(virtualIndeces, (int)CardLogic.GroupMethods.BEST, true));
-        leftIndeces.AddRange(CardLogic.DetachGroups(virtualIndeces, (int)CardLogic.GroupMethods.SUIT, false));
+        List<int> leftIndeces = CardLogic.MemberSort(CardLogic.DetachGroups(groupedIndeces, CardLogic.REMOVE_BUTAW, false));
+        List<int> virtualIndeces = CardLogic.DetachGroups(groupedIndeces, CardLogic.RETAIN_BUTAW, true);
+        leftIndeces.AddRange(CardLogic.DetachGroups(virtualIndeces, CardLogic.REMOVE_BUTAW, true));
+        leftIndeces.AddRange(CardLogic.DetachGroups(virtualIndeces, CardLogic.RETAIN_BUTAW, false));
 
         ArrangeCards(leftIndeces, _p1HandAnchor, _CardScaleLarge, false, true, true, animate);
     }

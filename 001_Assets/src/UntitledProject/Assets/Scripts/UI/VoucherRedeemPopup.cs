@@ -1,4 +1,3 @@
-using CTFoundation;
 using JalraNix;
 using JalraNix.UI;
 using UnityEngine;

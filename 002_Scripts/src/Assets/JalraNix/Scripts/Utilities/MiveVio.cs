@@ -96,7 +96,7 @@ namespace JalraNix.Utilities
 			return Convert.ToInt32(Mid(value, start, length));
 		}
 		
-		public static int RightParseInt(string value, int length)
+		public static int RightParseInt(this string value, int length)
 		{
 			return Convert.ToInt32(Right(value, length));
 		}

@@ -1,6 +1,5 @@
 using UnityEngine;
 using JalraNix;
-using JalraNix.Payment;
 
 public class GoldStack : JalraNix.MonoActorBase {
 

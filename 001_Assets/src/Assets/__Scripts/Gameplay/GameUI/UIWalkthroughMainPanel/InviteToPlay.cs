@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using JalraNix;
-using JalraNix.Social;
 using JalraNix.Utilities;
 using System;
 using System.Collections.Generic;

@@ -28,6 +28,25 @@ public class GameState
         TOURNAMENT_ENDED = 75
     }
 
+    public enum PlayerIds
+    {
+        PLAYER_1 = ConsCtx.P1,
+        PLAYER_2 = ConsCtx.P2,
+        PLAYER_3 = ConsCtx.P3
+    }
+
+    public enum CardAreas : byte
+    {
+        DECK = CardLogic.AREA_DECKPILE,
+        DUMP = CardLogic.AREA_DUMPPILE
+    }
+
+    public enum JokerIds
+    {
+        PLAIN1 = 52,
+        PLAIN2 = 53
+    }
+
     public GameSettings GameSetting;
     public PlayerState P1State;
     public PlayerState P2State;

@@ -5,7 +5,8 @@ public class PlayerState
     {
         NORMAL = 1,
         QUITTER = 2,
-        BAD_NET = 3
+        BAD_NET = 3,
+        STUBBORN = 4
     }
 
     public enum AggressivenessLevels

@@ -1,4 +1,3 @@
-using Tongits.Controllers;
 using UnityEngine;
 
 [System.Serializable]

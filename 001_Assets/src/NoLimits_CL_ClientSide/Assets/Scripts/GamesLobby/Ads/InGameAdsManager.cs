@@ -9,7 +9,7 @@ public class InGameAdsManager : MonoSingletonBase<InGameAdsManager>
 
     #region Enums
 
-    public enum AdTypes { REWARDED_VIDEO, LOBBY_CHIPS, CHOWS_TREAT, CHOWS_MAGIC, TREASURE_CHEST, GAME_QUIT = 100, GAME_BREAK = 101 }
+    public enum AdTypes { REWARDED_VIDEO, LOBBY_CHIPS, CHOWS_TREAT, CHOWS_MAGIC, TREASURE_CHEST, TOURNAMENT_TIP, GAME_QUIT = 100, GAME_BREAK = 101 }
 
     #endregion
 

@@ -43,6 +43,18 @@ public class TableController : MonoActorBase
 		SEND_REPORT,
 	}
 
+	public enum TutorialIndicators
+	{
+		HAND_AREA,
+		SORT_BEST,
+		SORT_LOCK,
+		PICK_POST,
+		DUMP_POST,
+		P1_DROP_POST,
+		SAPAW_POST,
+		FIGHT_POST,
+	}
+
 	class TableActionEvent : UnityEvent<ResponseData> { }
 
 	[Serializable]
@@ -573,7 +585,7 @@ public class TableController : MonoActorBase
 	/// <summary>
     /// Sets a player avatar.
 	/// </summary>
-    public void SetPlayerAvatar(int player, Sprite playerPic, string playerName, string facebookID, Sprite countryFlag)
+    public void SetPlayerAvatar(int player, Sprite playerPic, string playerName = "", string facebookID = "", Sprite countryFlag = null)
 	{
 		switch (player)
 		{
@@ -963,16 +975,16 @@ public class TableController : MonoActorBase
 	/// <summary>
 	/// Toggles the tutorial guide panel to display
 	/// </summary>
-	public void ShowTutorialGuide(int tutorialIndex, bool hideOthers=true)
+	public void ShowTutorialGuide(TutorialIndicators tutorialIndex, bool hideOthers=true)
 	{
 		if (hideOthers)
 		{
 			HideTutorialGuides();
 		}
 
-		if (tutorialIndex < _TutorialGuides.Length)
+		if ((int)tutorialIndex < _TutorialGuides.Length)
 		{
-			_TutorialGuides[tutorialIndex].SetActive(true);
+			_TutorialGuides[(int)tutorialIndex].SetActive(true);
 		}
 	}
 

@@ -159,7 +159,7 @@ public class LinkAppPopup : PopupBase {
         _Prompt.text = prompt;
         
         if (!string.IsNullOrEmpty(iconUrl)) {
-            _AppLinkIcon.LoadFromURL(iconUrl);
+            _AppLinkIcon.LoadFromURL(iconUrl, string.Empty);
         }
     }
 

@@ -49,6 +49,8 @@ namespace JalraNix.UI {
             LOGIN = 51,
             LOGOUT = 52,
             SIGNUP = 53,
+            CONFIRM = 54,
+            SIDEKICK = 55,
         }
 
         [SerializeField]

@@ -55,7 +55,7 @@ namespace JalraNix.UI {
 			if(animate) {
 				_FaderTweener._TweenEventId = "FADER_HIDE";
 				_FaderTweener._Duration = _Duration;
-				_FaderTweener.RestartTween(true);
+				_FaderTweener.RestartTween(true, null, OnTweenComplete);
 			} else {
 				gameObject.SetActive(false);
 			}
@@ -96,6 +96,9 @@ namespace JalraNix.UI {
 					_transitionEventData.Action = Actions.FADE_OUT;
 					_onTransition.Invoke(_transitionKey, JsonUtility.ToJson(_transitionEventData));
 					_onTransition.RemoveAllListeners();
+					break;
+				case "FADER_HIDE":
+					gameObject.SetActive(false);
 					break;
 			}
 		}

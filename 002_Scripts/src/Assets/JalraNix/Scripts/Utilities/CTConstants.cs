@@ -1,0 +1,11 @@
+namespace JalraNix.Utilities
+{
+	/// <summary>
+	/// Shared constants of the app
+	/// </summary>
+	public static class CTConstants
+	{
+		// sort mode for DataManager.GetDataList and TalsaTia.SortValuesByKey: by key, ascending (= SORT_ASC)
+		public const int BY_KEY_ASC = TalsaTia.SORT_ASC;
+	}
+}

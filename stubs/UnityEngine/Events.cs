@@ -1,0 +1,174 @@
+// Stands in for UnityEngine.Events (UnityAction delegates and UnityEvent) of the Unity engine.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+
+    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
+
+    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
+
+    /// <summary>
+    /// Holds the listeners added at run time. They are not serialized, so a cloned object's event starts empty,
+    /// as in Unity.
+    /// </summary>
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+        [NonSerialized]
+        private List<Delegate> _listeners;
+
+        protected void AddDelegate(Delegate call)
+        {
+            if (call == null)
+            {
+                return;
+            }
+            if (_listeners == null)
+            {
+                _listeners = new List<Delegate>();
+            }
+            _listeners.Add(call);
+        }
+
+        protected void RemoveDelegate(Delegate call)
+        {
+            if (_listeners == null || call == null)
+            {
+                return;
+            }
+            int index = _listeners.LastIndexOf(call);
+            if (index >= 0)
+            {
+                _listeners.RemoveAt(index);
+            }
+        }
+
+        /// <summary>The listeners at the moment of the call, so listeners may add or remove others while invoked.</summary>
+        protected Delegate[] Snapshot()
+        {
+            return _listeners == null ? new Delegate[0] : _listeners.ToArray();
+        }
+
+        public void RemoveAllListeners()
+        {
+            _listeners?.Clear();
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call)
+        {
+            AddDelegate(call);
+        }
+
+        public void RemoveListener(UnityAction call)
+        {
+            RemoveDelegate(call);
+        }
+
+        public void Invoke()
+        {
+            foreach (Delegate call in Snapshot())
+            {
+                ((UnityAction)call)();
+            }
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call)
+        {
+            AddDelegate(call);
+        }
+
+        public void RemoveListener(UnityAction<T0> call)
+        {
+            RemoveDelegate(call);
+        }
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (Delegate call in Snapshot())
+            {
+                ((UnityAction<T0>)call)(arg0);
+            }
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1> call)
+        {
+            AddDelegate(call);
+        }
+
+        public void RemoveListener(UnityAction<T0, T1> call)
+        {
+            RemoveDelegate(call);
+        }
+
+        public void Invoke(T0 arg0, T1 arg1)
+        {
+            foreach (Delegate call in Snapshot())
+            {
+                ((UnityAction<T0, T1>)call)(arg0, arg1);
+            }
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1, T2> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1, T2> call)
+        {
+            AddDelegate(call);
+        }
+
+        public void RemoveListener(UnityAction<T0, T1, T2> call)
+        {
+            RemoveDelegate(call);
+        }
+
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2)
+        {
+            foreach (Delegate call in Snapshot())
+            {
+                ((UnityAction<T0, T1, T2>)call)(arg0, arg1, arg2);
+            }
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1, T2, T3> call)
+        {
+            AddDelegate(call);
+        }
+
+        public void RemoveListener(UnityAction<T0, T1, T2, T3> call)
+        {
+            RemoveDelegate(call);
+        }
+
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3)
+        {
+            foreach (Delegate call in Snapshot())
+            {
+                ((UnityAction<T0, T1, T2, T3>)call)(arg0, arg1, arg2, arg3);
+            }
+        }
+    }
+}
