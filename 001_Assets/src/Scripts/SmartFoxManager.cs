@@ -1047,7 +1047,7 @@ public class SmartFoxManager : SmartFoxPeerBase
 
     private void OnGetLobbyData(ISFSObject soResponse)
     {
-        _networkLatency = (int)ObviMex.GetTimeDiff(_startDate, DateTime.Now, ObviMex.TimeIntervals.MILLISECOND);
+        _networkLatency = (int)ObviMex.GetTimeDiff(_startDate, DateTime.Now, ObviMex.TimeIntervals.MILLISECONDS);
 
         //Populate data manager
         PopulateGameLevels(soResponse.GetSFSArray("DGL"));

@@ -1,6 +1,7 @@
 using com.mirifen.fw.core;
 using UnityEngine;
 using com.mirifen.fw.entities.data;
+using com.mirifen.fw.entities.data.statics;
 using System.Collections;
 using System.Collections.Generic;
 using com.mirifen.fw.ui;
@@ -10,7 +11,7 @@ public class MotionPath2D : BaseSerializableObject {
     private Vector2 _spriteSize;
     private bool _useBezierPath;
 
-    // From com.mirifen.fw.ui.MotionDirection
+    // From com.mirifen.fw.entities.data.statics.MoveDirection2D
     private int _moveDirection;
     private float _moveSpeed;
     private Bounds2D _moveBounds = new Bounds2D();
@@ -47,7 +48,7 @@ public class MotionPath2D : BaseSerializableObject {
     /// Moves and object in a straight line from the edge of the camera boundaries to the other side of the camera boundaries.
     /// Pass "true" to useBezierPath if you wish the motion to wave up and down as it moves from point A to point B.
     /// Use pulsateSpeed to define how max y and min y.
-    /// Use direction to declare which direction to move in. Use MotionDirection enum as helper.
+    /// Use direction to declare which direction to move in. Use MoveDirection2D constants as helper.
     /// </summary>
     public void StartMotion(float spriteWidth, float spriteHeight, bool useBezierPath = false, int moveDirection = 1, float moveSpeed = 50f, 
         float pulsateSpeed = 0f, float pulsateRadius = 0f, string relayCmdOnComplete = "") {
@@ -114,24 +115,24 @@ public class MotionPath2D : BaseSerializableObject {
         bool isDirectionMappingValid = true;
 
         switch (_moveDirection) {
-            case MotionDirection.UP:
-            case MotionDirection.DOWN:
+            case MoveDirection2D.UP:
+            case MoveDirection2D.DOWN:
                 primaryAxisMin = _moveBounds.Left + _spriteSize.x;
                 primaryAxisMax = _moveBounds.Right - _spriteSize.x;
                 primaryAxis = Random.Range(primaryAxisMin, primaryAxisMax);
                 startPointX = primaryAxis;
-                startPointY = (_moveDirection == MotionDirection.UP) ? _moveBounds.Bottom : _moveBounds.Top;
+                startPointY = (_moveDirection == MoveDirection2D.UP) ? _moveBounds.Bottom : _moveBounds.Top;
                 endPointX = primaryAxis;
-                endPointY = (_moveDirection == MotionDirection.UP) ? _moveBounds.Top : _moveBounds.Bottom;
+                endPointY = (_moveDirection == MoveDirection2D.UP) ? _moveBounds.Top : _moveBounds.Bottom;
                 break;
-            case MotionDirection.LEFT:
-            case MotionDirection.RIGHT:
+            case MoveDirection2D.LEFT:
+            case MoveDirection2D.RIGHT:
                 primaryAxisMin = _moveBounds.Top - _spriteSize.y;
                 primaryAxisMax = _moveBounds.Bottom + (_spriteSize.y * 2);
-                startPointX = (_moveDirection == MotionDirection.RIGHT) ? _moveBounds.Left : _moveBounds.Right;
+                startPointX = (_moveDirection == MoveDirection2D.RIGHT) ? _moveBounds.Left : _moveBounds.Right;
                 primaryAxis = Random.Range(primaryAxisMin, primaryAxisMax);
                 startPointY = primaryAxis;
-                endPointX = (_moveDirection == MotionDirection.RIGHT) ? _moveBounds.Right : _moveBounds.Left;
+                endPointX = (_moveDirection == MoveDirection2D.RIGHT) ? _moveBounds.Right : _moveBounds.Left;
                 endPointY = primaryAxis;
                 break;
             default:
@@ -143,16 +144,16 @@ public class MotionPath2D : BaseSerializableObject {
         if (isDirectionMappingValid) {
             if (_useBezierPath) {
                 switch (_moveDirection) {
-                    case MotionDirection.UP:
+                    case MoveDirection2D.UP:
                         CreateBezierGroup(bezierGroup, startPointY, endPointY, _pulsateSpeed, startPointX, primaryAxisMin, primaryAxisMax, true);
                         break;
-                    case MotionDirection.DOWN:
+                    case MoveDirection2D.DOWN:
                         CreateBezierGroup(bezierGroup, startPointY, endPointY, -_pulsateSpeed, startPointX, primaryAxisMin, primaryAxisMax, true);
                         break;
-                    case MotionDirection.RIGHT:
+                    case MoveDirection2D.RIGHT:
                         CreateBezierGroup(bezierGroup, startPointX, endPointX, _pulsateSpeed, startPointY, primaryAxisMin, primaryAxisMax);
                         break;
-                    case MotionDirection.LEFT:
+                    case MoveDirection2D.LEFT:
                         CreateBezierGroup(bezierGroup, startPointX, endPointX, -_pulsateSpeed, startPointY, primaryAxisMin, primaryAxisMax);
                         break;
                 }

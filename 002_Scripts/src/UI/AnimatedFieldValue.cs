@@ -1,10 +1,11 @@
 using UnityEngine;
 using com.mirifen.fw.core;
+using JalraNix.UI;
 
 public class AnimatedFieldValue : BaseSerializableObject {
     public TweenScaleUI _IconTweener;
 
-    public TweenValueText _TextTweener;
+    public TweenValueTextPro _TextTweener;
 
     public bool _TweenIconOnUpdate;
 

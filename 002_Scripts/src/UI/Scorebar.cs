@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using JalraNix.UI;
 
 namespace com.mirifen.fw.core {
     /// <summary>
@@ -33,9 +34,9 @@ namespace com.mirifen.fw.core {
     /// <summary>
     /// Progress Scorebar
     ///
-    /// requires <c>TweenValueSlider</c> component.
+    /// requires <c>TweenSliderValue</c> component.
     /// </summary>
-    [RequireComponent(typeof(TweenValueSlider))]
+    [RequireComponent(typeof(TweenSliderValue))]
     public class Scorebar : MonoBehaviour, ISerializable {
         [SerializeField]
         public GameObject _starTier1;
@@ -46,7 +47,7 @@ namespace com.mirifen.fw.core {
         [SerializeField]
         public GameObject _starTier3;
 
-        private TweenValueSlider _tweenSlider;
+        private TweenSliderValue _tweenSlider;
 
         private SoundClipLibrary _soundClipLibrary;
 
@@ -55,7 +56,7 @@ namespace com.mirifen.fw.core {
         private float _progress;
 
         private void Awake() {
-            _tweenSlider = GetComponent<TweenValueSlider>();
+            _tweenSlider = GetComponent<TweenSliderValue>();
             _soundClipLibrary = GetComponent<SoundClipLibrary>();
         }
 

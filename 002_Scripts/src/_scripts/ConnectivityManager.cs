@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using com.mirifen.fw.core;
 using com.mirifen.fw.core.events;
-using com.mirifen.fw.utilities;
+using JalraNix.Utilities;
 
 
 /// <summary>

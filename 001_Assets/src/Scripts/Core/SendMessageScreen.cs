@@ -62,7 +62,7 @@ public class SendMessageScreen : MonoActorBase
 		bool okToSend = false;
 
 		if (_lastRecipientId != string.Empty) {
-			long minElapsed = ObviMex.GetTimeDiff(_lastSentDate, DateTime.Now, ObviMex.TimeIntervals.MINUTE);
+			long minElapsed = ObviMex.GetTimeDiff(_lastSentDate, DateTime.Now, ObviMex.TimeIntervals.MINUTES);
 
 			if ((_lastRecipientId == _recipientId && minElapsed > 15) || (_lastRecipientId != _recipientId && minElapsed > 5)) {
 				okToSend = true;

@@ -51,7 +51,7 @@ public class LoaderTransition : TransitionBase
         {
             _LoaderTweener._TweenEventId = "LOADER_HIDE";
             _LoaderTweener._Duration = _Duration;
-            _LoaderTweener.RestartTween();
+            _LoaderTweener.RestartTween(true, null, OnTweenComplete);
         }
         else
         {
@@ -124,6 +124,7 @@ public class LoaderTransition : TransitionBase
                 _onTransition.RemoveAllListeners();
                 break;
             case "LOADER_HIDE":
+                gameObject.SetActive(false);
                 break;
         }
     }

@@ -550,7 +550,7 @@ public class AppFramework : AppFrameworkBase<AppFramework>
 														List<TongitsWarsApiManager.UserTasksData> tasks = new List<TongitsWarsApiManager.UserTasksData>();
 														tasks.Add(new TongitsWarsApiManager.UserTasksData() { TaskId = gdprTask.TaskId, TierStatus = gdprStatus, PrizeStatus = gdprStatus });
 														tasks.Add(new TongitsWarsApiManager.UserTasksData() { TaskId = profileTask.TaskId, TierStatus = profileStatus, PrizeStatus = profileStatus });
-														_tongitsWarsApi.SetUserTasks(tasks);
+														_tongitsWarsApi.SetUserTasks(tasks, null, null);
 													}
 												}
 										    );

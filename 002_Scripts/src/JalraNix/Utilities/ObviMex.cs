@@ -133,7 +133,7 @@ namespace JalraNix.Utilities
          * @param string dateFormat: date format
          * @return String: the result string date
          */
-        public static string DateToStr(DateTime date, string dateFormat = "yyyy-MM-dd HH:mm:ss")
+        public static string DateToStr(this DateTime date, string dateFormat = "yyyy-MM-dd HH:mm:ss")
         {
             return string.Format("{0:" + dateFormat + "}", date);
         }

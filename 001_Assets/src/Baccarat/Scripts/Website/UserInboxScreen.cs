@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using JalraNix;
-using JalraNix.Debugging;
 using JalraNix.Utilities;
 using TMPro;
 #endregion

@@ -6,6 +6,9 @@ using JalraNix.Utilities;
 
 public class GameDataManager : MonoSingletonBase<GameDataManager>
 {
+    // sort modes of the descriptor lists (GetDataList): ALL lists every entry by key
+    public enum DescriptorListIndex { ALL = CTConstants.BY_KEY_ASC }
+
     private DataManager<int, GameLevel> _gameLevels;
     private DataManager<int, GameItem> _gameItems;
     private DataManager<int, GameProduct> _gameProducts;

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.Events;
 
-using com.mirifen.fw.utilities;
+using JalraNix.Utilities;
 
 using TapjoyUnity;
 using com.mirifen.fw.core.events;

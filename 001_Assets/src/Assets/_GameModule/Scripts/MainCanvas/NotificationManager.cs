@@ -1108,10 +1108,10 @@ public class NotificationManager : MonoSingletonBase<NotificationManager>
 			message = " has just set a new career record in Tongits Wars! Winning Streak: " + userStats.StraightWins.ToString("N0") + " rounds";
 			break;
 		case UserNotification.NotificationTypes.MEGA_JACKPOT:
-			GameJackpot gameJackpot = _gameDataManager.GameJackpots.GetData (userNotif.ReferenceId);
+			GameJackpot gameJackpot = _gameDataManager.GameJackpots.GetData (_gameDataManager.GetJackpotWinnerById (userNotif.ReferenceId).JackpotId);
 			title = "MEGA JACKPOT";
 			message = " has won the " + gameJackpot.JackpotName + " Mega Jackpot win a total prize of " + gameJackpot.JackpotPrize.ToString ("N0") + " chips!";
-			details = userNotif.ReferenceId.ToString ();
+			details = gameJackpot.JackpotId.ToString ();
 			break;
 		}
 

@@ -258,11 +258,11 @@ public class JoinBattleScreen : JalraNix.MonoActorBase
 
             if (isChipEnabled)
             {
-                _ChipSelectors[idx].EnableChip(isVipOnly, isLocked);
+                _ChipSelectors[idx].EnableChip(isLocked, isVipOnly);
             }
             else
             {
-                _ChipSelectors[idx].DisableChip(isVipOnly, isLocked);
+                _ChipSelectors[idx].DisableChip(isLocked, isVipOnly);
             }
 
             _ChipSelectors[idx].UnSelectChip();

@@ -1452,7 +1452,7 @@ public class CardController : MonoActorBase
         tempList.Sort();
         foreach (int tempIdx in tempList)
         {
-            finalIndeces.Add(MiveVio.RightParseInt(tempIdx.ToString()));
+            finalIndeces.Add(MiveVio.RightParseInt(tempIdx.ToString(), 2));
         }
         return finalIndeces;
     }

@@ -52,8 +52,8 @@ namespace JalraNix.Addons
         public enum PurchaseEventCodes
         {
             DEFAULT = 0,
-            INITIALIZE,
-            PURCHASE,
+            INIT_PRODUCT,
+            PURCHASE_SUCCESS,
         }
 
         public enum ReceiptValidationCodes
@@ -146,7 +146,7 @@ namespace JalraNix.Addons
             {
                 _onInitialize.Invoke(new ResponseEventData
                 {
-                    EventCode = PurchaseEventCodes.INITIALIZE,
+                    EventCode = PurchaseEventCodes.INIT_PRODUCT,
                     IsSuccessful = true,
                 });
             }
@@ -335,7 +335,7 @@ namespace JalraNix.Addons
                 _onPurchase.Invoke(new ResponseEventData
                 {
                     PurchaserId = _purchaserId,
-                    EventCode = PurchaseEventCodes.PURCHASE,
+                    EventCode = PurchaseEventCodes.PURCHASE_SUCCESS,
                     IsSuccessful = false,
                     Status = _statusMessage,
                 });
@@ -401,7 +401,7 @@ namespace JalraNix.Addons
             // Dispatch event upon initialization
             _onInitialize.Invoke(new ResponseEventData
             {
-                EventCode = PurchaseEventCodes.INITIALIZE,
+                EventCode = PurchaseEventCodes.INIT_PRODUCT,
                 IsSuccessful = true,
             });
         }
@@ -416,7 +416,7 @@ namespace JalraNix.Addons
 
             _onInitialize.Invoke(new ResponseEventData
             {
-                EventCode = PurchaseEventCodes.INITIALIZE,
+                EventCode = PurchaseEventCodes.INIT_PRODUCT,
                 IsSuccessful = false,
                 Status = error.ToString(),
             });
@@ -437,7 +437,7 @@ namespace JalraNix.Addons
             _onPurchase.Invoke(new ResponseEventData
             {
                 PurchaserId = _purchaserId,
-                EventCode = PurchaseEventCodes.PURCHASE,
+                EventCode = PurchaseEventCodes.PURCHASE_SUCCESS,
                 IsSuccessful = false,
                 ProductCode = product.definition.storeSpecificId,
                 Status = failureReason.ToString()
@@ -476,7 +476,7 @@ namespace JalraNix.Addons
                 _onPurchase.Invoke(new ResponseEventData
                 {
                     PurchaserId = _purchaserId,
-                    EventCode = PurchaseEventCodes.PURCHASE,
+                    EventCode = PurchaseEventCodes.PURCHASE_SUCCESS,
                     IsSuccessful = _validReceipt,
                     Status = _validReceipt ? String.Empty : _validationCode.ToString(),
                     ProductCode = _productCode,

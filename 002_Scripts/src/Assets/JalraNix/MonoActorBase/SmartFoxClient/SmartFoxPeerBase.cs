@@ -17,7 +17,7 @@ namespace JalraNix.Addons
 	public abstract class SmartFoxPeerBase : MonoActorBase
 	{
 
-		public enum LoginTypes : byte { USERNAME=0, EMAIL, FACEBOOK, GOOGLE, UDID, APPLE };
+		public enum LoginTypes : byte { USERNAME=0, EMAIL, FACEBOOK, GOOGLE, UDID, APPLE, GUEST = UDID, FIREBASE = EMAIL };
 		
 		
 		[Tooltip("IP address or domain name of the SmartFoxServer 2X instance")]

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -172,7 +173,7 @@ public class BuddiesScreen : MonoActorBase
 		_objectPoolManager.ClearObjectPool(_BuddyPoolKey);
 		_NotLoggedIn.SetActive(false);
 		_EmptyBuddies.SetActive(_userDataManager.UserBuddies.Count() == 0);
-		UserBuddy[] arrBuddies = _userDataManager.UserBuddies.GetDataList(UserBuddy.SortFields.NAME);
+		UserBuddy[] arrBuddies = _userDataManager.UserBuddies.GetDataList().OrderBy(buddy => buddy.Name).ToArray();
 		foreach (UserBuddy myObj in arrBuddies)
 		{
 			StartCoroutine(CoPopulateBuddies(myObj));
@@ -208,7 +209,7 @@ public class BuddiesScreen : MonoActorBase
 	public void PopulateGifts()
 	{
 		_objectPoolManager.ClearObjectPool(_GiftPoolKey);
-		UserMessage[] arrMessages = _userDataManager.GetMessagesByType(UserMessage.MessageTypes.GIFT, true);
+		UserMessage[] arrMessages = _userDataManager.GetMessagesByType(UserMessage.MessageTypes.GIFT, true).ToArray();
 		foreach (UserMessage myObj in arrMessages)
 		{
 			StartCoroutine(CoPopulateGifts(myObj));
@@ -249,7 +250,7 @@ public class BuddiesScreen : MonoActorBase
       _DailyReferralBonus.text = (totalReferrals * _gameDataManager.GetBonusByType(GameBonus.GameBonusTypes.REFERRAL).BonusUnits).ToString("N0");
 
 
-      string[] inviteeFbIds = _userDataManager.UserInvites;
+      string[] inviteeFbIds = _userDataManager.UserInvites.ToArray();
       foreach (string inviteeFbId in inviteeFbIds)
       {
          StartCoroutine(CoPopulateReferrals(inviteeFbId));

@@ -144,7 +144,7 @@ public class WelcomeScreen : GameManagerBase
     private void CheckConnectivity(bool animateMascot = true)
     {
 
-        _appFramework.AnimateMascot(animateMascot);
+        _appFramework.AnimateMascot(animateMascot, true);
 
         _appFramework.SetStatusMessage(_localizationManager.GetLocalizedString("SERVER_CONNECTING"));
         Invoke("CheckInternet", _appFramework.IsProduction() ? 0.5f : 2.0f);

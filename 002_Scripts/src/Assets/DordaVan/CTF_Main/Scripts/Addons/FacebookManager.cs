@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using Facebook.Unity;
 using JalraNix.UI;
-using JalraNix.Assets;
 
 namespace JalraNix.Addons
 {
@@ -113,7 +112,7 @@ namespace JalraNix.Addons
             FB.ActivateApp();
             _onFacebookResponse.Invoke(new FacebookResponseData()
             {
-                EventCode = FacebookEventCodes.INITIALIZE,
+                EventCode = FacebookEventCodes.INIT,
                 IsSuccessful = true
             });
         }
@@ -124,7 +123,7 @@ namespace JalraNix.Addons
             {
                 _onFacebookResponse.Invoke(new FacebookResponseData()
                     {
-                        EventCode = FacebookEventCodes.INITIALIZE,
+                        EventCode = FacebookEventCodes.INIT,
                         IsSuccessful = false
                     });
             }
@@ -379,7 +378,7 @@ namespace JalraNix.Addons
         {
             // Filter option checking
             List<object> filters = null;
-            if (friendFilter == FriendFilter.APP_USERS_ONLY)
+            if (friendFilter == FriendFilter.APP_USERS)
             {
                 filters = new List<object>() { "app_users" };
             }
@@ -550,7 +549,7 @@ namespace JalraNix.Addons
             {
                 _onFacebookGraphResponse.Invoke(new FacebookResponseData()
                     {
-                        EventCode = FacebookEventCodes.GET_APP_USERS,
+                        EventCode = FacebookEventCodes.GET_APP_FRIEND_USERS,
                         IsSuccessful = false
                     });
                 SendTraceToServer("No user_friends permission", "GET_APP_USERS_FAILED");
@@ -701,7 +700,7 @@ namespace JalraNix.Addons
                 SendTraceToServer(validateResult, "GET_APP_USERS_SUCCESS");
                 _onFacebookGraphResponse.Invoke(new FacebookResponseData()
                     {
-                        EventCode = FacebookEventCodes.GET_APP_USERS,
+                        EventCode = FacebookEventCodes.GET_APP_FRIEND_USERS,
                         IsSuccessful = true,
                         RawJson = rawJson,
                         DataList = FacebookUtils.DeserializeFriendIds(rawJson),
@@ -714,7 +713,7 @@ namespace JalraNix.Addons
                 SendTraceToServer(validateResult + ", RAW:[ " + rawJson + " ]", "GET_APP_USERS_FAILED");
                 _onFacebookGraphResponse.Invoke(new FacebookResponseData()
                     {
-                        EventCode = FacebookEventCodes.GET_APP_USERS,
+                        EventCode = FacebookEventCodes.GET_APP_FRIEND_USERS,
                         IsSuccessful = false
                     });
             }
@@ -820,7 +819,7 @@ namespace JalraNix.Addons
                 TraceLog("Link Share Response: " + result.RawResult);
                 _onFacebookGraphResponse.Invoke(new FacebookResponseData()
                     {
-                        EventCode = FacebookEventCodes.LINK_SHARE,
+                        EventCode = FacebookEventCodes.LINK_SHARED,
                         IsSuccessful = true,
                         RawJson = result.RawResult
                     });
@@ -842,7 +841,7 @@ namespace JalraNix.Addons
                 TraceLog("Photo Share Response: " + result.RawResult);
                 _onFacebookGraphResponse.Invoke(new FacebookResponseData()
                     {
-                        EventCode = FacebookEventCodes.PHOTO_SHARE,
+                        EventCode = FacebookEventCodes.PHOTO_SHARED,
                         IsSuccessful = true,
                         RawJson = result.RawResult
                     });
@@ -867,7 +866,7 @@ namespace JalraNix.Addons
                 TraceLog("App Request Response: " + result.RawResult);
                 _onFacebookGraphResponse.Invoke(new FacebookResponseData()
                     {
-                        EventCode = FacebookEventCodes.APP_REQUEST,
+                        EventCode = FacebookEventCodes.APP_REQUEST_SENT,
                         IsSuccessful = true,
                         RawJson = result.RawResult
                     });
@@ -890,7 +889,7 @@ namespace JalraNix.Addons
                 DeserializeInAppProducts(result.RawResult);
                 _onFacebookGraphResponse.Invoke(new FacebookResponseData()
                     {
-                        EventCode = FacebookEventCodes.GET_IAP_PRODUCTS,
+                        EventCode = FacebookEventCodes.INITIALIZED_INAPP,
                         IsSuccessful = true,
                         RawJson = result.RawResult
                     });
@@ -951,7 +950,7 @@ namespace JalraNix.Addons
 
             _onFacebookGraphResponseDynamic.Invoke(new FacebookResponseData()
                 {
-                    EventCode = FacebookEventCodes.PURCHASE_IAP,
+                    EventCode = FacebookEventCodes.FB_PAYMENT,
                     IsSuccessful = isSuccessful,
                     Payload = _requestPayload,
                     RawJson = rawJson,

@@ -5,8 +5,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Networking;
 using JalraNix;
-using JalraNix.Managers;
-using JalraNix.Events;
 using JalraNix.Utilities;
 
 namespace JalraNix.Addons.TongitsWarsApi

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using com.mirifen.fw.utilities;
+using JalraNix.Utilities;
 
 namespace com.mirifen.fw.core
 {

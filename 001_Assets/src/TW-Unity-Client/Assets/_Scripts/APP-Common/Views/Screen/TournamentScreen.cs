@@ -6,17 +6,9 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using JalraNix;
 using JalraNix.UI;
-using JalraNix.Audio;
 using JalraNix.Utilities;
-using JalraNix.Network.External;
-using JalraNix.Network.External.Facebook;
-using JalraNix.Addons.TongitsWars;
-using JalraNix.Addons.TongitsWars.Gameplay;
-using JalraNix.Addons.TongitsWars.Gameplay.UI;
 using JalraNix.Addons.TongitsWarsApi;
 using TMPro;
-using SmartFox2X.Requests;
-using SmartFox2X;
 using Facebook.Unity;
 
 /// <summary>
