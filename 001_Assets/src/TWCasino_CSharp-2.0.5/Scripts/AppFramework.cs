@@ -328,7 +328,7 @@ public class AppFramework : AppFrameworkBase<AppFramework>
 			{
 				_firebaseAuthManager.ReloadProfile();
 				FirebaseUserProfile firebaseUser = _firebaseAuthManager.GetLoggedInUser();
-				FirebaseEmailLogin(firebaseUser.Email, firebaseUser.AuthToken);
+				FirebaseLogin(firebaseUser.UserId, firebaseUser.DisplayName, string.Empty, firebaseUser.Email);
 			}
 			else if (_firebaseAuthManager.IsLoggedInByGoogle())
 			{

@@ -102,6 +102,7 @@ public class CreateGameScreen : MonoActorBase
 
 		_BackButton.SetActive(false);
 		_SettingsButton.SetActive(true);
+		_ConfirmButton.SetActive(false);
 		_CreateButton.SetActive(true);
 
 		SetChipSelectors();
@@ -116,6 +117,7 @@ public class CreateGameScreen : MonoActorBase
 
 		_BackButton.SetActive(true);
 		_SettingsButton.SetActive(false);
+		_ConfirmButton.SetActive(true);
 		_CreateButton.SetActive(true);
 
 
@@ -440,7 +442,7 @@ public class CreateGameScreen : MonoActorBase
 
 	private void SetConfirmationFields()
 	{
-		GameItem myItem = _gameDataManager.GameItems.GetData(_selectedChip + 1);
+		GameItem myItem = _gameDataManager.GameItems.GetData(_betAmountItems[_selectedChip].ItemId);
 
 		_ConfirmBetIcon.sprite = _spriteLibrary.GetSpriteByKey(myItem.Thumbnail);
 		_ConfirmBetAmount.text = myItem.ItemName;
