@@ -1,21 +1,276 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Sfs2X.StandIn;
+using StandIn.Web;
+using TMPro;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 
 namespace Player
 {
     /// <summary>
-    /// The start: registers the scenes with the engine stand-in, loads scene 0 and runs frames.
+    /// The start: starts the server stand-ins, registers the scenes, loads scene 0 and runs frames on the simulated
+    /// clock while it reads commands from standard input, one a line:
+    ///   wait SECONDS | call OBJECT METHOD [ARGS] | type OBJECT TEXT | server CMD JSON | server requests |
+    ///   server drop | web PATH ANSWER | show | quit
+    /// With no input it runs AppFramework to the welcome screen and shows it.
     /// </summary>
     public static class Program
     {
+        private const float StartSeconds = 10f;
+
+        public static WebServer Web { get; private set; }
+
         public static void Main(string[] args)
         {
-            Engine.Reset();
-            SceneManager.AddSceneBuilder(0, "AppFramework", () => { });
-            SceneManager.LoadScene(0);
-            Engine.Run(1f);
-            Console.WriteLine("scene 0 loaded");
+            Start();
+            string line = Console.ReadLine();
+            if (line == null)
+            {
+                Engine.Run(StartSeconds);
+                Show(Console.Out);
+            }
+            while (line != null && Execute(line, Console.Out))
+            {
+                line = Console.ReadLine();
+            }
+            Web.Stop();
         }
+
+        /// <summary>Starts the stand-ins and loads scene 0 (the first frame builds it).</summary>
+        public static void Start()
+        {
+            Engine.Reset();
+            GameServer.Reset();
+            if (Web == null)
+            {
+                Web = WebServer.Start();
+            }
+            Web.Reset();
+            Scenes.Register(Web.BaseUrl);
+            SceneManager.LoadScene(0);
+        }
+
+        /// <summary>Runs one command line; false when it is quit.</summary>
+        public static bool Execute(string line, TextWriter output)
+        {
+            string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || words[0].StartsWith("#"))
+            {
+                return true;
+            }
+            string rest = words.Length > 1 ? line.Trim().Substring(words[0].Length).Trim() : string.Empty;
+            try
+            {
+                switch (words[0])
+                {
+                    case "wait":
+                        Engine.Run(Convert.ToSingle(rest, System.Globalization.CultureInfo.InvariantCulture));
+                        break;
+                    case "call":
+                        Call(words[1], words.Length > 2 ? words[2] : string.Empty, output);
+                        break;
+                    case "type":
+                        Find(words[1]).GetComponent<InputField>().text = words.Length > 2 ? words[2] : string.Empty;
+                        break;
+                    case "server":
+                        Server(words[1], words.Length > 2 ? words[2] : "{}", output);
+                        break;
+                    case "web":
+                        Web.SetAnswer(words[1], words.Length > 2 ? words[2] : string.Empty);
+                        break;
+                    case "show":
+                        Show(output);
+                        break;
+                    case "quit":
+                        return false;
+                    default:
+                        output.WriteLine("> unknown command: " + words[0]);
+                        break;
+                }
+            }
+            catch (Exception e)
+            {
+                output.WriteLine("> " + line.Trim() + ": " + (e is TargetInvocationException ? e.InnerException : e).Message);
+            }
+            return true;
+        }
+
+        #region Commands
+
+        /// <summary>Calls a public method on one of the object's components, the arguments converted to its parameters.</summary>
+        private static void Call(string objectName, string methodAndArgs, TextWriter output)
+        {
+            GameObject target = Find(objectName);
+            string[] parts = methodAndArgs.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            List<string> args = parts.Length > 1 ? Words(parts[1]) : new List<string>();
+            foreach (Component component in target.GetComponents<Component>())
+            {
+                MethodInfo method = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                    .Where(m => m.Name == parts[0] && m.GetParameters().Count(p => !p.IsOptional) <= args.Count)
+                    .OrderBy(m => Math.Abs(m.GetParameters().Length - args.Count)).FirstOrDefault();
+                if (method == null)
+                {
+                    continue;
+                }
+                ParameterInfo[] parameters = method.GetParameters();
+                if (args.Count > parameters.Length && parameters.Length > 0)
+                {
+                    // the last parameter takes the rest of the line
+                    args[parameters.Length - 1] = string.Join(" ", args.Skip(parameters.Length - 1));
+                }
+                object[] values = parameters.Select((p, i) => i < args.Count ? ToType(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+                object result = method.Invoke(component, values);
+                if (result != null)
+                {
+                    output.WriteLine("> " + result);
+                }
+                return;
+            }
+            throw new MissingMethodException(objectName + " has no public method " + parts[0] + " taking " + args.Count + " argument(s)");
+        }
+
+        private static void Server(string what, string json, TextWriter output)
+        {
+            switch (what)
+            {
+                case "requests":
+                    foreach (Sfs2X.StandIn.RecordedRequest request in GameServer.Requests)
+                    {
+                        output.WriteLine("> " + request);
+                    }
+                    break;
+                case "drop":
+                    GameServer.DropConnections();
+                    break;
+                default:
+                    GameServer.SendExtensionResponse(what, json);
+                    break;
+            }
+        }
+
+        /// <summary>Prints every active object that shows something, by path.</summary>
+        public static void Show(TextWriter output)
+        {
+            foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null))
+            {
+                Show(root, output);
+            }
+        }
+
+        private static void Show(Transform t, TextWriter output)
+        {
+            string state = StateOf(t.gameObject);
+            if (state != null)
+            {
+                output.WriteLine(PathOf(t) + ": " + state);
+            }
+            foreach (Transform child in t)
+            {
+                if (child.gameObject.activeSelf)
+                {
+                    Show(child, output);
+                }
+            }
+        }
+
+        private static string StateOf(GameObject go)
+        {
+            var shown = new List<string>();
+            foreach (Component c in go.GetComponents<Component>())
+            {
+                switch (c)
+                {
+                    case Behaviour b when !b.enabled:
+                        break;
+                    case Text text when text.text != string.Empty:
+                        shown.Add("\"" + text.text + "\"");
+                        break;
+                    case TMP_Text text when text.text != string.Empty:
+                        shown.Add("\"" + text.text + "\"");
+                        break;
+                    case InputField input:
+                        shown.Add("input \"" + input.text + "\"");
+                        break;
+                    case Toggle toggle:
+                        shown.Add(toggle.isOn ? "toggle on" : "toggle off");
+                        break;
+                    case Slider slider:
+                        shown.Add("slider " + slider.value);
+                        break;
+                    case Image image when image.sprite != null:
+                        shown.Add("image " + image.sprite.name + (image.fillAmount < 1f ? " " + image.fillAmount.ToString("0.##") : string.Empty));
+                        break;
+                    case Button _:
+                        shown.Add("button");
+                        break;
+                }
+            }
+            return shown.Count == 0 ? null : string.Join(", ", shown);
+        }
+
+        #endregion
+
+        #region Helpers
+
+        /// <summary>An active object by its path ("A/B/C"), the end of its path ("B/C") or its name.</summary>
+        public static GameObject Find(string nameOrPath)
+        {
+            Transform[] active = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.gameObject.activeInHierarchy).ToArray();
+            Transform found = active.FirstOrDefault(t => PathOf(t) == nameOrPath)
+                ?? active.FirstOrDefault(t => PathOf(t).EndsWith("/" + nameOrPath))
+                ?? active.FirstOrDefault(t => t.name == nameOrPath);
+            if (found == null)
+            {
+                throw new ArgumentException("no active object " + nameOrPath);
+            }
+            return found.gameObject;
+        }
+
+        private static string PathOf(Transform t)
+        {
+            return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+        }
+
+        /// <summary>Words split at spaces; "a quoted text" is one word.</summary>
+        private static List<string> Words(string text)
+        {
+            var words = new List<string>();
+            int i = 0;
+            while (i < text.Length)
+            {
+                if (text[i] == ' ')
+                {
+                    i++;
+                    continue;
+                }
+                bool quoted = text[i] == '"';
+                int end = quoted ? text.IndexOf('"', i + 1) : text.IndexOf(' ', i);
+                end = end < 0 ? text.Length : end;
+                words.Add(quoted ? text.Substring(i + 1, end - i - 1) : text.Substring(i, end - i));
+                i = end + 1;
+            }
+            return words;
+        }
+
+        private static object ToType(string value, Type type)
+        {
+            if (type == typeof(string))
+            {
+                return value;
+            }
+            if (type.IsEnum)
+            {
+                return Enum.Parse(type, value, true);
+            }
+            return Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        #endregion
     }
 }

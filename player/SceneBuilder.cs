@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Player
 {
@@ -18,6 +19,15 @@ namespace Player
 
         private static readonly BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
+        /// <summary>
+        /// What a scene sets where a field's type doesn't say what it holds, by "Type._Field" (the type declaring the
+        /// field or a subclass): the maker gets the component and returns the value. A field named here is always set.
+        /// </summary>
+        public static readonly Dictionary<string, Func<Component, object>> Table = new Dictionary<string, Func<Component, object>>();
+
+        /// <summary>The scene's parts: a field of one of their types gets the part instead of a new child.</summary>
+        public static readonly List<Component> Parts = new List<Component>();
+
         /// <summary>Makes a GameObject holding T, filled, under parent; it wakes up (Awake, OnEnable) when active.</summary>
         public static T Add<T>(string name, Transform parent = null, bool active = true, Action<T> setup = null) where T : Component
         {
@@ -27,7 +37,7 @@ namespace Player
         /// <summary>setup runs after the references are filled and before the object wakes up, as the inspector's values.</summary>
         public static Component Add(Type type, string name, Transform parent = null, bool active = true, Action<Component> setup = null)
         {
-            var holder = new GameObject(name);
+            var holder = new GameObject(name, typeof(RectTransform));
             holder.SetActive(false);
             if (parent != null)
             {
@@ -40,24 +50,139 @@ namespace Player
             return component;
         }
 
+        /// <summary>
+        /// A scene's main object (e.g. its GameManagerBase): it and a child for each component it references become the
+        /// scene's parts, made before any is filled, so parts that reference each other meet as in the scene.
+        /// </summary>
+        public static T AddMain<T>(string name, Action<T> setup = null) where T : Component
+        {
+            Parts.Clear();
+            var holder = new GameObject(name, typeof(RectTransform));
+            holder.SetActive(false);
+            T main = holder.AddComponent<T>();
+            Parts.Add(main);
+            FieldInfo[] fields = SerializedFields(typeof(T)).ToArray();
+            foreach (FieldInfo field in fields)
+            {
+                // the game's own classes the main object references once (not widgets, nor managers)
+                Type type = field.FieldType;
+                if (typeof(Component).IsAssignableFrom(type) && type.Namespace == null && !type.IsAbstract && !IsManager(type)
+                    && fields.Count(f => f.FieldType == type) == 1 && !IsNamed(typeof(T), field) && IsEmpty(field.GetValue(main)))
+                {
+                    Component part = Child(main.transform, field.Name.TrimStart('_'), type).GetComponent(type);
+                    field.SetValue(main, part);
+                    Parts.Add(part);
+                }
+            }
+            foreach (Component part in Parts.ToArray())
+            {
+                Fill(part, part == main ? 0 : 1);
+            }
+            setup?.Invoke(main);
+            holder.SetActive(true);
+            return main;
+        }
+
+        /// <summary>A child object holding the components (RectTransform first), not filled.</summary>
+        public static GameObject Child(Transform parent, string name, params Type[] components)
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            go.transform.SetParent(parent, false);
+            foreach (Type type in components)
+            {
+                if (go.GetComponent(type) == null)
+                {
+                    go.AddComponent(type);
+                }
+            }
+            return go;
+        }
+
+        /// <summary>The component on the owner's own object (added and filled when missing).</summary>
+        public static Component Own(Component owner, Type type)
+        {
+            Component component = owner.GetComponent(type);
+            if (component == null)
+            {
+                component = owner.gameObject.AddComponent(type);
+                Fill(component, 1);
+            }
+            return component;
+        }
+
+        /// <summary>A child object holding the components, each filled as the scene would fill it.</summary>
+        public static GameObject FilledChild(Component owner, string name, params Type[] components)
+        {
+            GameObject go = Child(owner.transform, name, components);
+            foreach (Type type in components)
+            {
+                Fill(go.GetComponent(type), 1);
+            }
+            return go;
+        }
+
         /// <summary>Fills the component's empty serialized references the way the scene would.</summary>
         public static void Fill(Component component, int depth = 0)
         {
-            for (Type t = component.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
+            foreach (FieldInfo field in SerializedFields(component.GetType()))
+            {
+                Func<Component, object> maker = Named(component.GetType(), field);
+                if (maker != null)
+                {
+                    field.SetValue(component, Convert(maker(component), field.FieldType));
+                    continue;
+                }
+                if (!IsEmpty(field.GetValue(component)))
+                {
+                    continue;
+                }
+                object value = Make(field.FieldType, field.Name, component, depth);
+                if (value != null)
+                {
+                    field.SetValue(component, value);
+                }
+            }
+        }
+
+        private static IEnumerable<FieldInfo> SerializedFields(Type type)
+        {
+            for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
             {
                 foreach (FieldInfo field in t.GetFields(Fields))
                 {
-                    if (!IsSerialized(field) || !IsEmpty(field.GetValue(component)))
+                    if (IsSerialized(field))
                     {
-                        continue;
-                    }
-                    object value = Make(field.FieldType, field.Name, component.transform, depth);
-                    if (value != null)
-                    {
-                        field.SetValue(component, value);
+                        yield return field;
                     }
                 }
             }
+        }
+
+        private static Func<Component, object> Named(Type type, FieldInfo field)
+        {
+            for (Type t = type; t != null && t != typeof(Component); t = t.BaseType)
+            {
+                if (Table.TryGetValue(t.Name + "." + field.Name, out Func<Component, object> maker))
+                {
+                    return maker;
+                }
+            }
+            return null;
+        }
+
+        private static bool IsNamed(Type type, FieldInfo field)
+        {
+            return Named(type, field) != null;
+        }
+
+        /// <summary>A table's list of items becomes the field's array.</summary>
+        private static object Convert(object value, Type fieldType)
+        {
+            if (value != null && fieldType.IsArray && value.GetType() != fieldType && value is IEnumerable items)
+            {
+                return ToArray(fieldType.GetElementType(), items.Cast<object>());
+            }
+            return value;
         }
 
         private static bool IsEmpty(object value)
@@ -71,14 +196,14 @@ namespace Player
                 && (f.IsPublic || f.GetCustomAttributes(typeof(SerializeField), true).Length > 0);
         }
 
-        private static object Make(Type type, string fieldName, Transform parent, int depth)
+        private static object Make(Type type, string fieldName, Component owner, int depth)
         {
             string name = fieldName.TrimStart('_');
+            Transform parent = owner.transform;
             if (type == typeof(GameObject))
             {
-                var go = new GameObject(name);
-                go.transform.SetParent(parent, false);
-                return go;
+                // a GameObject named as a button is one
+                return name.EndsWith("Button") ? Child(parent, name, typeof(Button)) : Child(parent, name);
             }
             if (typeof(Transform).IsAssignableFrom(type))
             {
@@ -91,6 +216,17 @@ namespace Player
                 if (IsManager(type))
                 {
                     return UnityEngine.Object.FindObjectOfType(type);
+                }
+                Component part = Parts.FirstOrDefault(p => p != null && type.IsInstanceOfType(p));
+                if (part != null)
+                {
+                    return part;
+                }
+                // what the owner requires on its own object
+                if (owner.GetType().GetCustomAttributes(typeof(RequireComponent), true).Cast<RequireComponent>()
+                    .Any(r => new[] { r.m_Type0, r.m_Type1, r.m_Type2 }.Any(t => t != null && type.IsAssignableFrom(t))))
+                {
+                    return owner.GetComponent(type);
                 }
                 if (type.IsAbstract || depth >= MaxDepth)
                 {
@@ -156,11 +292,7 @@ namespace Player
         public static void Set(object target, string field, object value)
         {
             FieldInfo f = FindField(target.GetType(), field);
-            if (value != null && f.FieldType.IsArray && value.GetType() != f.FieldType && value is IEnumerable items)
-            {
-                value = ToArray(f.FieldType.GetElementType(), items.Cast<object>());
-            }
-            f.SetValue(target, value);
+            f.SetValue(target, Convert(value, f.FieldType));
         }
 
         public static T Get<T>(object target, string field)

@@ -89,6 +89,7 @@ namespace UnityEngine
                 _serializer.Populate(reader, target);
                 return target;
             });
+            FillEmptyCollections(target, 0);
             return target;
         }
 
@@ -105,6 +106,37 @@ namespace UnityEngine
                 _serializer.Populate(reader, objectToOverwrite);
                 return objectToOverwrite;
             });
+        }
+
+        /// <summary>As Unity's serializer, a list or array left out of the JSON reads as empty, never null.</summary>
+        private static void FillEmptyCollections(object target, int depth)
+        {
+            if (target == null || depth >= MaxDepth)
+            {
+                return;
+            }
+            foreach (FieldInfo field in SerializedFields(target.GetType()))
+            {
+                object value = field.GetValue(target);
+                if (value == null && IsCollection(field.FieldType))
+                {
+                    field.SetValue(target, field.FieldType.IsArray ? Array.CreateInstance(field.FieldType.GetElementType(), 0) : Activator.CreateInstance(field.FieldType));
+                }
+                else if (value is System.Collections.IList list && !(value is Array a && a.Rank != 1))
+                {
+                    foreach (object item in list)
+                    {
+                        if (item != null && !item.GetType().IsValueType && IsSerializableObject(item.GetType()))
+                        {
+                            FillEmptyCollections(item, depth + 1);
+                        }
+                    }
+                }
+                else if (value != null && !field.FieldType.IsValueType && IsSerializableObject(field.FieldType))
+                {
+                    FillEmptyCollections(value, depth + 1);
+                }
+            }
         }
 
         private static void CheckText(string json)
