@@ -136,6 +136,7 @@ namespace Player
             table["CardController._CardPile"] = c => Enumerable.Range(1, 54).Select(value => Card(c, value));
             table["Card._CardFace"] = c => SceneBuilder.FilledChild(c, "CardFace", typeof(Image));
             table["Card._CardBack"] = c => SceneBuilder.FilledChild(c, "CardBack", typeof(Image));
+            table["Card._CardBackSkin"] = c => SceneBuilder.Get<GameObject>(c, "_CardBack").GetComponent<Image>();
             table["Card._CardGlow"] = c => SceneBuilder.FilledChild(c, "CardGlow", typeof(Image), typeof(TweenColorImage));
             table["Card._tweenScale"] = c => Tween(c, typeof(TweenScaleUI), ((Card)c).OnCardScaleComplete);
             table["Card._tweenPosition"] = c => Tween(c, typeof(TweenPositionUI), ((Card)c).OnCardMoveComplete);

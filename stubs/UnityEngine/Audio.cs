@@ -7,6 +7,7 @@ namespace UnityEngine
         private bool _playing;
         private float _startTime;
 
+        [field: SerializeField]
         public AudioClip clip { get; set; }
 
         public float volume { get; set; } = 1f;
