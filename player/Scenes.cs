@@ -69,9 +69,33 @@ namespace Player
         {
             { "GENERIC", typeof(BubbleText) }, { "NEGATIVE_CHIPS", typeof(BubbleText) }, { "POSITIVE_CHIPS", typeof(BubbleText) },
             { "BET_CHIPS", typeof(BetChips) }, { "BET_TOKENS", typeof(BetChips) }, { "ChatPoolKey", typeof(ChatEntry) },
-            { "BuddyPoolKey", typeof(InviteEntry) }, { "SHOP_CURRENCY", typeof(ShopCurrencyEntry) }, { "SHOP_VIP", typeof(ShopVipEntry) },
-            { "ItemPoolKey", typeof(ItemEntry) }, { "PoolKey", typeof(AppLinkEntry) }
+            { "SHOP_CURRENCY", typeof(ShopCurrencyEntry) }, { "SHOP_VIP", typeof(ShopVipEntry) },
+            { "INVITE_BUDDY", typeof(InviteEntry) }, { "BUDDY", typeof(BuddyEntry) }, { "GIFT", typeof(GiftEntry) },
+            { "REFERRAL", typeof(InboxEntry) }, { "INBOX", typeof(InboxEntry) }, { "RAFFLE_PRIZE1", typeof(PrizeWinnerEntry) },
+            { "RAFFLE_PRIZE2", typeof(PrizeWinnerEntry) }, { "PROMO_SPLASH", typeof(DynamicImage) },
+            { "JACKPOT1_WINNER", typeof(MegaJackpotWinner) }, { "JACKPOT2_WINNER", typeof(MegaJackpotWinner) },
+            { "PROFILE_ITEM", typeof(ItemEntry) }, { "APP_LINK", typeof(AppLinkEntry) },
+            { "PRIZE_LABEL", typeof(LeaderboardEntry) }, { "PRIZE_DETAIL", typeof(LeaderboardEntry) },
+            { "LEAGUE_RANK_LABEL", typeof(LeaderboardEntry) }, { "LEAGUE_RANK_INFO", typeof(LeaderboardEntry) },
+            { "TOURNAMENT_RANK", typeof(LeaderboardEntry) }, { "RANK_DETAILS", typeof(LeaderboardEntry) }
         };
+
+        /// <summary>The pool keys set in the inspector.</summary>
+        private static readonly Dictionary<string, string> PoolKeyFields = new Dictionary<string, string>
+        {
+            { "InviteToPlay._BuddyPoolKey", "INVITE_BUDDY" }, { "BuddiesScreen._BuddyPoolKey", "BUDDY" },
+            { "BuddiesScreen._GiftPoolKey", "GIFT" }, { "BuddiesScreen._ReferralPoolKey", "REFERRAL" },
+            { "UserInboxScreen._InboxPoolKey", "INBOX" }, { "RaffleScreen._PrizePoolKey1", "RAFFLE_PRIZE1" },
+            { "RaffleScreen._PrizePoolKey2", "RAFFLE_PRIZE2" }, { "PromoSplashScreen._PoolKey", "PROMO_SPLASH" },
+            { "MegaJackpotScreen._Jackpot1PoolKey", "JACKPOT1_WINNER" }, { "MegaJackpotScreen._Jackpot2PoolKey", "JACKPOT2_WINNER" },
+            { "PlayerProfilePopup._ItemPoolKey", "PROFILE_ITEM" }, { "LinkAppPopup._PoolKey", "APP_LINK" }
+        };
+
+        /// <summary>The leaderboard's pools: a league and a column ("WORLD_RANK", ...).</summary>
+        private static readonly IEnumerable<string> LeaderboardPools =
+            from league in new[] { "WORLD", "COUNTRY", "BUDDY" }
+            from column in new[] { "_RANK", "_CHIPS_WON", "_TWO_HITS", "_GRAND_SLAMS", "_FIGHTS_WON", "_TONGITS_WON", "_BATTLES_WON", "_BASICS_WON", "_BEST" }
+            select league + column;
 
         private static readonly string[] Sounds =
         {
@@ -149,7 +173,7 @@ namespace Player
                 { AnchorKey = key, AnchorObj = (RectTransform)SceneBuilder.Child(c.transform, key).transform });
 
             // a tweened number shows on its tweener's text
-            table["AnimatedTextPro._TextTweener"] = c => SceneBuilder.FilledChild(c, "TextValue", typeof(TweenValueTextPro)).GetComponent<TweenValueTextPro>();
+            table["AnimatedTextPro._TextTweener"] = c => Driven(SceneBuilder.FilledChild(c, "TextValue", typeof(TweenValueTextPro)).GetComponent<TweenValueTextPro>());
             table["AnimatedTextPro._TextValue"] = c => SceneBuilder.Get<TweenValueTextPro>(c, "_TextTweener").GetComponent<TMPro.TextMeshProUGUI>();
 
             // the lobby's game creation: a chip selector for each of the 15 bet chips, and its buttons' events
@@ -158,10 +182,10 @@ namespace Player
             table["CreateGameScreen.OnCreateGame"] = c => Event(() => UnityEngine.Object.FindObjectOfType<LobbyScreen>().OnLobbyAction("CREATE_GAME"));
             table["CreateGameScreen.OnCancel"] = c => Event(((CreateGameScreen)c).Hide);
 
-            // pool keys the inspector names
-            table["InviteToPlay._BuddyPoolKey"] = c => "BuddyPoolKey";
-            table["PlayerProfilePopup._ItemPoolKey"] = c => "ItemPoolKey";
-            table["LinkAppPopup._PoolKey"] = c => "PoolKey";
+            foreach (KeyValuePair<string, string> field in PoolKeyFields)
+            {
+                table[field.Key] = c => field.Value;
+            }
         }
 
         #endregion
@@ -189,7 +213,7 @@ namespace Player
             var prefabs = new GameObject("Prefabs");
             prefabs.SetActive(false);
             UnityEngine.Object.DontDestroyOnLoad(prefabs);
-            foreach (KeyValuePair<string, Type> pool in Pools)
+            foreach (KeyValuePair<string, Type> pool in Pools.Concat(LeaderboardPools.Select(key => KeyValuePair.Create(key, typeof(LeaderboardEntry)))))
             {
                 AddPool(pools, pool.Key, SceneBuilder.Add(pool.Value, pool.Key, prefabs.transform).gameObject);
             }
@@ -222,9 +246,12 @@ namespace Player
             {
                 SceneBuilder.Set(screen, "_SceneBuildIndex", sceneIndex);
                 SceneBuilder.Set(screen, "_IsLive", true);
-                foreach (string panel in HiddenPanels.Where(p => typeof(T) == typeof(GameScreen)))
+                if (screen is GameScreen)
                 {
-                    SceneBuilder.Get<Component>(screen, panel).gameObject.SetActive(false);
+                    foreach (string panel in HiddenPanels)
+                    {
+                        SceneBuilder.Get<Component>(screen, panel).gameObject.SetActive(false);
+                    }
                 }
             });
         }
@@ -246,7 +273,7 @@ namespace Player
         private static Image FaderImage(Component fader)
         {
             GameObject image = SceneBuilder.FilledChild(fader, "FaderImage", typeof(TweenAlphaImage));
-            SceneBuilder.Set(fader, "_FaderTweener", image.GetComponent<TweenAlphaImage>());
+            SceneBuilder.Set(fader, "_FaderTweener", Driven(image.GetComponent<TweenAlphaImage>()));
             return image.GetComponent<Image>();
         }
 
@@ -259,6 +286,13 @@ namespace Player
             Component tween = SceneBuilder.Own(owner, type);
             ((Behaviour)tween).enabled = false;
             SceneBuilder.Get<UnityEngine.Events.UnityEvent>(tween, "_OnTweenComplete").AddListener(onComplete);
+            return tween;
+        }
+
+        /// <summary>A tween its owner starts: it doesn't start itself when enabled.</summary>
+        private static T Driven<T>(T tween) where T : TweenBase
+        {
+            tween._AutoStart = false;
             return tween;
         }
 

@@ -214,7 +214,11 @@ namespace StandIn.Web
             }
             if (!found)
             {
-                answer = new KeyValuePair<string, int>(string.Empty, 404);
+                // nothing was given for this path: the server does not answer (the connection drops; the client sees a network error)
+                context.Response.ContentLength64 = 1;
+                context.Response.OutputStream.Flush();
+                context.Response.Abort();
+                return;
             }
 
             byte[] bytes = Encoding.UTF8.GetBytes(answer.Key);

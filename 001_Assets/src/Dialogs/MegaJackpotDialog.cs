@@ -8,7 +8,7 @@ using TMPro;
 
 using ModalDialogParams = com.mirifen.fw.core.ModalDialogParams;
 
-using ObviMex = com.mirifen.fw.utilities.ObviMex;
+using ObviMex = JalraNix.Utilities.ObviMex;
 
 public class MegaJackpotDialog : BaseModalDialog
 {

@@ -1,9 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using com.mirifen.gp;
 using com.mirifen.fw.core;
-using com.mirifen.fw.utilities;
+using JalraNix.Utilities;
 
 public class PayoutDialog : BaseModalDialog
 {

@@ -361,6 +361,12 @@ public class GameLogic
         var isVersusMode = gameState.GameSetting.IsVersusGame();
         var deckCount = gameState.GetPileIndeces((int)GameState.CardAreas.DECK).Count;
 
+        var cardPileState = new List<CardState>();
+        foreach (var cs in gameState.CardPileState)
+        {
+            cardPileState.Add(new CardState { Value = cs.Value, GroupId = cs.GroupId, Skips = cs.Skips, Order = cs.Order, Area = cs.Area });
+        }
+
         var sapawSequence = GetSapawSequence(playerTurn, gameState.HitterId);
         while (isSapawable)
         {
@@ -391,6 +397,7 @@ public class GameLogic
             }
         }
 
+        var sapawGameActions = new List<GameAction>();
         if (sapawActions.Count > 0)
         {
             var groupedIndecesP1 = gameState.GetGroupedIndecesFromArea(playerTurn, true);
@@ -412,19 +419,27 @@ public class GameLogic
                     var isGenerousSapaw = (canOpponentFight || isLowDeckCount || isEmptyButaw);
                     if (isGenerousSapaw)
                     {
-                        gameActions.AddRange(ConsolidateSapawActions(sapawActions, playerTurn));
+                        sapawGameActions.AddRange(ConsolidateSapawActions(sapawActions, playerTurn));
                     }
                     else
                     {
-                        gameActions.AddRange(SingularizeSapawActions(sapawActions, playerTurn));
+                        sapawGameActions.AddRange(SingularizeSapawActions(sapawActions, playerTurn));
                     }
                 }
                 else
                 {
-                    gameActions.AddRange(SapawActionToGameAction(sapawActions, playerTurn));
+                    sapawGameActions.AddRange(SapawActionToGameAction(sapawActions, playerTurn));
                 }
             }
         }
+
+        // Only the sapaws sent to the table may stay in the state the rest of the turn is decided on.
+        gameState.CardPileState = cardPileState;
+        foreach (var ga in sapawGameActions)
+        {
+            gameState.SapawCard(CardLogic.CardBytesToIndeces(ga.SourceCards), gameState.GetCardIndecesByGroupId(ga.TargetCard), playerTurn, ga.TargetPlayer);
+        }
+        gameActions.AddRange(sapawGameActions);
     }
 
     static int[] GetSapawSequence(int playerTurn, int hitterId)

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using TMPro;
 using com.mirifen.fw.core;
-using com.mirifen.fw.utilities;
+using JalraNix.Utilities;
 
 public class ResultDialog : BaseModalDialog
 {

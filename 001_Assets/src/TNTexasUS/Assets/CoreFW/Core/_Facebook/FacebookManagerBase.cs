@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Facebook.Unity;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
