@@ -94,8 +94,10 @@ public class LocalServer : MonoSingletonBase<LocalServer>
         GameOpponent opponent2 = opponents[UnityEngine.Random.Range(0, opponents.Count)];
         opponents.Remove(opponent2);
         GameOpponent opponent3 = opponents[UnityEngine.Random.Range(0, opponents.Count)];
-        SeatOpponent(gameState.P2State, ConsCtx.P2, opponent2, p1State.Chips);
-        SeatOpponent(gameState.P3State, ConsCtx.P3, opponent3, p1State.Chips);
+        // the computer players match P1's chips, and always cover the table so a short P1 is told so alone
+        long opponentChips = System.Math.Max(p1State.Chips, gameState.GameSetting.BetAmount * 10L);
+        SeatOpponent(gameState.P2State, ConsCtx.P2, opponent2, opponentChips);
+        SeatOpponent(gameState.P3State, ConsCtx.P3, opponent3, opponentChips);
 
         gameState.TableName = PRACTICE_TABLE_NAME;
         gameState.Status = GameState.GameStatus.CREATED;
