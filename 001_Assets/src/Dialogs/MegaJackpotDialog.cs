@@ -130,7 +130,7 @@ public class MegaJackpotDialog : BaseModalDialog
         List<GameWinner> winners = GameDataManager.Instance.GetJackpotWinnersByType(winnerType);
         foreach (GameWinner winner in winners)
         {
-            _MegaJackpotWinners[count].SetWinner(_SpriteLibrary.GetSpriteByKey("DEFAULT"), winner.FacebookId, winner.Firstname, winner.JackpotPrize.ToString("N0"), (ObviMex.DateToStr(winner.WonDate, "dd MMM yyyy HH:mm:ss") + " UTC"));
+            _MegaJackpotWinners[count].Show(_SpriteLibrary.GetSpriteByKey("DEFAULT"), winner.AcctId, winner.FacebookId, winner.Firstname, winner.JackpotPrize.ToString("N0"), (ObviMex.DateToStr(winner.WonDate, "dd MMM yyyy HH:mm:ss") + " UTC"), null);
             count++;
         }
     }

@@ -42,7 +42,7 @@ public class PromoSlider : JalraNix.MonoActorBase
 
 	private void OnImageAction(DynamicImage.ResponseEventData responseEventData)
 	{
-		if (responseEventData.Action == DynamicImage.Actions.VIEW_PROMO)
+		if (responseEventData.Action == DynamicImage.Actions.CLICK)
 		{
 			_onSliderAction.Invoke("PROMO_SLIDER", responseEventData.Data);
 		}

@@ -39,6 +39,6 @@ public class SettingsDialog : BaseModalDialog
 
     public void OnToggleSound()
     {
-        AppSettingsManager.Instance.SetSoundFX(_SoundFX.isOn);
+        AppSettingsManager.Instance.SetMainVolume(_SoundFX.isOn);
     }
 }
