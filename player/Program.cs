@@ -35,7 +35,8 @@ namespace Player
                 Engine.Run(StartSeconds);
                 Show(Console.Out);
             }
-            while (line != null && Execute(line, Console.Out))
+            // the run ends when the game quits, as the app would
+            while (line != null && Execute(line, Console.Out) && !Application.QuitRequested)
             {
                 line = Console.ReadLine();
             }
@@ -267,6 +268,12 @@ namespace Player
             if (type.IsEnum)
             {
                 return Enum.Parse(type, value, true);
+            }
+            if (type == typeof(UnityEngine.EventSystems.PointerEventData))
+            {
+                // a pointer on the named object's screen point, as Unity's event system hands it to a pointer handler
+                Vector3 point = Find(value).transform.position;
+                return new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = point, pressPosition = point };
             }
             return Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
         }

@@ -33,7 +33,7 @@ namespace Player
             typeof(UserDataManager), typeof(SmartFoxManager), typeof(FirebaseAuthManager), typeof(ChatManager),
             typeof(TongitsWarsApiManager), typeof(FirebaseAnalyticsManager), typeof(FirebaseMessagingManager),
             typeof(FirebaseRemoteConfigManager), typeof(FirebaseDynamicLinkManager), typeof(SimpleRaffle),
-            typeof(PopupWindowManager), typeof(TransitionManager)
+            typeof(PopupWindowManager), typeof(TransitionManager), typeof(AdColonyManager), typeof(OguryManager)
         };
 
         /// <summary>The popup keys NotificationManager shows, and the popup each key opens.</summary>
@@ -91,6 +91,13 @@ namespace Player
             { "PlayerProfilePopup._ItemPoolKey", "PROFILE_ITEM" }, { "LinkAppPopup._PoolKey", "APP_LINK" }
         };
 
+        /// <summary>The screens' tab toggles and how many each has.</summary>
+        private static readonly Dictionary<string, int> TabFields = new Dictionary<string, int>
+        {
+            { "InAppShopPopup._TabButtons", 3 }, { "UserInboxScreen._TabButtons", 3 }, { "RaffleScreen._TabButtons", 2 },
+            { "BuddiesScreen._TabButtons", 3 }, { "LeaderboardScreen._TabButtons", 3 }
+        };
+
         /// <summary>The leaderboard's pools: a league and a column ("WORLD_RANK", ...).</summary>
         private static readonly IEnumerable<string> LeaderboardPools =
             from league in new[] { "WORLD", "COUNTRY", "BUDDY" }
@@ -145,6 +152,7 @@ namespace Player
             table["TongitsWarsApiManager._WebServerURI"] = c => webUrl + "api/";
             table["SimpleRaffle._WebServerURL"] = c => webUrl + "simple-raffle/index.php";
             table["WebDebug._WebDebugURI"] = c => webUrl + "web-debug/index.php";
+            table["UnityPurchaseManager._ProductCodes"] = c => new[] { "gold100", "gold500" };
             table["LocalizationManager._ContentFile"] = c => new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Localization.xml"))) { name = "Localization" };
 
             // scene 0: keyed entries
@@ -182,9 +190,19 @@ namespace Player
             table["CreateGameScreen.OnCreateGame"] = c => Event(() => UnityEngine.Object.FindObjectOfType<LobbyScreen>().OnLobbyAction("CREATE_GAME"));
             table["CreateGameScreen.OnCancel"] = c => Event(((CreateGameScreen)c).Hide);
 
+            // the battle selection: a chip selector for each of the 15 bet chips
+            table["SelectBattlePopup._BetChipSelectors"] = c => Enumerable.Range(1, 15)
+                .Select(i => SceneBuilder.FilledChild(c, "Chip " + i, typeof(BetChipSelector)).GetComponent<BetChipSelector>());
+
             foreach (KeyValuePair<string, string> field in PoolKeyFields)
             {
                 table[field.Key] = c => field.Value;
+            }
+
+            // tab toggles, each calling its screen's OnTabSelect with its index
+            foreach (KeyValuePair<string, int> tabs in TabFields)
+            {
+                table[tabs.Key] = c => Tabs(c, tabs.Value);
             }
         }
 
@@ -262,7 +280,7 @@ namespace Player
 
         private static Card Card(Component cardController, int value)
         {
-            Card card = SceneBuilder.FilledChild(cardController, "Card " + value, typeof(Card)).GetComponent<Card>();
+            Card card = SceneBuilder.FilledChild(cardController, "Card" + value, typeof(Card)).GetComponent<Card>();
             string rank = new[] { "K", "A", "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q" }[value % 13];
             string face = value > 52 ? "JOKER" : rank + " " + (CardLogic.Suits)(CardLogic.GetSuitFromValue(value) - 1);
             SceneBuilder.Get<GameObject>(card, "_CardFace").GetComponent<Image>().sprite = new Sprite { name = face };
@@ -294,6 +312,19 @@ namespace Player
         {
             tween._AutoStart = false;
             return tween;
+        }
+
+        /// <summary>Tab toggles whose change calls the owner's OnTabSelect with the tab's index, as set in the inspector.</summary>
+        private static List<Toggle> Tabs(Component owner, int count)
+        {
+            System.Reflection.MethodInfo select = owner.GetType().GetMethod("OnTabSelect");
+            return Enumerable.Range(0, count).Select(i =>
+            {
+                Toggle tab = SceneBuilder.FilledChild(owner, "Tab" + i, typeof(Toggle)).GetComponent<Toggle>();
+                object index = select.GetParameters()[0].ParameterType == typeof(int) ? (object)i : i.ToString();
+                tab.onValueChanged.AddListener(isOn => select.Invoke(owner, new[] { index }));
+                return tab;
+            }).ToList();
         }
 
         /// <summary>An inspector-wired event: it calls the action.</summary>

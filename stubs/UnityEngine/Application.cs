@@ -29,11 +29,16 @@ namespace UnityEngine
         /// <summary>Stand-in only: called when the game calls Quit (the player ends its run here).</summary>
         public static Action QuitHandler;
 
-        /// <summary>The player build for the machine this runs on.</summary>
+        /// <summary>The build named by the environment variable UNITY_PLATFORM (e.g. Android), else the player build for the machine this runs on.</summary>
         public static RuntimePlatform platform
         {
             get
             {
+                RuntimePlatform target;
+                if (Enum.TryParse(Environment.GetEnvironmentVariable("UNITY_PLATFORM"), out target))
+                {
+                    return target;
+                }
                 if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
                 {
                     return RuntimePlatform.WindowsPlayer;

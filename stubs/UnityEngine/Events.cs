@@ -50,10 +50,13 @@ namespace UnityEngine.Events
             }
         }
 
-        /// <summary>The listeners at the moment of the call, so listeners may add or remove others while invoked.</summary>
+        /// <summary>
+        /// The listeners at the moment of the call, so listeners may add or remove others while invoked. As in Unity,
+        /// a listener whose target is a destroyed Object is not called.
+        /// </summary>
         protected Delegate[] Snapshot()
         {
-            return _listeners == null ? new Delegate[0] : _listeners.ToArray();
+            return _listeners == null ? new Delegate[0] : _listeners.FindAll(call => !(call.Target is Object target) || target != null).ToArray();
         }
 
         public void RemoveAllListeners()
