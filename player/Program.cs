@@ -17,7 +17,8 @@ namespace Player
     /// The start: starts the server stand-ins, registers the scenes, loads scene 0 and runs frames on the simulated
     /// clock while it reads commands from standard input, one a line:
     ///   wait SECONDS | call OBJECT METHOD [ARGS] | type OBJECT TEXT | server CMD JSON | server requests |
-    ///   server drop | web PATH ANSWER | show | quit
+    ///   server drop | server chat NAME TEXT | server buddies NAME[:off] ... | server online|offline NAME |
+    ///   server buddymessage NAME JSON | web PATH ANSWER | show | quit
     /// With no input it runs AppFramework to the welcome screen and shows it.
     /// </summary>
     public static class Program
@@ -148,6 +149,29 @@ namespace Player
                     break;
                 case "drop":
                     GameServer.DropConnections();
+                    break;
+                case "chat":
+                    // server chat NAME TEXT: a user in the room writes in public (the game's data: name and avatar)
+                    string[] chat = json.Split(' ', 2);
+                    GameServer.SendPublicMessage(chat[0], chat.Length > 1 ? chat[1] : string.Empty,
+                        Sfs2X.Entities.Data.SFSObject.NewFromJsonData("{\"MSN\":\"" + chat[0] + "\",\"MSI\":\"" + chat[0] + "\"}"));
+                    break;
+                case "buddies":
+                    // server buddies NAME[:off] ...: the buddy list the server sends after a login
+                    foreach (string buddy in json.Split(' ', StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        GameServer.AddBuddy(buddy.Split(':')[0], !buddy.EndsWith(":off"));
+                    }
+                    GameServer.SendBuddyListInit();
+                    break;
+                case "online":
+                case "offline":
+                    GameServer.SetBuddyOnline(json, what == "online");
+                    break;
+                case "buddymessage":
+                    // server buddymessage NAME JSON: a buddy's message with its data (a game invitation: GP1 2, GP2 battle, GP3 bet)
+                    string[] message = json.Split(' ', 2);
+                    GameServer.SendBuddyMessage(message[0], string.Empty, Sfs2X.Entities.Data.SFSObject.NewFromJsonData(message[1]));
                     break;
                 default:
                     GameServer.SendExtensionResponse(what, json);

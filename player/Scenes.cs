@@ -190,6 +190,10 @@ namespace Player
             table["CreateGameScreen.OnCreateGame"] = c => Event(() => UnityEngine.Object.FindObjectOfType<LobbyScreen>().OnLobbyAction("CREATE_GAME"));
             table["CreateGameScreen.OnCancel"] = c => Event(((CreateGameScreen)c).Hide);
 
+            // the free chips countdown on the freebies screen tells the lobby when the offer is ready
+            table["TimeRemaining._OnTimerComplete"] = c => c.transform.parent.GetComponent<FreebiesScreen>() == null ? new UnityEngine.Events.UnityEvent()
+                : Event(() => UnityEngine.Object.FindObjectOfType<LobbyScreen>().OnLobbyAction("FREE_CHIPS_READY"));
+
             // the battle selection: a chip selector for each of the 15 bet chips
             table["SelectBattlePopup._BetChipSelectors"] = c => Enumerable.Range(1, 15)
                 .Select(i => SceneBuilder.FilledChild(c, "Chip " + i, typeof(BetChipSelector)).GetComponent<BetChipSelector>());

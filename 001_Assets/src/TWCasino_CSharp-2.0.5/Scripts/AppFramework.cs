@@ -8,6 +8,7 @@ using JalraNix.Addons.TongitsWarsApi;
 using JalraNix.UI;
 using JalraNix.Utilities;
 using Facebook.Unity;
+using FacebookUtils = com.mirifen.fw.core.facebook.FacebookUtils;
 
 public class AppFramework : AppFrameworkBase<AppFramework>
 {

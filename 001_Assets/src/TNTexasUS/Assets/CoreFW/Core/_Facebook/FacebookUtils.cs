@@ -183,7 +183,21 @@ namespace com.mirifen.fw.core.facebook
             return GetField(deserializedJSON, "request");
         }
 
-        static string GetDataValueForKey(Dictionary<string,object> dictObj, string key)
+        //Pay Response: {"response":{"payment_id":"<id>", ...}} -> the object under "response"
+        //Empty when the answer has no object under that key
+        public static Dictionary<string, object> GetObjectForKey(string json, string key)
+        {
+            object dataValue;
+            var responseDict = Json.Deserialize(json) as Dictionary<string, object>;
+            if (responseDict != null && responseDict.TryGetValue(key, out dataValue) && dataValue is Dictionary<string, object>)
+            {
+                return (Dictionary<string, object>)dataValue;
+            }
+
+            return new Dictionary<string, object>();
+        }
+
+        public static string GetDataValueForKey(Dictionary<string,object> dictObj, string key)
         {
             object dataValue;
             if (dictObj.TryGetValue(key, out dataValue))

@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using Facebook.Unity;
 using JalraNix.UI;
+using FacebookUtils = com.mirifen.fw.core.facebook.FacebookUtils;
 
 namespace JalraNix.Addons
 {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.UI;
+using FacebookUtils = com.mirifen.fw.core.facebook.FacebookUtils;
 
 namespace JalraNix.Addons
 {
