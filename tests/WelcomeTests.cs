@@ -11,7 +11,7 @@ namespace Tests
     /// <summary>The welcome screen: connectivity, sign-in, offline play, logout, exit and the app settings.</summary>
     public class WelcomeTests : Session
     {
-        private const string Up = "web web-tools/loadbalancer.php SERVER_UP,127.0.0.1,127.0.0.2,10.0.0.7";
+        private const string Up = "web web-tools/loadbalancer.php SERVER_UP,127.0.0.1,127.0.0.2,127.0.0.3";
         private const string GuestUsageKey = "Tongits Wars-GuestLoginUsage";
 
         public override void Dispose()
@@ -30,7 +30,7 @@ namespace Tests
             AssertButtons(Shown(), "LoginButton", "PlayGuestButton", "PlayOfflineButton");
             Assert.Equal("127.0.0.1", AppFramework.Instance.SocketIP);
             Assert.Equal("127.0.0.2", AppFramework.Instance.WssIP);
-            Assert.Equal("10.0.0.7", AppFramework.Instance.UserIP);
+            Assert.Equal("127.0.0.3", AppFramework.Instance.UserIP);
         }
 
         [Fact]
