@@ -295,8 +295,10 @@ namespace Player
             }
             if (type == typeof(UnityEngine.EventSystems.PointerEventData))
             {
-                // a pointer on the named object's screen point, as Unity's event system hands it to a pointer handler
-                Vector3 point = Find(value).transform.position;
+                // a pointer on a screen point ("x,y") or on the named object's, as Unity's event system hands it to a pointer handler
+                string[] xy = value.Split(',');
+                Vector3 point = xy.Length == 2 ? new Vector3(Convert.ToSingle(xy[0], System.Globalization.CultureInfo.InvariantCulture),
+                    Convert.ToSingle(xy[1], System.Globalization.CultureInfo.InvariantCulture)) : Find(value).transform.position;
                 return new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = point, pressPosition = point };
             }
             return Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);

@@ -176,6 +176,9 @@ namespace Player
             table["TableController._TutorialGuides"] = c => Enum.GetNames(typeof(TableController.TutorialIndicators))
                 .Select(name => SceneBuilder.Child(c.transform, name));
 
+            // P1's hand area spans the screen's width at the bottom: cards are laid out and dragged within it
+            table["TableController._P1HandPanel"] = c => Sized(SceneBuilder.FilledChild(c, "P1HandPanel", typeof(PlayerPanel)), 1280, 250).GetComponent<PlayerPanel>();
+
             // the table's anchors by the keys the code asks for
             table["AnchorLibrary.AnchorEntries"] = c => Anchors.Select(key => new AnchorLibrary.AnchorEntry
                 { AnchorKey = key, AnchorObj = (RectTransform)SceneBuilder.Child(c.transform, key).transform });
@@ -187,16 +190,53 @@ namespace Player
             // the lobby's game creation: a chip selector for each of the 15 bet chips, and its buttons' events
             table["CreateGameScreen._ChipSelectors"] = c => Enumerable.Range(1, 15)
                 .Select(i => SceneBuilder.FilledChild(c, "Chip " + i, typeof(BetChipSelector)).GetComponent<BetChipSelector>());
+            table["SelectBattlePopup._BetChipSelectors"] = c => Enumerable.Range(1, 15)
+                .Select(i => SceneBuilder.FilledChild(c, "Chip " + i, typeof(BetChipSelector)).GetComponent<BetChipSelector>());
             table["CreateGameScreen.OnCreateGame"] = c => Event(() => UnityEngine.Object.FindObjectOfType<LobbyScreen>().OnLobbyAction("CREATE_GAME"));
             table["CreateGameScreen.OnCancel"] = c => Event(((CreateGameScreen)c).Hide);
+            table["CreateGameScreen._ChallengeMode"] = c => Options(SceneBuilder.FilledChild(c, "ChallengeMode", typeof(Dropdown)),
+                "Secret Melds can Challenge", "No Drop, No Challenge", "Anyone can Challenge");
+
+            // the mega chest screen's twelve chests, one for each multiplier
+            table["ChestBonusScreen._AnimatedChests"] = c => Enumerable.Range(1, 12)
+                .Select(i => SceneBuilder.FilledChild(c, "Chest " + i, typeof(AnimatedChest)).GetComponent<AnimatedChest>());
+
+            // a spin wheel's twelve slots: each shows its prize and grows when the wheel stops on it
+            table["SpinWheel._TextMultipliers"] = c => Enumerable.Range(1, 12)
+                .Select(i => SceneBuilder.FilledChild(c, "Slot " + i, typeof(TMPro.TextMeshProUGUI), typeof(TweenScaleUI)).GetComponent<TMPro.TextMeshProUGUI>());
+            table["SpinWheel._TextScaleTweeners"] = c => SceneBuilder.Get<TMPro.TextMeshProUGUI[]>(c, "_TextMultipliers")
+                .Select(slot => Driven(slot.GetComponent<TweenScaleUI>()));
+
+            // the tournament screen's league list: choosing a league shows its details
+            table["TournamentScreen._DropSelectedLeague"] = c =>
+            {
+                TMPro.TMP_Dropdown leagues = SceneBuilder.FilledChild(c, "DropSelectedLeague", typeof(TMPro.TMP_Dropdown)).GetComponent<TMPro.TMP_Dropdown>();
+                leagues.onValueChanged.AddListener(index => ((TournamentScreen)c).OnSelectLeague());
+                return leagues;
+            };
+
+            // a bubble text hides (back to its pool) when its fade ends
+            table["TweenAlphaTextPro._OnTweenComplete"] = c =>
+            {
+                var unityEvent = new UnityEngine.Events.UnityEvent();
+                BubbleText bubble = c.transform.parent.GetComponent<BubbleText>();
+                if (bubble != null)
+                {
+                    unityEvent.AddPersistentListener(bubble, "OnTweenComplete");
+                }
+                return unityEvent;
+            };
 
             // the free chips countdown on the freebies screen tells the lobby when the offer is ready
             table["TimeRemaining._OnTimerComplete"] = c => c.transform.parent.GetComponent<FreebiesScreen>() == null ? new UnityEngine.Events.UnityEvent()
                 : Event(() => UnityEngine.Object.FindObjectOfType<LobbyScreen>().OnLobbyAction("FREE_CHIPS_READY"));
 
-            // the battle selection: a chip selector for each of the 15 bet chips
-            table["SelectBattlePopup._BetChipSelectors"] = c => Enumerable.Range(1, 15)
-                .Select(i => SceneBuilder.FilledChild(c, "Chip " + i, typeof(BetChipSelector)).GetComponent<BetChipSelector>());
+            // the battle wait room's tips (the game's battle rules)
+            table["BattleWait._BattleTips"] = c => new[]
+            {
+                "You have 30 seconds to finish your turn, otherwise, the server will end it by force.",
+                "If you get disconnected while playing, you have 2 minutes to come back and then the game will resume."
+            };
 
             foreach (KeyValuePair<string, string> field in PoolKeyFields)
             {
@@ -237,7 +277,13 @@ namespace Player
             UnityEngine.Object.DontDestroyOnLoad(prefabs);
             foreach (KeyValuePair<string, Type> pool in Pools.Concat(LeaderboardPools.Select(key => KeyValuePair.Create(key, typeof(LeaderboardEntry)))))
             {
-                AddPool(pools, pool.Key, SceneBuilder.Add(pool.Value, pool.Key, prefabs.transform).gameObject);
+                GameObject prefab = SceneBuilder.Add(pool.Value, pool.Key, prefabs.transform).gameObject;
+                if (pool.Value == typeof(DynamicImage))
+                {
+                    // a promo banner is clicked
+                    prefab.AddComponent<Button>();
+                }
+                AddPool(pools, pool.Key, prefab);
             }
             foreach (string sound in Sounds)
             {
@@ -268,6 +314,13 @@ namespace Player
             {
                 SceneBuilder.Set(screen, "_SceneBuildIndex", sceneIndex);
                 SceneBuilder.Set(screen, "_IsLive", true);
+                if (screen is LobbyScreen)
+                {
+                    // the tournament screen counts down from the lobby's tournament timer
+                    TournamentTimer timer = SceneBuilder.Get<TournamentTimer>(screen, "_TournamentTimer");
+                    SceneBuilder.Set(SceneBuilder.Get<TournamentScreen>(screen, "_TournamentScreen"), "_BaseTimeRemaining",
+                        SceneBuilder.Get<TimeRemaining>(timer, "_TimeRemaining"));
+                }
                 if (screen is GameScreen)
                 {
                     foreach (string panel in HiddenPanels)
@@ -289,6 +342,21 @@ namespace Player
             string face = value > 52 ? "JOKER" : rank + " " + (CardLogic.Suits)(CardLogic.GetSuitFromValue(value) - 1);
             SceneBuilder.Get<GameObject>(card, "_CardFace").GetComponent<Image>().sprite = new Sprite { name = face };
             return card;
+        }
+
+        /// <summary>The object's dropdown, holding the options set in the inspector.</summary>
+        private static Dropdown Options(GameObject go, params string[] options)
+        {
+            Dropdown dropdown = go.GetComponent<Dropdown>();
+            dropdown.options = options.Select(text => new Dropdown.OptionData(text)).ToList();
+            return dropdown;
+        }
+
+        /// <summary>An object with the size its rectangle has in the scene's layout.</summary>
+        private static GameObject Sized(GameObject go, float width, float height)
+        {
+            ((RectTransform)go.transform).sizeDelta = new Vector2(width, height);
+            return go;
         }
 
         /// <summary>The fader's image, on the object its alpha tweener works on.</summary>
@@ -318,15 +386,21 @@ namespace Player
             return tween;
         }
 
-        /// <summary>Tab toggles whose change calls the owner's OnTabSelect with the tab's index, as set in the inspector.</summary>
+        /// <summary>
+        /// Tab toggles in one group (turning one on turns the others off; all may be off), each calling the owner's
+        /// OnTabSelect with its index when it changes, as set in the inspector.
+        /// </summary>
         private static List<Toggle> Tabs(Component owner, int count)
         {
             System.Reflection.MethodInfo select = owner.GetType().GetMethod("OnTabSelect");
+            ToggleGroup group = owner.gameObject.AddComponent<ToggleGroup>();
+            group.allowSwitchOff = true;
             return Enumerable.Range(0, count).Select(i =>
             {
                 Toggle tab = SceneBuilder.FilledChild(owner, "Tab" + i, typeof(Toggle)).GetComponent<Toggle>();
                 object index = select.GetParameters()[0].ParameterType == typeof(int) ? (object)i : i.ToString();
                 tab.onValueChanged.AddListener(isOn => select.Invoke(owner, new[] { index }));
+                tab.group = group;
                 return tab;
             }).ToList();
         }

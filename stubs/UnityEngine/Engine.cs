@@ -863,7 +863,7 @@ namespace UnityEngine.StandIn
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!f.IsStatic)
+                    if (!f.IsStatic && !f.IsNotSerialized)
                     {
                         f.SetValue(clone, CopyValue(f.GetValue(value), map));
                     }

@@ -63,6 +63,36 @@ namespace UnityEngine.Events
         {
             _listeners?.Clear();
         }
+
+        /// <summary>A listener wired in the inspector: an object and a method name, serialized with the event.</summary>
+        [Serializable]
+        private class PersistentCall
+        {
+            public Object Target;
+            public string MethodName;
+        }
+
+        [SerializeField]
+        private List<PersistentCall> _persistentCalls = new List<PersistentCall>();
+
+        /// <summary>
+        /// Stand-in only: wires a listener as the inspector does, so Instantiate carries it to the clone's own object.
+        /// </summary>
+        public void AddPersistentListener(Object target, string methodName)
+        {
+            _persistentCalls.Add(new PersistentCall { Target = target, MethodName = methodName });
+        }
+
+        protected void InvokePersistent()
+        {
+            foreach (PersistentCall call in _persistentCalls.ToArray())
+            {
+                if (call.Target != null)
+                {
+                    call.Target.GetType().GetMethod(call.MethodName, Type.EmptyTypes)?.Invoke(call.Target, null);
+                }
+            }
+        }
     }
 
     [Serializable]
@@ -80,6 +110,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            InvokePersistent();
             foreach (Delegate call in Snapshot())
             {
                 ((UnityAction)call)();

@@ -824,6 +824,7 @@ public class NotificationManager : MonoSingletonBase<NotificationManager>
 		case SmartFoxManager.GameOperationCodes.JOIN_GAME:
         case SmartFoxManager.GameOperationCodes.AUTO_JOIN:
 		case SmartFoxManager.GameOperationCodes.JOIN_PRIVATE:
+		case SmartFoxManager.GameOperationCodes.RESERVE_PRIVATE:
 			if (isSuccessful) {
 				bool isMultiplayer = false;
 				switch (opCode)
