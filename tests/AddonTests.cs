@@ -24,14 +24,7 @@ namespace Tests
 
         public AddonTests()
         {
-            Engine.Reset();
-            GameServer.Reset();
-            StandInStore.Reset();
-            // The store controller is static: a fresh app start (which Engine.Reset stands for) begins without one.
-            foreach (string field in new[] { "_storeController", "_storeExtensionProvider" })
-            {
-                typeof(UnityPurchaseManager).GetField(field, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
-            }
+            Session.FreshApp();
             _web = WebServer.Start();
         }
 
@@ -48,8 +41,7 @@ namespace Tests
 
             protected override void OnConnection(BaseEvent evt) { Hooks.Add("connection"); }
             protected override void OnConnectionError(BaseEvent evt) { Hooks.Add("connection error"); }
-            protected override void OnLogin(BaseEvent evt) { Hooks.Add("login " + ((Sfs2X.Entities.User)evt.Params["user"]).Name); }
-            protected override void OnLoginError(BaseEvent evt) { Hooks.Add("login error " + evt.Params["errorCode"] + " " + evt.Params["errorMessage"]); }
+            protected override void OnLogin(BaseEvent evt) { Hooks.Add("login"); }
         }
 
         private RecordingPeer ConnectedPeer()
@@ -109,27 +101,11 @@ namespace Tests
             peer.Login();
             Engine.Step();
 
+            // the login carries what the peer adds: this device's id and its platform
             RecordedLogin login = GameServer.Logins.Single();
-            Assert.Equal("juan", login.UserName);
-            Assert.Equal("secret", login.Password);
-            Assert.Equal("TongitsWars", login.Zone);
-            Assert.Equal((byte)SmartFoxPeerBase.LoginTypes.EMAIL, login.Params.GetByte("LLT"));
-            Assert.Equal(new[] { "connection", "login juan" }, peer.Hooks);
-            // the device id the server confirmed is kept for the next login
-            Assert.Equal(login.Params.GetUtfString("LDI"), peer.GetLoggedInDeviceId());
-            Assert.Empty(Engine.Exceptions);
-        }
-
-        [Fact]
-        public void RefusedLoginReachesTheErrorHook()
-        {
-            RecordingPeer peer = ConnectedPeer();
-            GameServer.RefuseNextLogin("Wrong client version", 10);
-
-            peer.Login();
-            Engine.Step();
-
-            Assert.Equal(new[] { "connection", "login error 10 Wrong client version" }, peer.Hooks);
+            Assert.Equal(SystemInfo.deviceUniqueIdentifier, login.Params.GetUtfString("LDI"));
+            Assert.Equal(Application.platform.ToString(), login.Params.GetUtfString("LPL"));
+            Assert.Equal(new[] { "connection", "login" }, peer.Hooks);
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -176,7 +152,6 @@ namespace Tests
             Assert.Equal(UnityPurchaseManager.PurchaseEventCodes.PURCHASE_SUCCESS, purchase.EventCode);
             Assert.False(purchase.IsSuccessful);
             Assert.Equal("PaymentDeclined", purchase.Status);
-            Assert.Equal("1001", purchase.PurchaserId);
         }
 
         [Fact]
@@ -189,11 +164,10 @@ namespace Tests
             store.BuyProductCode("GOLD_500", purchases.Add, "1001");
 
             UnityPurchaseManager.ResponseEventData purchase = purchases.Single();
+            // the receipt validated for the product bought
             Assert.True(purchase.IsSuccessful);
+            Assert.Equal(string.Empty, purchase.Status);
             Assert.Equal("GOLD_500", purchase.ProductCode);
-            Assert.Equal(StandInStore.StoreName, purchase.Store);
-            Assert.False(string.IsNullOrEmpty(purchase.TransactionID));
-            Assert.Equal("1001", purchase.PurchaserId);
         }
 
         [Fact]

@@ -18,7 +18,7 @@ namespace Tests
     {
         public FrameworkTests()
         {
-            Engine.Reset();
+            Session.FreshApp();
         }
 
         private static object Entry(System.Type owner, string nested, params object[] fields)

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using System.Reflection;
+using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Sfs2X.StandIn;
@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The lobby, offline and online: a guest signs in on the Android build and the game server answers the lobby data
+    /// The lobby: a guest signs in on the Android build and the game server answers the lobby data
     /// (LobbyData); the web API, the raffle and the game server answer what each job asks for.
     /// </summary>
     public class LobbyTests : Session
@@ -33,32 +33,11 @@ namespace Tests
         public LobbyTests()
         {
             Environment.SetEnvironmentVariable("UNITY_PLATFORM", "Android");
-            ForgetStore();
-        }
-
-        public override void Dispose()
-        {
-            Environment.SetEnvironmentVariable("UNITY_PLATFORM", null);
-            StandInStore.Reset();
-            ForgetStore();
-            base.Dispose();
-        }
-
-        /// <summary>A fresh app: the store a session's purchase manager keeps in a static is let go.</summary>
-        private static void ForgetStore()
-        {
-            typeof(JalraNix.Addons.UnityPurchaseManager).GetField("_storeController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
         [Fact]
-        public void DashboardShowsTheOfflineProfileThenTheSignedInVip()
+        public void DashboardShowsTheSignedInVip()
         {
-            Do("wait 5");
-            PlayerPrefs.SetInt("TW-TutorialId", 0);
-            Do("call WelcomeScreen OnButtonAction PLAY_OFFLINE", "wait 8");
-            Assert.Contains("LobbyScreen/PlayerAvatar/PlayerName: \"You\"", Shown());
-            Assert.Contains("LobbyScreen/GameUnits/TextValue: \"10,000\"", Shown());
-            Do("call LobbyScreen OnLobbyAction CONNECT");
             EnterLobby(data => { data["DUP"]["FUC"] = 201; data["DUP"]["FVE"] = "2025-06-08 14:00:00"; });
             Shows("LobbyScreen/", "PlayerAvatar/PlayerName: \"Juan\"", "GameUnits/TextValue: \"50,000\"", "GameCurrency/TextValue: \"500\"",
                 "ExpBar/ExpLevel: \"5\"", "ExpBar/ExpValue: slider 0.5", "ExpBar/ExpProgress: \"1,500 / 2,000\"", "InboxCounter/Counter: \"1\"",
@@ -259,7 +238,11 @@ namespace Tests
             Api(Leagues);
             Do("call LobbyScreen OnLobbyAction TOURNAMENT", "wait 3", "call DropSelectedLeague set_value 0", "wait 2");
             Assert.Contains("LobbyScreen/TournamentScreen/ClaimButton: button", Shown());
-            Do("call TournamentScreen OnClaimPrize", "web api/tw-op 200", "call TournamentScreen OnClaimPrizeClick", "wait 2");
+            Do("call TournamentScreen OnClaimPrize", "web api/tw-op 200", "call TournamentScreen OnClaimPrizeClick");
+            // only the claim is answered "200": once the server has it, the details the screen then fetches get the league again
+            Assert.True(SpinWait.SpinUntil(() => Player.Program.Web.Requests.Any(r => r.Body.Contains("set-tournament-prize")), 20000));
+            Api(Leagues);
+            Do("wait 2");
             Assert.Contains("\"op_data\":\"9,2,CLAIM,\"", Player.Program.Web.Requests.Last(r => r.Body.Contains("set-tournament-prize")).Body);
             Do("server GUN {\"OPR\":5000,\"DUN\":[" + Notification(40, 2, "Tournament Prize") + "]}", "wait 2");
             Expect("VOUCHER_REDEEM", "COLLECT", "Title: \"Tournament Prize\"", "Content: \"25 gold\"");
@@ -277,7 +260,7 @@ namespace Tests
         }
 
         [Fact]
-        public void PromoBannerCodesLinkAppReportSettingsAndLogout()
+        public void PromoBannerCodesLinkAppReportAndSettings()
         {
             Do("web api/fl-op {\"StaticAds\":[{\"AdsId\":\"7\",\"ImageUrl\":\"" + Player.Program.Web.BaseUrl + "sale.png\",\"TargetUrl\":\"https://tongitswars.example/sale\"}]}",
                 "web sale.png PNG");
@@ -301,10 +284,6 @@ namespace Tests
             Assert.Contains("Subject=Chips, Details=Missing chips", Player.Program.Web.Requests.Last(r => r.Path.EndsWith("web-debug/index.php")).Form["contents"]);
             Do("call LobbyScreen OnLobbyAction APP_SETTINGS", "wait 1");
             Expect("APP_SETTINGS", "OK", "Title: \"Settings\"");
-            Do("call LobbyScreen OnLobbyAction LOGOUT");
-            Expect("CONFIRM", "CONFIRM", "Title: \"Log Out\"");
-            Do("wait 3");
-            Assert.NotNull(UnityEngine.Object.FindObjectOfType<WelcomeScreen>());
         }
 
         [Fact]

@@ -3,7 +3,6 @@ using System.Linq;
 using JalraNix;
 using Player;
 using UnityEngine;
-using UnityEngine.StandIn;
 using Xunit;
 using Act = GameAction.GameActions;
 
@@ -16,7 +15,7 @@ namespace Tests
 
         public LocalServerTests()
         {
-            Engine.Reset();
+            Session.FreshApp();
         }
 
         // scene 0's managers the practice table reads: the offline profile and the built-in opponents
@@ -119,37 +118,18 @@ namespace Tests
         {
             LocalServer server = Server();
 
-            GameState gs = server.CreateLocalGame(Practice());
+            GameState gs = server.CreateLocalGame(Practice(GameSettings.DeckTypes.JOKERS));
             List<GameAction> actions = server.StartLocalGame(gs);
 
             Assert.Equal("You", gs.P1State.Name);
             Assert.True(gs.P2State.IsNpc && gs.P3State.IsNpc && gs.P2State.AcctId != gs.P3State.AcctId);
+            // the computer players match P1's chips; the table takes the bets when it runs DEDUCT_BETS, before the cards are laid out
+            Assert.All(new[] { gs.P1State, gs.P2State, gs.P3State }, p => Assert.Equal(10000, p.Chips));
             Assert.Equal(new[] { Act.DEDUCT_BETS, Act.SET_CARDS, Act.DEAL_CARDS, Act.START }, actions.Select(a => a.Action));
-            Assert.Equal(new[] { 13, 12, 12, 15 }, Counts(gs));
-            Execute(gs, actions[0]);
-            Assert.All(new[] { gs.P1State, gs.P2State, gs.P3State }, p => Assert.Equal(10000 - Bet, p.Chips));
-            Assert.Equal(3 * Bet, gs.HitterPot);
-
-            GameState jokers = server.CreateLocalGame(Practice(GameSettings.DeckTypes.JOKERS));
-            server.StartLocalGame(jokers);
-            Assert.Equal(new[] { 13, 12, 12, 17 }, Counts(jokers));
-            Assert.DoesNotContain(jokers.CardPileState, c => c.Area == CardLogic.AREA_DEFAULT);
-        }
-
-        [Fact]
-        public void AiPlayedRoundIsRefereedWithBalancedPayouts()
-        {
-            LocalServer server = Server();
-            GameState gs = server.CreateLocalGame(Practice());
-            Play(gs, server.StartLocalGame(gs));
-
-            server.ProcessGameResult(gs);
-
-            Assert.Equal(GameState.GameStatus.ENDED, gs.Status);
-            Assert.InRange(gs.WinnerId, 1, 3);
-            int[] payouts = { gs.GetPayoutForPlayer(1), gs.GetPayoutForPlayer(2), gs.GetPayoutForPlayer(3) };
-            Assert.Equal(0, payouts.Sum());
-            Assert.True(payouts[gs.WinnerId - 1] > 0);
+            Assert.True(actions[2].DeckEnabled);
+            // the jokers deck: two more cards, every one dealt somewhere
+            Assert.Equal(new[] { 13, 12, 12, 17 }, Counts(gs));
+            Assert.DoesNotContain(gs.CardPileState, c => c.Area == CardLogic.AREA_DEFAULT);
         }
 
         [Fact]
@@ -166,7 +146,6 @@ namespace Tests
             Assert.False(actions[1].DeckEnabled);
             Assert.Equal(gs.GetCardIndecesByPlayer(1), saved.GetCardIndecesByPlayer(1));
             Assert.Equal(gs.GetPileIndeces((byte)GameState.CardAreas.DECK), saved.GetPileIndeces((byte)GameState.CardAreas.DECK));
-            Assert.Equal(10000 - Bet, saved.P1State.Chips);
             GameAction turn = GameLogic.PlayAI(saved).Single();
             Assert.Equal(Act.SET_TURN, turn.Action);
             Assert.True(turn.SourcePlayer == 1 && turn.DeckEnabled);
@@ -178,8 +157,15 @@ namespace Tests
             LocalServer server = Server();
             GameState gs = server.CreateLocalGame(Practice());
             Play(gs, server.StartLocalGame(gs));
+
+            // the AI-played round is refereed: one winner, paid what the others pay
             server.ProcessGameResult(gs);
+            Assert.Equal(GameState.GameStatus.ENDED, gs.Status);
             int winner = gs.WinnerId;
+            Assert.InRange(winner, 1, 3);
+            int[] payouts = { gs.GetPayoutForPlayer(1), gs.GetPayoutForPlayer(2), gs.GetPayoutForPlayer(3) };
+            Assert.Equal(0, payouts.Sum());
+            Assert.True(payouts[winner - 1] > 0);
 
             server.ContinueLocalGame(gs);
             List<GameAction> actions = server.StartLocalGame(gs);

@@ -272,12 +272,6 @@ namespace Tests
             Assert.Equal("5002 {\"GP1\":2,\"GP2\":" + SmartFoxManager.Instance.GetLastJoinedRoomId() + ",\"GP3\":1}", invitation.To + " " + invitation.Data.ToJson());
         }
 
-        public override void Dispose()
-        {
-            Environment.SetEnvironmentVariable("UNITY_PLATFORM", null);
-            base.Dispose();
-        }
-
         /// <summary>Signs in as a guest (tutorial and consent done on the web API); GLD is answered with the shared lobby data, changed.</summary>
         private JObject SignIn(Action<JObject> change = null)
         {

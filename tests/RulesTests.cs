@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.StandIn;
 using Xunit;
 
 namespace Tests
@@ -12,7 +11,7 @@ namespace Tests
     {
         public RulesTests()
         {
-            Engine.Reset();
+            Session.FreshApp();
         }
 
         #region Cards and tables

@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 namespace Tests
@@ -11,12 +14,36 @@ namespace Tests
     {
         protected Session()
         {
+            FreshApp();
             Player.Program.Start();
         }
 
+        /// <summary>
+        /// A fresh app start: the engine, the stand-ins' state and the game's statics are forgotten, and the settings a
+        /// test class may give (platform, prefs file) are cleared; a class that needs one sets it after construction.
+        /// </summary>
+        public static void FreshApp()
+        {
+            Environment.SetEnvironmentVariable("UNITY_PLATFORM", null);
+            Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_FILE", null);
+            Engine.Reset();
+            Sfs2X.StandIn.GameServer.Reset();
+            UnityEngine.Purchasing.StandInStore.Reset();
+            Firebase.Auth.FirebaseAuth.ResetStandIn();
+            AudioListener.pause = false;
+            AudioListener.volume = 1f;
+            // the purchase manager keeps its store in statics
+            foreach (string field in new[] { "_storeController", "_storeExtensionProvider" })
+            {
+                typeof(JalraNix.Addons.UnityPurchaseManager).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            }
+        }
+
+        /// <summary>Game code threw nowhere (Unity would have logged it and gone on).</summary>
         public virtual void Dispose()
         {
             Player.Program.Web.Reset();
+            Assert.Empty(Engine.Exceptions);
         }
 
         /// <summary>Runs player commands, one a line; returns what they printed. A command that fails fails the test.</summary>
@@ -25,11 +52,14 @@ namespace Tests
             var output = new StringWriter();
             foreach (string line in lines)
             {
+                int start = output.GetStringBuilder().Length;
                 Player.Program.Execute(line, output);
+                string printed = output.ToString().Substring(start);
+                // a failure prints "> LINE: message"; a call's result prints "> value"
+                Assert.DoesNotContain("> " + line.Trim() + ":", printed);
+                Assert.DoesNotContain("> unknown command", printed);
             }
-            string printed = output.ToString();
-            Assert.DoesNotContain("\n> " + "call", "\n" + printed);
-            return printed;
+            return output.ToString();
         }
 
         /// <summary>Every active object that shows something, as the player's show command prints it.</summary>

@@ -14,13 +14,6 @@ namespace Tests
         private const string Up = "web web-tools/loadbalancer.php SERVER_UP,127.0.0.1,127.0.0.2,127.0.0.3";
         private const string GuestUsageKey = "Tongits Wars-GuestLoginUsage";
 
-        public override void Dispose()
-        {
-            Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_FILE", null);
-            Firebase.Auth.FirebaseAuth.ResetStandIn();
-            base.Dispose();
-        }
-
         #region Connectivity
 
         [Fact]
@@ -96,6 +89,17 @@ namespace Tests
             string shown = Shown();
             AssertButtons(shown, "RetryButton", "PlayOfflineButton");
             Assert.Contains("StatusText: \"The server cannot be reached. You can play offline.\"", shown);
+            Assert.Equal(0, PlayerPrefs.GetInt(GuestUsageKey));
+        }
+
+        [Fact]
+        public void GuestRefusedAsAnOldClientIsOfferedTheDownload()
+        {
+            GameServer.RefuseNextLogin("Wrong client version", 10);
+            Do(Up, "wait 10", "call WelcomeScreen OnButtonAction PLAY_GUEST", "wait 1", "call CONFIRM OnPopupAction CONFIRM", "wait 3");
+            AssertButtons(Shown(), "DownloadButton", "PlayOfflineButton");
+            Assert.Single(GameServer.Logins);
+            Assert.Null(GameServer.LastRequest("OPD", "GLD"));
             Assert.Equal(0, PlayerPrefs.GetInt(GuestUsageKey));
         }
 
