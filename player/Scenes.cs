@@ -146,6 +146,8 @@ namespace Player
             table["AppFramework._DefaultSocketLiveURI"] = c => "127.0.0.1";
             table["AppFramework._DefaultSocketTestURI"] = c => "127.0.0.1";
             table["AppFramework._OverrideAppVersion"] = c => "2.0.5";
+            // the developer's override-cards switch: practice deals P1 LocalServer's override hand
+            table["AppFramework._OverrideCards"] = c => Environment.GetEnvironmentVariable("PLAYER_OVERRIDE_CARDS") == "1";
             table["ConnectivityManager._PrimaryURI"] = c => webUrl + "web-tools/loadbalancer.php";
             table["ConnectivityManager._SecondaryURI"] = c => webUrl + "web-tools/loadbalancer.php";
             table["ConnectivityManager._GeoLocatorURI"] = c => webUrl + "web-tools/geolocator.php";
@@ -230,6 +232,11 @@ namespace Player
             // the free chips countdown on the freebies screen tells the lobby when the offer is ready
             table["TimeRemaining._OnTimerComplete"] = c => c.transform.parent.GetComponent<FreebiesScreen>() == null ? new UnityEngine.Events.UnityEvent()
                 : Event(() => UnityEngine.Object.FindObjectOfType<LobbyScreen>().OnLobbyAction("FREE_CHIPS_READY"));
+
+            // P1's avatar on the table warns as its turn timer runs down and tells the table when it runs out
+            table["PlayerAvatar._EnableWarningSounds"] = c => c.transform.parent.name == "P1HandPanel";
+            table["PlayerAvatar._OnTimerExpired"] = c => c.transform.parent.name != "P1HandPanel" ? new UnityEngine.Events.UnityEvent()
+                : Event(() => UnityEngine.Object.FindObjectOfType<TableController>().OnTimerExpired());
 
             // the battle wait room's tips (the game's battle rules)
             table["BattleWait._BattleTips"] = c => new[]

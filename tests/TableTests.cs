@@ -1,15 +1,19 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Sfs2X.StandIn;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Tests
 {
     /// <summary>
     /// The practice table: a round against the computer players, P1's moves, fights, the hand tools, the table's menus,
-    /// the end of a round and the tutorial. Deals are repeatable; AppFramework's override-cards switch deals P1 the
-    /// inspector's hand.
+    /// the end of a round and the tutorial. Deals are repeatable; the player's PLAYER_OVERRIDE_CARDS setting deals P1
+    /// LocalServer's override hand.
     /// </summary>
     public class TableTests : Session
     {
@@ -126,6 +130,45 @@ namespace Tests
             Assert.Contains("RESULT/P1ResultEntry/EndResult: \"" + endResult + "\"", result);
             Assert.Contains("RESULT/P1ResultEntry/Winnings: \"" + winnings + "\"", result);
             Assert.Contains("RESULT/P3ResultEntry/EndResult: \"Fight!\"", result);
+        }
+
+        [Fact]
+        public void InAVersusGameP1sTurnTimerRunningOutPlaysItsPenaltyMoveAndRelaysIt()
+        {
+            // signed in, a battle joined by its bet is a versus game against computer players; P1 deals on a turn timer
+            JObject lobby = JObject.Parse(LobbyData.Json);
+            lobby["DUB"] = lobby["DUN"] = new JArray();
+            PlayerPrefs.SetInt("BattleRulesShown", 1);
+            PlayerPrefs.SetInt("MechanicsShown", 1);
+            Do("web web-tools/loadbalancer.php SERVER_UP,127.0.0.1,127.0.0.1,127.0.0.1", "web api/fl-op {\"StaticAds\":[]}",
+                "web api/tw-op {\"GameTasks\":[{\"TaskId\":\"1\",\"TaskCode\":\"TUTORIAL\"},{\"TaskId\":\"2\",\"TaskCode\":\"GDPR\"}],"
+                + "\"UserTasks\":[{\"TaskId\":\"1\",\"TierStatus\":\"1\"},{\"TaskId\":\"2\",\"TierStatus\":\"1\"}]}", "wait 8",
+                "call WelcomeScreen OnButtonAction PLAY_GUEST", "wait 1", "call CONFIRM OnPopupAction CONFIRM", "wait 3",
+                "server GLD " + lobby.ToString(Formatting.None), "wait 8",
+                "call LobbyScreen OnLobbyAction SELECT_MULTIPLAYER", "wait 1", "call SELECT_BATTLE OnJoinTable 0", "wait 3");
+            JObject table = JObject.FromObject(new { GGS = "0A1D341E283C0146500000000000000001000A1E010000000100000000000000",
+                GTS = "00000000340001010000000000000000", GCP = "", GTN = "Table 7", GBM = "", GRP = 1, GHP = 0, GKP = 0 });
+            table.Merge(Seat(1, "5001", "Juan"));
+            table.Merge(Seat(2, "6002", "Rosa"));
+            table.Merge(Seat(3, "6003", "Ben"));
+            Do("server GJV " + JsonConvert.SerializeObject(new { OPR = 5000, DGS = table }), "wait 18",
+                "server GSG {\"OPR\":5000}", "server GPG {\"OPR\":5000,\"XAC\":4}", "wait 8");
+            Assert.Matches("P1HandPanel/PlayerAvatar/TimerCountdown: \"2[0-9]\"", Shown());
+
+            // the time runs out: P1's highest loose card, the king of clubs, is dumped with a penalty
+            Do("wait 30.5");
+            string penalty = Shown();
+            Assert.Contains("GENERIC(Clone)/textRenderer: \"PENALTY!\"", penalty);
+            Assert.Contains("TableController/HandsValue: \"79\"", penalty);
+            Assert.Equal(Dump, AreaOf("Card39"));
+            Assert.DoesNotContain("P1HandPanel/PlayerAvatar/TimerCountdown", penalty);
+
+            // relayed once the server has acknowledged the turn: 6 P1's dump (13) of card 38, 7 its end of turn, 8 P2's turn
+            Do("server GPG {\"OPR\":5000,\"XAC\":5}", "wait 1");
+            Sfs2X.Entities.Data.ISFSArray relayed = GameServer.LastRequest("OPG", "GPG").Params.GetSFSArray("DGX");
+            Assert.StartsWith("060D01000026", relayed.GetSFSObject(0).GetUtfString("XAP"));
+            Assert.StartsWith("070801", relayed.GetSFSObject(1).GetUtfString("XAP"));
+            Assert.StartsWith("080702", relayed.GetSFSObject(2).GetUtfString("XAP"));
         }
 
         [Fact]
@@ -246,17 +289,33 @@ namespace Tests
 
         #region Helpers
 
+        public override void Dispose()
+        {
+            Environment.SetEnvironmentVariable("PLAYER_OVERRIDE_CARDS", null);
+            base.Dispose();
+        }
+
+        /// <summary>A seat of the server's game state; its stats mark the seat, P1's discard phase, a computer player, seated and connected.</summary>
+        private static JObject Seat(int n, string acctId, string name)
+        {
+            int[] stats = new int[32];
+            stats[0] = n;
+            stats[9] = n == 1 ? 1 : 0;
+            stats[27] = n == 1 ? 0 : 1;
+            stats[28] = stats[29] = 1;
+            return new JObject
+            {
+                ["GI" + n] = acctId, ["GN" + n] = name, ["GA" + n] = "", ["GL" + n] = "PH", ["GC" + n] = 50000, ["GB" + n] = 1000,
+                ["GW" + n] = 0, ["GR" + n] = 0, ["GS" + n] = 0, ["GP" + n] = string.Concat(stats.Select(b => b.ToString("X2")))
+            };
+        }
+
         /// <summary>A dealt practice table from the lobby (the tutorial skipped); optionally a custom challenge mode.</summary>
         private string StartPractice(bool overrideCards = false, int challengeMode = 0)
         {
+            Environment.SetEnvironmentVariable("PLAYER_OVERRIDE_CARDS", overrideCards ? "1" : null);
             Do("wait 10");
             PlayerPrefs.SetInt("TW-TutorialId", 0);
-            if (overrideCards)
-            {
-                // AppFramework's inspector switch: P1 is dealt LocalServer's override hand
-                typeof(AppFramework).GetField("_OverrideCards", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .SetValue(Object.FindObjectOfType<AppFramework>(), true);
-            }
             Do("call WelcomeScreen OnButtonAction PLAY_OFFLINE", "wait 8", "call LobbyScreen OnLobbyAction GO_OFFLINE");
             if (challengeMode > 0)
             {
