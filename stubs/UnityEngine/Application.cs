@@ -51,15 +51,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>From the environment variable UNITY_PRODUCT_NAME, else "Tongits Wars".</summary>
-        public static string productName
-        {
-            get
-            {
-                string name = Environment.GetEnvironmentVariable("UNITY_PRODUCT_NAME");
-                return string.IsNullOrEmpty(name) ? "Tongits Wars" : name;
-            }
-        }
+        public static string productName => "Tongits Wars";
 
         public static string identifier => "com.example.tongitswars";
 
