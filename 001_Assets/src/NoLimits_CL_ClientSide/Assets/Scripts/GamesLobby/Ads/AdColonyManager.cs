@@ -24,9 +24,13 @@ public class AdColonyManager : MonoSingletonBase<AdColonyManager>
 
     #region MonoSingletonBase Implementations
 
-    protected override void InitSingleton() { }
+    protected override void InitSingleton()
+    {
+    }
 
-    public override void LinkExternalManagers() { }
+    public override void LinkExternalManagers()
+    {
+    }
 
     #endregion
 

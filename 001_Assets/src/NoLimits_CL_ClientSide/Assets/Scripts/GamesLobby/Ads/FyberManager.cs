@@ -36,9 +36,13 @@ public class FyberManager : MonoSingletonBase<FyberManager>
 
     #region MonoSingletonBase Implementations
 
-    protected override void InitSingleton() { }
+    protected override void InitSingleton()
+    {
+    }
 
-    public override void LinkExternalManagers() { }
+    public override void LinkExternalManagers()
+    {
+    }
 
     #endregion
 

@@ -6,9 +6,13 @@ public class OguryManager : MonoSingletonBase<OguryManager>
 {
     #region MonoSingletonBase Implementations
 
-    protected override void InitSingleton() { }
+    protected override void InitSingleton()
+    {
+    }
 
-    public override void LinkExternalManagers() { }
+    public override void LinkExternalManagers()
+    {
+    }
 
     #endregion
 

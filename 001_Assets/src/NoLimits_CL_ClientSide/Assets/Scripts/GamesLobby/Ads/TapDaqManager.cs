@@ -26,9 +26,13 @@ public class TapDaqManager : MonoSingletonBase<TapDaqManager>
 
     #region MonoSingletonBase Implementations
 
-    protected override void InitSingleton() { }
+    protected override void InitSingleton()
+    {
+    }
 
-    public override void LinkExternalManagers() { }
+    public override void LinkExternalManagers()
+    {
+    }
 
     #endregion
 
