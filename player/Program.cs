@@ -18,7 +18,7 @@ namespace Player
     /// clock while it reads commands from standard input, one a line:
     ///   wait SECONDS | call OBJECT METHOD [ARGS] | type OBJECT TEXT | server CMD JSON | server requests |
     ///   server drop | server chat NAME TEXT | server buddies NAME[:off] ... | server online|offline NAME |
-    ///   server buddymessage NAME JSON | web PATH ANSWER | show | quit
+    ///   server buddymessage NAME JSON | server messages | web PATH ANSWER | web requests | show | quit
     /// With no input it runs AppFramework to the welcome screen and shows it.
     /// </summary>
     public static class Program
@@ -83,6 +83,9 @@ namespace Player
                     case "server":
                         Server(words[1], words.Length > 2 ? words[2] : "{}", output);
                         break;
+                    case "web" when words[1] == "requests":
+                        Web.Requests.ForEach(request => output.WriteLine("> " + request));
+                        break;
                     case "web":
                         Web.SetAnswer(words[1], words.Length > 2 ? words[2] : string.Empty);
                         break;
@@ -145,6 +148,12 @@ namespace Player
                     foreach (Sfs2X.StandIn.RecordedRequest request in GameServer.Requests)
                     {
                         output.WriteLine("> " + request);
+                    }
+                    break;
+                case "messages":
+                    foreach (RecordedMessage sent in GameServer.Messages)
+                    {
+                        output.WriteLine("> " + sent);
                     }
                     break;
                 case "drop":

@@ -25,7 +25,7 @@ namespace Player
         /// </summary>
         public static readonly Dictionary<string, Func<Component, object>> Table = new Dictionary<string, Func<Component, object>>();
 
-        /// <summary>The scene's parts: a field of one of their types gets the part instead of a new child.</summary>
+        /// <summary>The scene's parts: a field of one of their types, named as the part, gets the part instead of a new child.</summary>
         public static readonly List<Component> Parts = new List<Component>();
 
         /// <summary>Makes a GameObject holding T, filled, under parent; it wakes up (Awake, OnEnable) when active.</summary>
@@ -217,7 +217,8 @@ namespace Player
                 {
                     return UnityEngine.Object.FindObjectOfType(type);
                 }
-                Component part = Parts.FirstOrDefault(p => p != null && type.IsInstanceOfType(p));
+                // each other field (another avatar, another timer) gets its own object, as in a scene
+                Component part = Parts.FirstOrDefault(p => p != null && type.IsInstanceOfType(p) && string.Equals(p.name, name, StringComparison.OrdinalIgnoreCase));
                 if (part != null)
                 {
                     return part;

@@ -206,7 +206,8 @@ namespace Tests
             Assert.Equal(112, GameServer.LastRequest("OPD", "GMR").Params.GetInt("MUI"));
             Assert.Equal(2, GameServer.LastRequest("OPD", "GSM").Params.GetInt("MRI"));
             Do("server GSM {\"OPR\":5000,\"MMT\":2,\"MRI\":2}", "wait 3");
-            Assert.Contains("LobbyScreen/GameUnits/TextValue: \"49,900\"", Shown());
+            // the lobby still shows the user's own name after a reply and a gift given back
+            Shows("LobbyScreen/", "GameUnits/TextValue: \"49,900\"", "PlayerAvatar/PlayerName: \"Juan\"");
             Do("call BuddiesScreen/Tab0 set_isOn true", "call BuddiesScreen OnBuddyAction INVITE_BUDDY");
             Expect("CONFIRM", "CANCEL", "Content: \"Please log in with Facebook to invite your friends.\"");
         }
@@ -238,11 +239,12 @@ namespace Tests
             Api(Leagues);
             Do("call LobbyScreen OnLobbyAction TOURNAMENT", "wait 3", "call DropSelectedLeague set_value 0", "wait 2");
             Assert.Contains("LobbyScreen/TournamentScreen/ClaimButton: button", Shown());
-            Do("call TournamentScreen OnClaimPrize", "web api/tw-op 200", "call TournamentScreen OnClaimPrizeClick");
-            // only the claim is answered "200": once the server has it, the details the screen then fetches get the league again
-            Assert.True(SpinWait.SpinUntil(() => Player.Program.Web.Requests.Any(r => r.Body.Contains("set-tournament-prize")), 20000));
+            // the claim is answered "200", the details the screen then fetches again get the league
+            Do("call TournamentScreen OnClaimPrize", "web api/tw-op 200");
             Api(Leagues);
-            Do("wait 2");
+            Do("call TournamentScreen OnClaimPrizeClick", "wait 2");
+            Assert.Contains("\"op_code\":\"get-tournament-details\",\"op_data\":\"9\"", Player.Program.Web.Requests.Last().Body);
+            Assert.Contains("LobbyScreen/TournamentScreen/Content: \"Season 1\"", Shown());
             Assert.Contains("\"op_data\":\"9,2,CLAIM,\"", Player.Program.Web.Requests.Last(r => r.Body.Contains("set-tournament-prize")).Body);
             Do("server GUN {\"OPR\":5000,\"DUN\":[" + Notification(40, 2, "Tournament Prize") + "]}", "wait 2");
             Expect("VOUCHER_REDEEM", "COLLECT", "Title: \"Tournament Prize\"", "Content: \"25 gold\"");

@@ -22,6 +22,11 @@ namespace StandIn.Web
         public string Body;
         /// <summary>Fields of an application/x-www-form-urlencoded or multipart/form-data body.</summary>
         public Dictionary<string, string> Form = new Dictionary<string, string>();
+
+        public override string ToString()
+        {
+            return Method + " " + Path + " " + Body;
+        }
     }
 
     public class WebServer
@@ -31,8 +36,7 @@ namespace StandIn.Web
         private readonly HttpListener _listener;
         private readonly Thread _thread;
         private readonly List<RecordedRequest> _requests = new List<RecordedRequest>();
-        private readonly Dictionary<string, KeyValuePair<string, int>> _answers =
-            new Dictionary<string, KeyValuePair<string, int>>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, List<Answer>> _answers = new Dictionary<string, List<Answer>>(StringComparer.OrdinalIgnoreCase);
         private readonly object _lock = new object();
 
         #endregion
@@ -116,13 +120,20 @@ namespace StandIn.Web
         }
 
         /// <summary>
-        /// Answers every later request to the path (the URL's absolute path, any case) with the body and status.
+        /// Answers a later request to the path (the URL's absolute path, any case) with the body and status. Answers
+        /// given for a path queue: each request takes the next, and the last one stays for later requests until
+        /// another is given.
         /// </summary>
         public void SetAnswer(string path, string body, int status = 200)
         {
             lock (_lock)
             {
-                _answers[NormalizePath(path)] = new KeyValuePair<string, int>(body ?? string.Empty, status);
+                if (!_answers.TryGetValue(NormalizePath(path), out List<Answer> queue))
+                {
+                    queue = _answers[NormalizePath(path)] = new List<Answer>();
+                }
+                queue.RemoveAll(a => a.Taken);
+                queue.Add(new Answer { Body = body ?? string.Empty, Status = status });
             }
         }
 
@@ -144,6 +155,14 @@ namespace StandIn.Web
                 _requests.Clear();
                 _answers.Clear();
             }
+        }
+
+        /// <summary>One answer given for a path; Taken once a request got it.</summary>
+        private class Answer
+        {
+            public string Body;
+            public int Status;
+            public bool Taken;
         }
 
         private static string NormalizePath(string path)
@@ -205,14 +224,21 @@ namespace StandIn.Web
             }
             ParseForm(request.ContentType, body, record.Form);
 
-            KeyValuePair<string, int> answer;
-            bool found;
+            Answer answer = null;
             lock (_lock)
             {
                 _requests.Add(record);
-                found = _answers.TryGetValue(Uri.UnescapeDataString(record.Path), out answer);
+                if (_answers.TryGetValue(Uri.UnescapeDataString(record.Path), out List<Answer> queue))
+                {
+                    answer = queue[0];
+                    answer.Taken = true;
+                    if (queue.Count > 1)
+                    {
+                        queue.RemoveAt(0);
+                    }
+                }
             }
-            if (!found)
+            if (answer == null)
             {
                 // nothing was given for this path: the server does not answer (the connection drops; the client sees a network error)
                 context.Response.ContentLength64 = 1;
@@ -221,9 +247,9 @@ namespace StandIn.Web
                 return;
             }
 
-            byte[] bytes = Encoding.UTF8.GetBytes(answer.Key);
+            byte[] bytes = Encoding.UTF8.GetBytes(answer.Body);
             HttpListenerResponse response = context.Response;
-            response.StatusCode = answer.Value;
+            response.StatusCode = answer.Status;
             response.ContentType = "text/plain; charset=utf-8";
             response.ContentLength64 = bytes.Length;
             response.OutputStream.Write(bytes, 0, bytes.Length);

@@ -83,5 +83,10 @@ namespace Sfs2X.StandIn
         public string To { get; private set; }
         public string Message { get; private set; }
         public ISFSObject Data { get; private set; }
+
+        public override string ToString()
+        {
+            return Kind + " " + Message + " " + (Data == null ? "null" : Data.ToJson()) + " (user " + From + ", to " + To + ")";
+        }
     }
 }
