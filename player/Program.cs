@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Firebase.DynamicLinks;
+using Firebase.Messaging;
+using Newtonsoft.Json.Linq;
 using Sfs2X.StandIn;
 using StandIn.Web;
 using TMPro;
@@ -18,7 +21,8 @@ namespace Player
     /// clock while it reads commands from standard input, one a line:
     ///   wait SECONDS | call OBJECT METHOD [ARGS] | type OBJECT TEXT | server CMD JSON | server requests |
     ///   server drop | server chat NAME TEXT | server buddies NAME[:off] ... | server online|offline NAME |
-    ///   server buddymessage NAME JSON | server messages | web PATH ANSWER | web requests | show | quit
+    ///   server buddymessage NAME JSON | server messages | web PATH ANSWER | web requests | firebase push JSON |
+    ///   firebase link URL | show | quit
     /// With no input it runs AppFramework to the welcome screen and shows it.
     /// </summary>
     public static class Program
@@ -88,6 +92,9 @@ namespace Player
                         break;
                     case "web":
                         Web.SetAnswer(words[1], words.Length > 2 ? words[2] : string.Empty);
+                        break;
+                    case "firebase":
+                        Firebase(words[1], words.Length > 2 ? words[2] : string.Empty);
                         break;
                     case "show":
                         Show(output);
@@ -185,6 +192,28 @@ namespace Player
                 default:
                     GameServer.SendExtensionResponse(what, json);
                     break;
+            }
+        }
+
+        private static void Firebase(string what, string value)
+        {
+            switch (what)
+            {
+                case "push":
+                    // firebase push JSON: a push message as Firebase sends it, {"notification":{"title","body"},"data":{"Action",...}}
+                    JObject push = JObject.Parse(value);
+                    FirebaseMessaging.Deliver(new FirebaseMessage
+                    {
+                        Notification = push["notification"]?.ToObject<FirebaseNotification>(),
+                        Data = push["data"]?.ToObject<Dictionary<string, string>>() ?? new Dictionary<string, string>()
+                    });
+                    break;
+                case "link":
+                    // firebase link URL: the app is opened through a link
+                    DynamicLinks.Deliver(new Uri(value));
+                    break;
+                default:
+                    throw new ArgumentException("unknown firebase command " + what);
             }
         }
 

@@ -332,6 +332,76 @@ namespace Tests
             Assert.Null(GameServer.LastRequest("OPG", "GJV"));
         }
 
+        [Fact]
+        public void PushMessageShowsWhenTheLobbyOpensOrInItAndOkRunsItsAction()
+        {
+            // a message that arrives before the lobby is shown when the lobby opens; OK opens the lobby action it names
+            EnterLobby(data => Do("firebase push {\"data\":{\"Title\":\"Gold Sale\",\"Contents\":\"Gold is on sale today!\",\"OkPrompt\":\"Shop\","
+                + "\"CancelPrompt\":\"Later\",\"Action\":\"LOBBY_ACTION\",\"Target\":\"SHOP\"}}"));
+            Expect("PUSH_MESSAGE", "CONFIRM", "Title: \"Gold Sale\"", "Content: \"Gold is on sale today!\"", "ButtonCaption1: \"Shop\"", "ButtonCaption2: \"Later\"");
+            Assert.Contains("SHOP_CURRENCY(Clone)/ProductName: \"100 Gold\"", Shown());
+            Do("call SHOP OnPopupAction EXIT", "wait 1");
+            // in the lobby: the notification's title and body; OK opens its link, cancel does nothing
+            string news = "{\"notification\":{\"title\":\"News\",\"body\":\"Read the news\"},\"data\":{\"OkPrompt\":\"Read\",\"CancelPrompt\":\"Close\","
+                + "\"Action\":\"EXTERNAL_LINK\",\"Target\":\"https://tongitswars.example/news\"}}";
+            Do("firebase push " + news, "wait 1");
+            Expect("PUSH_MESSAGE", "CANCEL", "Title: \"News\"", "Content: \"Read the news\"");
+            Assert.Empty(Application.OpenedUrls);
+            Do("firebase push " + news, "wait 1");
+            Expect("PUSH_MESSAGE", "CONFIRM", "Title: \"News\"");
+            Assert.Equal(new[] { "https://tongitswars.example/news" }, Application.OpenedUrls);
+        }
+
+        [Fact]
+        public void LinksThatOpenTheAppRedeemATopupAPromoCodeAndLinkTheGameTopupAndAreLogged()
+        {
+            // a top-up redeem link: the order is validated and fulfilled on the web API, then the pending top-up shows
+            Do("web api/gt-fulfill-order {\"Result\":\"OK\",\"SKU\":\"GT50\",\"Quantity\":\"1\"}");
+            EnterLobby(data =>
+            {
+                Do(Link("GTREDEEM-TD77-1"));
+                data["DUN"] = new JArray(JObject.Parse(Notification(41, 1)));
+            });
+            Assert.Equal(new[] { "VERIFY", "CONFIRM" }, WebRequests("gt-fulfill-order").Select(body => (string)body["cmd"]));
+            Assert.Equal("TD77", (string)WebRequests("gt-fulfill-order").Last()["ref_id"]);
+            // a promo code link, while the top-up shows: redeemed as the promo code is, once the top-up is collected
+            Do(Link("PCODE-SUMMER25-1"));
+            Expect("SPECIAL_PRIZE", "COLLECT", "Title: \"Promo Chips\"", "Content: \"5,000 chips\"");
+            Assert.Equal("SUMMER25", GameServer.LastRequest("OPD", "GPV").Params.GetUtfString("VPC"));
+            // a game top-up link: validated, confirmed and linked, then the deals
+            Do(Link("GTLINK-L55-1"), "web api/gt-link-app {\"MobileNum\":\"09171234567\"}",
+                "web api/gt-link-app {\"MobileNum\":\"09171234567\",\"DeepLink\":\"https://topup.example/deals\"}");
+            Do("server GPV {\"OPR\":5000,\"DUN\":[" + Notification(28, 1) + "]}", "wait 2");
+            Expect("VOUCHER_REDEEM", "COLLECT", "Content: \"5,000 chips\"");
+            Expect("PUSH_MESSAGE", "CONFIRM", "Content: \"Do you want to link your Tongits Wars account to mobile number: 09171234567 via Game Topup?\"");
+            Expect("PUSH_MESSAGE", "CONFIRM", "Content: \"Hooray! You have successfully linked");
+            Assert.Equal(new[] { "LINK", "CONFIRM" }, WebRequests("gt-link-app").Select(body => (string)body["cmd"]));
+            Assert.Contains("https://topup.example/deals", Application.OpenedUrls);
+            Assert.Equal(new[] { "GAME TOPUP | OpCode=GTREDEEM, OpRef=TD77, OpData=1, AcctId=5001", "PROMO CODE | OpCode=PCODE, OpRef=SUMMER25, OpData=1, AcctId=5001",
+                "GAME TOPUP | OpCode=GTLINK, OpRef=L55, OpData=1, AcctId=5001" }, FirebaseLog());
+            // a link the code does not know opens the app
+            Player.Program.Start();
+            EnterLobby(data => Do(Link("SHARE-9-1")));
+            Assert.Equal(new[] { "INVALID DYNAMIC LINK | OpCode=SHARE, OpRef=9, OpData=1, AcctId=5001" }, FirebaseLog());
+            // a top-up link the web API answers with an error
+            var logs = new System.Collections.Generic.List<string>();
+            Action<LogType, string> onLog = (type, message) => logs.Add(message);
+            UnityEngine.Debug.OnLog += onLog;
+            try
+            {
+                Player.Program.Start();
+                Do("web api/gt-link-app {\"Result\":\"\",\"Error\":\"error: 500\"}");
+                EnterLobby(data => Do(Link("GTLINK-L56-1")));
+            }
+            finally
+            {
+                UnityEngine.Debug.OnLog -= onLog;
+            }
+            Assert.Contains(logs, line => line.EndsWith("VALIDATE LINK ERROR : SERVICE_UNAVAILABLE"));
+            Assert.DoesNotContain("PUSH_MESSAGE", Shown());
+            Assert.Equal(new[] { "GAME TOPUP | OpCode=GTLINK, OpRef=L56, OpData=1, AcctId=5001" }, FirebaseLog());
+        }
+
         #region Helpers
 
         /// <summary>
@@ -352,6 +422,24 @@ namespace Tests
             change?.Invoke(data);
             Do("server GLD " + data.ToString(Formatting.None), "wait 8");
             return data;
+        }
+
+        /// <summary>The app is opened through a link: "?param=OPCODE-REF-DATA".</summary>
+        private static string Link(string param)
+        {
+            return "firebase link https://tongitswars.page.link/open?param=" + param;
+        }
+
+        /// <summary>What the game logged to the web debug log's FIREBASE channel.</summary>
+        private static string[] FirebaseLog()
+        {
+            return Player.Program.Web.Requests.Where(r => r.Path.EndsWith("web-debug/index.php") && r.Form["channel"] == "FIREBASE").Select(r => r.Form["contents"]).ToArray();
+        }
+
+        /// <summary>The bodies the client posted to the web API's operation.</summary>
+        private static JObject[] WebRequests(string operation)
+        {
+            return Player.Program.Web.Requests.Where(r => r.Path.EndsWith("api/" + operation)).Select(r => JObject.Parse(r.Body)).ToArray();
         }
 
         /// <summary>What the web API answers every request: the game tasks and more.</summary>
