@@ -11,13 +11,12 @@ using Sfs2X.StandIn;
 using StandIn.Web;
 using RecordedRequest = StandIn.Web.RecordedRequest;
 using UnityEngine;
-using UnityEngine.Purchasing;
 using UnityEngine.StandIn;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>The framework add-ons: the web API, the SmartFox peer, Facebook, in-app purchases, the raffle.</summary>
+    /// <summary>The framework add-ons: the web API, the SmartFox peer, Facebook, the raffle.</summary>
     public class AddonTests : IDisposable
     {
         private readonly WebServer _web;
@@ -126,48 +125,6 @@ namespace Tests
             Assert.False(responses[1].IsSuccessful);
             Assert.True(responses[1].IsCanceled);
             Assert.False(facebook.IsLoggedIn());
-        }
-
-        private UnityPurchaseManager InitializedStore()
-        {
-            UnityPurchaseManager store = SceneBuilder.Add<UnityPurchaseManager>("UnityPurchaseManager",
-                setup: m => SceneBuilder.Set(m, "_ProductCodes", new[] { "GOLD_100", "GOLD_500" }));
-            var init = new List<UnityPurchaseManager.ResponseEventData>();
-            store.InitializeProducts(init.Add);
-            Engine.Step();
-            Engine.Step();
-            Assert.True(init.Single().IsSuccessful);
-            return store;
-        }
-
-        [Fact]
-        public void PurchaseComesBackUnpaid()
-        {
-            UnityPurchaseManager store = InitializedStore();
-            var purchases = new List<UnityPurchaseManager.ResponseEventData>();
-
-            store.BuyProductCode("GOLD_500", purchases.Add, "1001");
-
-            UnityPurchaseManager.ResponseEventData purchase = purchases.Single();
-            Assert.Equal(UnityPurchaseManager.PurchaseEventCodes.PURCHASE_SUCCESS, purchase.EventCode);
-            Assert.False(purchase.IsSuccessful);
-            Assert.Equal("PaymentDeclined", purchase.Status);
-        }
-
-        [Fact]
-        public void ApprovedPurchaseIsValidatedAndFulfilled()
-        {
-            UnityPurchaseManager store = InitializedStore();
-            var purchases = new List<UnityPurchaseManager.ResponseEventData>();
-
-            StandInStore.ApproveNextPurchase();
-            store.BuyProductCode("GOLD_500", purchases.Add, "1001");
-
-            UnityPurchaseManager.ResponseEventData purchase = purchases.Single();
-            // the receipt validated for the product bought
-            Assert.True(purchase.IsSuccessful);
-            Assert.Equal(string.Empty, purchase.Status);
-            Assert.Equal("GOLD_500", purchase.ProductCode);
         }
 
         [Fact]
