@@ -148,8 +148,6 @@ namespace Player
             table["AppFramework._OverrideAppVersion"] = c => "2.0.5";
             // the developer's override-cards switch: practice deals P1 LocalServer's override hand
             table["AppFramework._OverrideCards"] = c => Environment.GetEnvironmentVariable("PLAYER_OVERRIDE_CARDS") == "1";
-            // the language the build is set to (LocalizationManager.LanguageCodes: US, PH, ES)
-            table["AppSettingsManager._Locale"] = c => Enum.Parse<LocalizationManager.LanguageCodes>(Environment.GetEnvironmentVariable("PLAYER_LOCALE") ?? "US");
             table["ConnectivityManager._PrimaryURI"] = c => webUrl + "web-tools/loadbalancer.php";
             table["ConnectivityManager._SecondaryURI"] = c => webUrl + "web-tools/loadbalancer.php";
             table["ConnectivityManager._GeoLocatorURI"] = c => webUrl + "web-tools/geolocator.php";

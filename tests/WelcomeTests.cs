@@ -233,22 +233,6 @@ namespace Tests
             }
         }
 
-        [Fact]
-        public void TheLanguageTheBuildIsSetToChangesTheTexts()
-        {
-            Environment.SetEnvironmentVariable("PLAYER_LOCALE", "PH");
-            try
-            {
-                Player.Program.Start();
-                Do("web web-tools/loadbalancer.php SERVER_DOWN", "wait 10");
-                Assert.Contains("STATUS/StatusText: \"Inaayos ang server.\nPakisubukang muli mamaya, o maglaro muna offline.\"", Shown());
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("PLAYER_LOCALE", null);
-            }
-        }
-
         #endregion
 
         #region Helpers
