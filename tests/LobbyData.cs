@@ -8,8 +8,8 @@ namespace Tests
     /// league (buy-in 41); DGJ jackpots; DLA a Lucky Aces winner; DGT; DLB leaderboards. User data: DUP guest 5001
     /// "Juan", level 5, 50,000 chips, 500 gold, member 101, tong jar 3,000; DUI; DUO order 71; DUB daily ready, free
     /// chips in 1 minute, mega 1 of 4, chest ready (x4); DUA; DUN level up, order complete, VIP upgrade, promo code,
-    /// refund, jackpot winner, biggest pot; DUM a mail and a gift from buddy 5002 "Pedro" (DUF); DUQ; DUG a saved basic
-    /// game; DUV.
+    /// refund, jackpot winner, biggest pot, gift card; DUM a mail and a gift from buddy 5002 "Pedro" (DUF); DUQ; DUG a
+    /// saved basic game; DUV.
     /// </summary>
     public static class LobbyData
     {
@@ -107,7 +107,8 @@ namespace Tests
             { "NUI": 104, "NNC": 10, "NGI": 28, "NRI": 1, "NEI": "", "NDE": "", "NND": "2025-06-01 11:03:00" },
             { "NUI": 105, "NNC": 10, "NGI": 35, "NRI": 15, "NEI": "", "NDE": "", "NND": "2025-06-01 11:04:00" },
             { "NUI": 106, "NNC": 10, "NGI": 30, "NRI": 61, "NEI": "", "NDE": "", "NND": "2025-06-01 11:05:00" },
-            { "NUI": 107, "NNC": 10, "NGI": 21, "NRI": 0, "NEI": "", "NDE": "", "NND": "2025-06-01 11:06:00" }
+            { "NUI": 107, "NNC": 10, "NGI": 21, "NRI": 0, "NEI": "", "NDE": "", "NND": "2025-06-01 11:06:00" },
+            { "NUI": 108, "NNC": 10, "NGI": 29, "NRI": 1, "NEI": "", "NDE": "", "NND": "2025-06-01 11:07:00" }
           ],
           "DUM": [
             { "MUI": 111, "MSI": 5002, "MMT": 1, "MID": 0, "MRI": 0, "MSU": "Hello", "MCO": "Let's play a battle!", "MSD": "2025-06-01 10:00:00" },

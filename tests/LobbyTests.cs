@@ -57,10 +57,11 @@ namespace Tests
             Expect("VOUCHER_REDEEM", "COLLECT", "Title: \"Item Refund\"", "Content: \"15 gold\"");
             Expect("JACKPOT_WINNER", "COLLECT", "JackpotName1: \"Lucky Aces\"", "Content: \"100,000 Chips\"");
             Expect("NEW_RECORD", "OK", "Content: \"Biggest Pot Won\"");
+            Expect("VOUCHER_REDEEM", "COLLECT", "Title: \"Gift Card Chips\"", "Content: \"5,000 chips\"");
             Assert.Equal(81, GameServer.LastRequest("OPD", "GPB").Params.GetInt("BUI"));
-            Assert.Equal(Enumerable.Range(101, 7), GameServer.Requests.Where(r => r.OpCode == "GPN").Select(r => r.Params.GetInt("NUI")));
+            Assert.Equal(Enumerable.Range(101, 8), GameServer.Requests.Where(r => r.OpCode == "GPN").Select(r => r.Params.GetInt("NUI")));
             string lobby = Shown();
-            Assert.Contains("LobbyScreen/GameUnits/TextValue: \"161,000\"", lobby);
+            Assert.Contains("LobbyScreen/GameUnits/TextValue: \"166,000\"", lobby);
             Assert.Contains("LobbyScreen/GameCurrency/TextValue: \"315\"", lobby);
             Assert.Contains("LobbyScreen/VipClub/Title: \"Bronze VIP\"", lobby);
         }

@@ -2941,7 +2941,7 @@ public class NotificationManager : MonoSingletonBase<NotificationManager>
 		}
 		VoucherRedeemPopup.PopupParams popupParams = new VoucherRedeemPopup.PopupParams {
 			Title = voucherTitle,
-			Content = (!isPromo || hasCoins) ? voucherCoins.ToString ("N0") + " gold" : voucherChips.ToString ("N0") + " chips",
+			Content = (isPromo ? hasCoins : !hasChips) ? voucherCoins.ToString ("N0") + " gold" : voucherChips.ToString ("N0") + " chips",
 			IsPromo = isPromo || hasChips,
 			ButtonLabel1 = _localizationManager.GetLocalizedString ("BTN_COLLECT"),
 			Data = notificationId.ToString ()
