@@ -110,16 +110,22 @@ namespace Tests
         [Fact]
         public void EmailSignUpThenSignInLogsInToTheServerAsFirebase()
         {
-            Do(Up, "wait 10");
+            Do(Up, Tasks(), "wait 10");
             Do(Credentials("SIGNUP", "ann@example.com", "secret1"));
             Do(Credentials("SIGNIN", "ann@example.com", "secret1"));
-            Do("type DISPLAY_NAME/DisplayName Ann", "call DISPLAY_NAME OnPopupAction UPDATE", "wait 3");
+            Assert.Contains("ALERT/Content: \"You are almost there! Please confirm the email verification sent to your inbox.", Shown());
+            Assert.Empty(GameServer.Logins);
+
+            // the user opens the link in the verification e-mail and signs in again
+            Do("call ALERT OnPopupAction OK", "firebase verify ann@example.com");
+            Do(Credentials("SIGNIN", "ann@example.com", "secret1"));
+            Do("type DISPLAY_NAME/DisplayName Ann", "call DISPLAY_NAME OnPopupAction UPDATE", "wait 3", "server GLD " + LobbyData(), "wait 8");
 
             RecordedLogin login = GameServer.Logins.Single();
             Assert.Equal((byte)SmartFoxPeerBase.LoginTypes.FIREBASE, login.Params.GetByte("LLT"));
             Assert.Equal("Ann", login.Params.GetUtfString("LFN"));
             Assert.Equal("ann@example.com", login.Params.GetUtfString("LEM"));
-            Assert.NotNull(GameServer.LastRequest("OPD", "GLD"));
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<LobbyScreen>());
         }
 
         [Fact]

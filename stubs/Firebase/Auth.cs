@@ -1,5 +1,6 @@
 // Stand-in for Firebase Authentication (Firebase.Auth) with e-mail and password: accounts created through it are kept
-// in memory for the run; signing in checks the password. There is no other sign-in provider.
+// in memory for the run; signing in checks the password. An account's e-mail is unverified until the run opens the
+// link of a verification e-mail sent to it (OpenVerificationLink). There is no other sign-in provider.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -50,12 +51,16 @@ namespace Firebase.Auth
 
         public string DisplayName { get; private set; }
 
+        public bool IsEmailVerified { get; internal set; }
+
         public string ProviderId
         {
             get { return "password"; }
         }
 
         internal string Password { get; private set; }
+
+        internal bool IsVerificationSent { get; private set; }
 
         /// <summary>A new ID token each time one is asked for.</summary>
         public Task<string> TokenAsync(bool forceRefresh)
@@ -70,6 +75,13 @@ namespace Firebase.Auth
             {
                 DisplayName = profile.DisplayName;
             }
+            return Task.CompletedTask;
+        }
+
+        /// <summary>Records the verification e-mail; its link is opened only by the run.</summary>
+        public Task SendEmailVerificationAsync()
+        {
+            IsVerificationSent = true;
             return Task.CompletedTask;
         }
 
@@ -130,6 +142,17 @@ namespace Firebase.Auth
         public static void ResetStandIn()
         {
             _defaultInstance = new FirebaseAuth();
+        }
+
+        /// <summary>Stand-in only: the user opens the link of the verification e-mail sent to this address.</summary>
+        public static void OpenVerificationLink(string email)
+        {
+            FirebaseUser user;
+            if (!_defaultInstance._accounts.TryGetValue(email, out user) || !user.IsVerificationSent)
+            {
+                throw new InvalidOperationException("No verification e-mail was sent to " + email + ".");
+            }
+            user.IsEmailVerified = true;
         }
 
         private static Task<FirebaseUser> Fail(AuthError error, string message)

@@ -79,7 +79,8 @@ namespace JalraNix.Addons
         }
 
         /// <summary>
-        /// Signs in; a signed-in user is reloaded and reported as RELOADED_PROFILE with the profile in RawJson.
+        /// Signs in; an unverified user is sent the verification e-mail (SENT_EMAIL_VERIFY), signed out and reported as
+        /// SIGNIN_EMAIL; a verified one is reloaded and reported as RELOADED_PROFILE with the profile in RawJson.
         /// </summary>
         public void SigninWithEmail(string email, string password, UnityAction<FirebaseResponseData> onAuthEvent)
         {
@@ -139,6 +140,17 @@ namespace JalraNix.Addons
             {
                 TraceLog("Sign In: " + email + " FAILED " + GetErrorMessage(task));
                 RaiseAuthEvent(onAuthEvent, FirebaseEventCodes.SIGNIN_EMAIL, false, string.Empty);
+            }
+            else if (!task.Result.IsEmailVerified)
+            {
+                Task verifyTask = task.Result.SendEmailVerificationAsync();
+                yield return new WaitUntil(() => verifyTask.IsCompleted);
+                SignOut();
+
+                bool isSent = !(verifyTask.IsFaulted || verifyTask.IsCanceled);
+                TraceLog("Email Verification: " + email + (isSent ? " SENT" : " FAILED " + GetErrorMessage(verifyTask)));
+                RaiseAuthEvent(onAuthEvent, FirebaseEventCodes.SENT_EMAIL_VERIFY, isSent, string.Empty);
+                RaiseAuthEvent(onAuthEvent, FirebaseEventCodes.SIGNIN_EMAIL, true, string.Empty);
             }
             else
             {
