@@ -22,7 +22,7 @@ namespace Player
     ///   wait SECONDS | call OBJECT METHOD [ARGS] | type OBJECT TEXT | server CMD JSON | server requests |
     ///   server drop | server chat NAME TEXT | server buddies NAME[:off] ... | server online|offline NAME |
     ///   server buddymessage NAME JSON | server messages | web PATH ANSWER | web requests | firebase push JSON |
-    ///   firebase link URL | show | quit
+    ///   firebase link URL | firebase verify EMAIL | show | quit
     /// With no input it runs AppFramework to the welcome screen and shows it.
     /// </summary>
     public static class Program
@@ -211,6 +211,10 @@ namespace Player
                 case "link":
                     // firebase link URL: the app is opened through a link
                     DynamicLinks.Deliver(new Uri(value));
+                    break;
+                case "verify":
+                    // firebase verify EMAIL: the user opens the link of the verification e-mail sent to that address
+                    global::Firebase.Auth.FirebaseAuth.OpenVerificationLink(value);
                     break;
                 default:
                     throw new ArgumentException("unknown firebase command " + what);
