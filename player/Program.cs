@@ -18,7 +18,7 @@ namespace Player
     /// clock while it reads commands from standard input, one a line:
     ///   wait SECONDS | call OBJECT METHOD [ARGS] | type OBJECT TEXT | server CMD JSON | server requests |
     ///   server drop | server chat NAME TEXT | server buddies NAME[:off] ... | server online|offline NAME |
-    ///   server buddymessage NAME JSON | web PATH ANSWER | show | quit
+    ///   server buddymessage NAME JSON | web PATH ANSWER | facebook WHAT ANSWER | show | quit
     /// With no input it runs AppFramework to the welcome screen and shows it.
     /// </summary>
     public static class Program
@@ -85,6 +85,9 @@ namespace Player
                         break;
                     case "web":
                         Web.SetAnswer(words[1], words.Length > 2 ? words[2] : string.Empty);
+                        break;
+                    case "facebook":
+                        Facebook.Unity.FB.SetAnswer(words[1], words.Length > 2 ? words[2] : string.Empty);
                         break;
                     case "show":
                         Show(output);

@@ -156,6 +156,8 @@ namespace Player
             table["TongitsWarsApiManager._WebServerURI"] = c => webUrl + "api/";
             table["SimpleRaffle._WebServerURL"] = c => webUrl + "simple-raffle/index.php";
             table["WebDebug._WebDebugURI"] = c => webUrl + "web-debug/index.php";
+            // the game's Facebook page: the page-like check asks Graph for /me/likes/tongitswars
+            table["FacebookManager._FacebookAppPageId"] = c => "tongitswars";
             table["UnityPurchaseManager._ProductCodes"] = c => new[] { "gold100", "gold500" };
             table["LocalizationManager._ContentFile"] = c => new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Localization.xml"))) { name = "Localization" };
 

@@ -35,7 +35,7 @@ namespace Facebook.Unity
     }
 
     /// <summary>
-    /// One answer: either cancelled by the user or failed with an error, with the raw JSON Facebook sends for it.
+    /// One answer: the raw JSON the run gave, or cancelled by the user, or failed with an error.
     /// </summary>
     internal class FacebookResult : ILoginResult, IGraphResult, IShareResult, IAppRequestResult, IPayResult
     {
@@ -47,9 +47,11 @@ namespace Facebook.Unity
 
         public bool Cancelled { get; private set; }
 
-        public Texture2D Texture
+        public Texture2D Texture { get; private set; }
+
+        public static FacebookResult Succeed(string raw, Texture2D texture = null)
         {
-            get { return null; }
+            return new FacebookResult { RawResult = raw, Texture = texture };
         }
 
         public static FacebookResult Cancel()
