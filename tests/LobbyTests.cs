@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Newtonsoft.Json;
@@ -212,6 +213,39 @@ namespace Tests
         }
 
         [Fact]
+        public void SignedInWithFacebookBuddiesTakeProfileMessageAndGiftAndInvitesAndAShareGoThroughFacebook()
+        {
+            var log = new List<string>();
+            Action<LogType, string> note = (type, text) => log.Add(text);
+            Debug.OnLog += note;
+            try
+            {
+                EnterLobby(data => { data.Remove("DUN"); data["DUP"]["LLT"] = "FACEBOOK"; data["DUP"]["FUN"] = "1001"; }, quiet: false, signIn: WelcomeTests.FacebookSignIn);
+                Do("facebook share {\"postId\":\"1001_77\"}", "call BONUS OnPopupAction SHARE", "wait 3");
+                Assert.Contains("AppFramework : Posted:1001_77", log);
+            }
+            finally
+            {
+                Debug.OnLog -= note;
+            }
+
+            Do("server buddies 5002:off", "wait 1", "call LobbyScreen OnLobbyAction USER_BUDDIES", "wait 1");
+            Shows("BUDDY(Clone)/", "Chips: \"70,000\"", "BuddyAvatar/PlayerName: \"Pedro\"");
+            Assert.False(UnityEngine.Object.FindObjectOfType<BuddyEntry>().transform.Find("AvatarGlow").gameObject.activeSelf);
+            Do("call BUDDY(Clone) OnBuddyAction VIEW_PROFILE", "wait 1");
+            Assert.Equal("5002", GameServer.LastRequest("OPD", "GUD").Params.GetUtfString("FAI"));
+            Do("call BUDDY(Clone) OnBuddyAction SEND_MESSAGE", "type SendMessageScreen/MessageInput Hi Pedro", "call SendMessageScreen OnSendMessage", "wait 1");
+            Assert.Equal("{\"OPC\":\"GSM\",\"MMT\":1,\"MSI\":5002,\"MRI\":0,\"MCO\":\"Hi Pedro\"}", GameServer.LastRequest("OPD", "GSM").Params.ToJson());
+            Do("call BUDDY(Clone) OnBuddyAction SEND_GIFT", "call SendGiftScreen OnSendGift", "wait 1");
+            Assert.Equal(5002, GameServer.LastRequest("OPD", "GSM").Params.GetInt("MSI"));
+            Assert.Equal(2, GameServer.LastRequest("OPD", "GSM").Params.GetInt("MMT"));
+
+            Do("facebook request {\"request\":\"42\",\"to\":[\"2002\",\"2003\"]}", "call BuddiesScreen OnBuddyAction ADD_BUDDY", "call BuddiesScreen OnBuddyAction INVITE_BUDDY", "wait 1");
+            Assert.Equal(new[] { "[{\"FUN\":\"2002\"},{\"FUN\":\"2003\"}]", "[{\"FUN\":\"2002\"},{\"FUN\":\"2003\"}]" },
+                GameServer.Requests.Where(r => r.OpCode == "GSI").Select(r => r.Params.GetSFSArray("DUV").ToJson()));
+        }
+
+        [Fact]
         public void TournamentShowsTheLeagueThenJoinsPaysAndPlaysATournamentTable()
         {
             EnterLobby();
@@ -333,14 +367,14 @@ namespace Tests
         #region Helpers
 
         /// <summary>
-        /// Signs in as a guest and answers the lobby data. Quiet: without notifications and with the daily bonus not due
-        /// (the other bonuses show no popup).
+        /// Signs in as a guest (or by the sign-in given) and answers the lobby data. Quiet: without notifications and with
+        /// the daily bonus not due (the other bonuses show no popup).
         /// </summary>
-        private JObject EnterLobby(Action<JObject> change = null, bool quiet = true)
+        private JObject EnterLobby(Action<JObject> change = null, bool quiet = true, string[] signIn = null)
         {
             Api();
-            Do("web web-tools/loadbalancer.php SERVER_UP,127.0.0.1,127.0.0.1,127.0.0.1", "web web-tools/geolocator.php PH", "wait 5",
-                "call WelcomeScreen OnButtonAction PLAY_GUEST", "call CONFIRM OnPopupAction CONFIRM", "wait 3");
+            Do("web web-tools/loadbalancer.php SERVER_UP,127.0.0.1,127.0.0.1,127.0.0.1", "web web-tools/geolocator.php PH", "wait 5");
+            Do(signIn ?? new[] { "call WelcomeScreen OnButtonAction PLAY_GUEST", "call CONFIRM OnPopupAction CONFIRM", "wait 3" });
             JObject data = JObject.Parse(LobbyData.Json);
             if (quiet)
             {

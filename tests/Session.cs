@@ -30,6 +30,7 @@ namespace Tests
             Sfs2X.StandIn.GameServer.Reset();
             UnityEngine.Purchasing.StandInStore.Reset();
             Firebase.Auth.FirebaseAuth.ResetStandIn();
+            Facebook.Unity.FB.ResetStandIn();
             AudioListener.pause = false;
             AudioListener.volume = 1f;
             // the purchase manager keeps its store in statics

@@ -150,6 +150,31 @@ namespace Tests
             Assert.Contains("CONFIRM/ButtonCaption1: \"Play as Guest\"", Shown());
         }
 
+        [Fact]
+        public void FacebookSignInLogsInWithTheProfileAndFriendsSignsInAgainByItselfAndLogoutSignsOut()
+        {
+            WithPrefsFile(() =>
+            {
+                Do(Up, Tasks(), "wait 10");
+                Do(FacebookSignIn);
+                RecordedLogin login = GameServer.Logins.Single();
+                Assert.Equal("1001", login.UserName);
+                Assert.Equal((byte)SmartFoxPeerBase.LoginTypes.FACEBOOK, login.Params.GetByte("LLT"));
+                Assert.Equal("Ann Reyes ann@example.com", login.Params.GetUtfString("LFN") + " " + login.Params.GetUtfString("LLA") + " " + login.Params.GetUtfString("LEM"));
+                Assert.Equal("[{\"FUN\":\"2002\"},{\"FUN\":\"2003\"}]", GameServer.LastRequest("OPD", "GLD").Params.GetSFSArray("DUF").ToJson());
+                Do("server GLD " + LobbyData(), "wait 8");
+                Assert.Contains("LobbyScreen/GameUnits/TextValue: \"25,000\"", Shown());
+
+                // the restart: the prefs file keeps the linked account, Facebook its session
+                Player.Program.Start();
+                Do(Up, Tasks(), "wait 10");
+                Assert.Equal("1001", GameServer.Logins.Single().UserName);
+                Do("server GLD " + LobbyData(), "wait 8", "call LobbyScreen OnLobbyAction LOGOUT", "wait 1", "call CONFIRM OnPopupAction CONFIRM", "wait 6");
+                Assert.False(Facebook.Unity.FB.IsLoggedIn);
+                AssertButtons(Shown(), "LoginButton", "PlayGuestButton", "PlayOfflineButton");
+            });
+        }
+
         #endregion
 
         #region Offline, logout, connection lost, exit
@@ -206,11 +231,8 @@ namespace Tests
         [Fact]
         public void SoundAndConsentChoicesAreKeptAcrossARestart()
         {
-            string prefs = Path.Combine(Path.GetTempPath(), "welcome-prefs-" + Guid.NewGuid() + ".json");
-            Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_FILE", prefs);
-            try
+            WithPrefsFile(() =>
             {
-                Player.Program.Start();
                 PlayerPrefs.SetInt("TW-TutorialId", 0);
                 OpenSettingsInTheOfflineLobby(Tasks());
                 Do("call APP_SETTINGS/SoundFX set_isOn false", "call APP_SETTINGS OnPopupAction TOGGLE_SFX",
@@ -226,11 +248,7 @@ namespace Tests
                 Assert.Contains("APP_SETTINGS/GDPR: toggle on", shown);
                 Assert.Contains("APP_SETTINGS/ProfileData: toggle off", shown);
                 Assert.True(AudioListener.pause);
-            }
-            finally
-            {
-                File.Delete(prefs);
-            }
+            });
         }
 
         [Fact]
@@ -253,6 +271,22 @@ namespace Tests
 
         #region Helpers
 
+        /// <summary>Starts the app with its PlayerPrefs in a file, kept across restarts (Player.Program.Start) until the run ends.</summary>
+        private static void WithPrefsFile(Action run)
+        {
+            string prefs = Path.Combine(Path.GetTempPath(), "welcome-prefs-" + Guid.NewGuid() + ".json");
+            Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_FILE", prefs);
+            try
+            {
+                Player.Program.Start();
+                run();
+            }
+            finally
+            {
+                File.Delete(prefs);
+            }
+        }
+
         private void OpenSettingsInTheOfflineLobby(string tasksAnswer)
         {
             Do(tasksAnswer, "wait 10", "call WelcomeScreen OnButtonAction PLAY_OFFLINE", "wait 8", "call LobbyScreen OnLobbyAction APP_SETTINGS", "wait 2");
@@ -272,6 +306,15 @@ namespace Tests
             return "web api/tw-op {\"GameTasks\":[{\"TaskId\":\"1\",\"TaskCode\":\"TUTORIAL\"},{\"TaskId\":\"2\",\"TaskCode\":\"GDPR\"},"
                 + "{\"TaskId\":\"3\",\"TaskCode\":\"PROFILE_DATA\"}],\"UserTasks\":[{\"TaskId\":\"1\",\"TierStatus\":\"1\"}" + done + "]}";
         }
+
+        /// <summary>Facebook's answers for Ann (id 1001) and her two friends; then the sign-in popup's Facebook button.</summary>
+        internal static readonly string[] FacebookSignIn =
+        {
+            "facebook login {\"user_id\":\"1001\",\"access_token\":\"token-1001\",\"permissions\":[\"public_profile\",\"email\",\"user_friends\"]}",
+            "facebook /me {\"id\":\"1001\",\"first_name\":\"Ann\",\"last_name\":\"Reyes\",\"email\":\"ann@example.com\"}",
+            "facebook /me/friends {\"data\":[{\"id\":\"2002\",\"name\":\"Ben\"},{\"id\":\"2003\",\"name\":\"Cora\"}]}",
+            "call WelcomeScreen OnButtonAction LOGIN", "wait 1", "call LOGIN OnPopupAction SIGNIN_FACEBOOK", "wait 3"
+        };
 
         private static string[] Credentials(string action, string email, string password)
         {
