@@ -220,20 +220,18 @@ namespace Player
             };
 
             // a bubble text hides (back to its pool) when its fade ends
-            table["TweenAlphaTextPro._OnTweenComplete"] = c =>
-            {
-                var unityEvent = new UnityEngine.Events.UnityEvent();
-                BubbleText bubble = c.transform.parent.GetComponent<BubbleText>();
-                if (bubble != null)
-                {
-                    unityEvent.AddPersistentListener(bubble, "OnTweenComplete");
-                }
-                return unityEvent;
-            };
+            table["TweenAlphaTextPro._OnTweenComplete"] = c => Listener(c.transform.parent.GetComponent<BubbleText>(), "OnTweenComplete");
 
-            // the free chips countdown on the freebies screen tells the lobby when the offer is ready
-            table["TimeRemaining._OnTimerComplete"] = c => c.transform.parent.GetComponent<FreebiesScreen>() == null ? new UnityEngine.Events.UnityEvent()
+            // the free chips countdown on the freebies screen tells the lobby when the offer is ready; a bonus timer's countdown
+            // tells its bonus timer
+            table["TimeRemaining._OnTimerComplete"] = c => c.transform.parent.GetComponent<FreebiesScreen>() == null
+                ? Listener(c.transform.parent.GetComponent<BonusTimer>(), "OnTimerComplete")
                 : Event(() => UnityEngine.Object.FindObjectOfType<LobbyScreen>().OnLobbyAction("FREE_CHIPS_READY"));
+
+            // the raffle screen's own timer (not the lobby's free chips timer): when it is ready the raffle screen closes and
+            // the lobby loads the raffle again
+            table["RaffleScreen._RaffleTimer"] = c => SceneBuilder.FilledChild(c, "RaffleTimer", typeof(BonusTimer)).GetComponent<BonusTimer>();
+            table["BonusTimer._OnBonusReady"] = c => Listener(c.transform.parent.GetComponent<RaffleScreen>(), "OnTimerComplete");
 
             // P1's avatar on the table warns as its turn timer runs down and tells the table when it runs out
             table["PlayerAvatar._EnableWarningSounds"] = c => c.transform.parent.name == "P1HandPanel";
@@ -419,6 +417,20 @@ namespace Player
         {
             var unityEvent = new UnityEngine.Events.UnityEvent();
             unityEvent.AddListener(action);
+            return unityEvent;
+        }
+
+        /// <summary>
+        /// An event wired in the inspector to the target's method (none without a target): Instantiate carries it to
+        /// the clone's own object.
+        /// </summary>
+        private static UnityEngine.Events.UnityEvent Listener(Component target, string method)
+        {
+            var unityEvent = new UnityEngine.Events.UnityEvent();
+            if (target != null)
+            {
+                unityEvent.AddPersistentListener(target, method);
+            }
             return unityEvent;
         }
 

@@ -143,12 +143,13 @@ namespace Tests
         [Fact]
         public void RaffleShowsPrizeTicketsTimerAndWinnersAndAVideoEarnsATicket()
         {
-            Do("web simple-raffle/index.php " + """
+            string raffle = """
                 {"RaffleGames":[{"RaffleId":1,"Name":"Daily Raffle","Prize":100000,"VipMultiplier":3,"Thumbnail":"1","RemainingSecs":3600,"MaxTotalEntry":5,"Units":"CHP"},
                 {"RaffleId":2,"Name":"Weekly Raffle","Prize":500,"VipMultiplier":3,"Thumbnail":"1","RemainingSecs":86400,"MaxTotalEntry":5,"Units":"GOL"}],
                 "RaffleWinners":[{"RaffleId":1,"WinnerId":7,"DateId":20250531,"Status":1,"AcctId":"5003","Name":"Maria","Prize":100000}],
                 "RaffleUserEntries":[{"RaffleId":1,"Status":2}]}
-                """.ReplaceLineEndings(""));
+                """.ReplaceLineEndings("");
+            Do("web simple-raffle/index.php " + raffle);
             EnterLobby(data => data["DUP"]["LLT"] = "EMAIL");
             Do("call LobbyScreen OnLobbyAction RIPA_RAFFLE", "wait 1");
             Shows("RaffleScreen/", "RaffleTitle1: \"Daily Raffle\"", "Prize: \"100,000\"", "Tickets: \"2\"");
@@ -160,6 +161,14 @@ namespace Tests
             Expect("CONFIRM", "CONFIRM", "Title: \"Get Raffle Ticket\"");
             Assert.Equal("1", Player.Program.Web.Requests.Last(r => r.Form.ContainsKey("ri")).Form["ri"]);
             Shows("RaffleScreen/", "Tickets: \"3\"", "CollectTicketMultiplier: \"1 Raffle Ticket\"");
+
+            // a winner's profile comes from the server; the raffle's timer (the screen sets it, doesn't start it) runs out:
+            // the raffle screen closes and the raffle is loaded again
+            Do("call RAFFLE_PRIZE1(Clone) OnPrizeWinnerAction VIEW_PROFILE", "wait 1");
+            Assert.Equal("5003", GameServer.LastRequest("OPD", "GUD").Params.GetUtfString("FAI"));
+            Do("web simple-raffle/index.php " + raffle, "call RaffleTimer/TimeRemaining SetTimer 1 true", "wait 3");
+            Assert.DoesNotContain("LobbyScreen/RaffleScreen/", Shown());
+            Assert.True(Player.Program.Web.Requests.Last(r => r.Path.EndsWith("simple-raffle/index.php")).Form.ContainsKey("un"));
         }
 
         [Fact]

@@ -1390,6 +1390,9 @@ public class LobbyScreen : GameManagerBase
             case RaffleScreen.Actions.TIMER_COMPLETE:
                 UpdateRaffleWidget();
                 break;
+            case RaffleScreen.Actions.VIEW_PROFILE:
+                _notificationManager.FetchProfile(PlayerProfilePopup.ProfilePages.MAIN, responseData.Data, null, null);
+                break;
         }
     }
 
