@@ -95,7 +95,7 @@ namespace Player
         private static readonly Dictionary<string, int> TabFields = new Dictionary<string, int>
         {
             { "InAppShopPopup._TabButtons", 3 }, { "UserInboxScreen._TabButtons", 3 }, { "RaffleScreen._TabButtons", 2 },
-            { "BuddiesScreen._TabButtons", 3 }, { "LeaderboardScreen._TabButtons", 3 }
+            { "BuddiesScreen._TabButtons", 3 }, { "LeaderboardScreen._TabButtons", 3 }, { "MegaJackpotScreen._TabButtons", 2 }
         };
 
         /// <summary>The leaderboard's pools: a league and a column ("WORLD_RANK", ...).</summary>
@@ -190,6 +190,9 @@ namespace Player
             // a tweened number shows on its tweener's text
             table["AnimatedTextPro._TextTweener"] = c => Driven(SceneBuilder.FilledChild(c, "TextValue", typeof(TweenValueTextPro)).GetComponent<TweenValueTextPro>());
             table["AnimatedTextPro._TextValue"] = c => SceneBuilder.Get<TweenValueTextPro>(c, "_TextTweener").GetComponent<TMPro.TextMeshProUGUI>();
+            // its tween's end ends the animated text's update (its sound and icon stop); the hitter spin's won chips then end the spin
+            table["TweenValueTextPro._OnTweenComplete"] = c => Listener(c.transform.parent.GetComponent<AnimatedTextPro>(), "OnTweenComplete");
+            table["AnimatedTextPro._OnTweenComplete"] = c => Listener(c.transform.parent?.GetComponent<HitterSpinScreen>(), "OnUpdateChipsComplete");
 
             // the lobby's game creation: a chip selector for each of the 15 bet chips, and its buttons' events
             table["CreateGameScreen._ChipSelectors"] = c => Enumerable.Range(1, 15)
@@ -210,6 +213,15 @@ namespace Player
                 .Select(i => SceneBuilder.FilledChild(c, "Slot " + i, typeof(TMPro.TextMeshProUGUI), typeof(TweenScaleUI)).GetComponent<TMPro.TextMeshProUGUI>());
             table["SpinWheel._TextScaleTweeners"] = c => SceneBuilder.Get<TMPro.TextMeshProUGUI[]>(c, "_TextMultipliers")
                 .Select(slot => Driven(slot.GetComponent<TweenScaleUI>()));
+
+            // the sidekick screen's advisers on its selection box, as the code picks them (1-2 for sidekick1, 3-4 for sidekick2,
+            // 5-7 for sidekick3)
+            table["SidekickScreen._SidekickProfiles"] = c =>
+            {
+                GameObject selection = SceneBuilder.Child(c.transform, "SelectionBox");
+                SceneBuilder.Set(c, "_SelectionBox", selection);
+                return Enumerable.Range(1, 7).Select(i => Adviser(SceneBuilder.Child(selection.transform, "Sidekick " + i)));
+            };
 
             // the tournament screen's league list: choosing a league shows its details
             table["TournamentScreen._DropSelectedLeague"] = c =>
@@ -357,6 +369,17 @@ namespace Player
             Dropdown dropdown = go.GetComponent<Dropdown>();
             dropdown.options = options.Select(text => new Dropdown.OptionData(text)).ToList();
             return dropdown;
+        }
+
+        /// <summary>A sidekick's profile: the texts and image its product shows on, and its advice on a fight and a challenge.</summary>
+        private static object Adviser(GameObject sidekick)
+        {
+            Func<string, Type, Component> part = (name, type) => SceneBuilder.Child(sidekick.transform, name, type).GetComponent(type);
+            Type text = typeof(TMPro.TextMeshProUGUI);
+            return SceneBuilder.Entry(Nested(typeof(SidekickScreen), "SidekickProfile"), "Name", part("Name", text), "Alias", part("Alias", text),
+                "Accuracy", part("Accuracy", text), "Price", part("Price", text), "Avatar", part("Avatar", typeof(Image)),
+                "PositiveFight", "Fight! Your hand has the lowest value.", "NegativeFight", "Don't fight, a lower hand may beat yours.",
+                "PositiveChallenge", "Challenge! Your hand can beat the fighter's.", "NegativeChallenge", "Fold, the fighter's hand may be lower.");
         }
 
         /// <summary>An object with the size its rectangle has in the scene's layout.</summary>

@@ -110,7 +110,13 @@ namespace Tests
         [Fact]
         public void BasicGameRelaysItsLocalActionsInSequenceAsTheServerAcknowledges()
         {
-            SignIn();
+            // the Lucky Aces winner is Maria (5003)
+            SignIn(data =>
+            {
+                Quiet(data);
+                data["DLA"][0]["JAI"] = "5003";
+                data["DLA"][0]["JWN"] = "Maria";
+            });
             Do("call LobbyScreen OnLobbyAction SELECT_SINGLEPLAYER", "wait 1", "call SELECT_GAME OnPopupAction CREATE", "wait 1",
                 "call CreateGameScreen OnCreateClick", "wait 3");
             string settings = GameServer.LastRequest("OPG", "GCG").Params.GetUtfString("GGS");
@@ -124,6 +130,12 @@ namespace Tests
             Do("wait 8");
             Assert.Equal(new[] { "1 2 3 4", "5" }, Relayed("OPG"));
             Assert.Contains("P2HandPanel/PlayerAvatar/PlayerName: \"Adolfo\"", Shown());
+
+            // the table's jackpot opens its winners; a winner's profile comes from the server
+            Do("call TableController OnTouchPanel MEGA_JACKPOT1", "wait 1");
+            Assert.Contains("JACKPOT1_WINNER(Clone)/PlayerAvatar/PlayerName: \"Maria\"", Shown());
+            Do("call JACKPOT1_WINNER(Clone) OnJackpotWinnerAction VIEW_PROFILE", "wait 1");
+            Assert.Equal("5003", GameServer.LastRequest("OPD", "GUD").Params.GetUtfString("FAI"));
         }
 
         [Fact]
@@ -215,6 +227,55 @@ namespace Tests
             Assert.Equal(new[] { "GBY", "GBK 0", "GBK 2", "GBK 3", "GBK 4", "GBD" }, GameServer.Requests.Where(r => r.Command == "OBG")
                 .Select(r => (r.OpCode + " " + (r.Params.ContainsKey("GBT") ? r.Params.GetInt("GBT").ToString() : "")).Trim()).Skip(1).Take(6));
             Assert.Equal("GBL", GameServer.Requests.Last(r => r.Command == "OBG").OpCode);
+        }
+
+        [Fact]
+        public void AnEnemyFightInABattleOffersTheSidekicksAdvice()
+        {
+            SignIn(data =>
+            {
+                Vip(data);
+                Product(data, 61, "sidekick1", 90);
+            });
+            // anyone can challenge (challenge mode 72): the fight popup offers a sidekick
+            string settings = CreateFriendsBattle();
+            settings = settings.Substring(0, 14) + "48" + settings.Substring(16);
+            SeatFriends(settings);
+            Answer("GBA", new { OPR = 5000, GBT = 3, DGX = new[] { Action(1, 1), Action(2, 2), Action(3, 3, deck: true), Action(4, 6), Action(5, 16, 2) } });
+            Do("wait 8");
+            Assert.Contains("ENEMY_FIGHT_SK/ButtonCaption3: \"Sidekick\"", Shown());
+            Do("call ENEMY_FIGHT_SK OnPopupAction SIDEKICK", "wait 1", "call SidekickScreen OnConsultClick 1", "wait 1");
+            Answer("GPO", new { OPR = 5000, PPI = 61 });
+            Do("wait 1");
+            Assert.Contains("SidekickScreen/SidekickMessage: \"Fold, the fighter's hand may be lower.\"", Shown());
+        }
+
+        [Fact]
+        public void ATwoHitsWinInABattleSpinsTheHitterSpinThenAsksForTheNextRound()
+        {
+            JObject lobby = SignIn(data =>
+            {
+                Vip(data);
+                ((JArray)data["DGB"]).Add(JObject.FromObject(new { BBI = 16, BBU = 1000, BBC = 0, BIV = 1, BIU = 2, BBN = "Hitter Spin", BSD = "2025-01-01 00:00:00" }));
+                Product(data, 71, "normalhitterspin1");
+                Product(data, 72, "specialhitterspin1");
+                Product(data, 73, "freehitterspin");
+            });
+            string settings = CreateFriendsBattle();
+            JObject[] seats = SeatFriends(settings);
+
+            // P1 wins with two hits; the end brings the hitter spin bonus (status 2: the wheel stops on its second slot, x2)
+            JObject ended = Table(settings, 70, Dealt(), seats);
+            ended["GTS"] = Hex(0, 0, 0, 0, 70, 0, 1, 1, 1, 1, 0, 0, 1, 0, 0, 0);
+            JObject[] spin = { JObject.FromObject(new { BUI = 86, BBD = "2025-06-01 00:00:00", BSV = "2025-06-01 12:00:00", BBI = 16, BBU = 1000, BBC = 0, BBS = 2 }) };
+            Answer("GEG", new { OPR = 5000, GBT = 4, DGS = ended, DUP = lobby["DUP"], DUB = spin });
+            Do("wait 6");
+            Answer("GBD", new { OPR = 5000 });
+            Do("wait 19", "call HitterSpinScreen OnNormalSpinClick", "wait 1");
+            Answer("GSO", new { OPR = 5000, PPI = 71 });
+            Do("wait 20");
+            Assert.DoesNotContain("HitterSpinScreen/", Shown());
+            Assert.NotNull(GameServer.LastRequest("OBG", "GNG"));
         }
 
         [Fact]
@@ -319,6 +380,25 @@ namespace Tests
             Answer("GCG", new { OPR = 5000, DGS = Table(settings, 51, "", Seat(1, "5001", "Juan"), Seat(2, "", ""), Seat(3, "", "")) });
             Do("wait 5");
             return settings;
+        }
+
+        /// <summary>The server seats Pedro and Maria at the friends battle and gets it set with the cards dealt.</summary>
+        private JObject[] SeatFriends(string settings)
+        {
+            JObject[] seats = { Seat(1, "5001", "Juan"), Seat(2, "5002", "Pedro"), Seat(3, "5003", "Maria") };
+            Answer("GBY", new { });
+            Answer("GBW", new { OPR = 5000, GBT = 1, GP1 = 10, DGS = Table(settings, 52, "", seats) });
+            Do("wait 3");
+            Answer("GBS", new { OPR = 5000, GBT = 2, DGS = Table(settings, 52, Dealt(), seats) });
+            Do("wait 1");
+            return seats;
+        }
+
+        /// <summary>A service product (category 4) the lobby data lists; a sidekick's accuracy is its value bonus.</summary>
+        private static void Product(JObject lobby, int id, string code, int accuracy = 0)
+        {
+            ((JArray)lobby["DGP"]).Add(JObject.FromObject(new { PPI = id, PPC = 4, PSI = 1, IID = 0, PMP = 0, PPV = 1, PVB = accuracy, PPP = 5.0,
+                PBC = "GOL", PCO = code, PPN = code, PPT = "-", PPD = code, PTH = "-", PMO = "" }));
         }
 
         /// <summary>The game server's answer to the client.</summary>
