@@ -240,9 +240,7 @@ namespace Player
                 ? Listener(c.transform.parent.GetComponent<BonusTimer>(), "OnTimerComplete")
                 : Event(() => UnityEngine.Object.FindObjectOfType<LobbyScreen>().OnLobbyAction("FREE_CHIPS_READY"));
 
-            // the raffle screen's own timer (not the lobby's free chips timer): when it is ready the raffle screen closes and
-            // the lobby loads the raffle again
-            table["RaffleScreen._RaffleTimer"] = c => SceneBuilder.FilledChild(c, "RaffleTimer", typeof(BonusTimer)).GetComponent<BonusTimer>();
+            // the raffle screen's timer: when it is ready the raffle screen closes and the lobby loads the raffle again
             table["BonusTimer._OnBonusReady"] = c => Listener(c.transform.parent.GetComponent<RaffleScreen>(), "OnTimerComplete");
 
             // P1's avatar on the table warns as its turn timer runs down and tells the table when it runs out
