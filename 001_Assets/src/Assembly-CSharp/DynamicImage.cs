@@ -178,9 +178,16 @@ public class DynamicImage : MonoBehaviour
             WWW www = new WWW(_imageURL);
             yield return www;
 
+            if (!string.IsNullOrEmpty(www.error))
+            {
+                com.mirifen.fw.core.AppDebug.LogError("Image load failed: " + www.error, transform.name);
+                _onLoadFailure.Invoke();
+                yield break;
+            }
+
             www.LoadImageIntoTexture(_renderer);
 
-            _ImageRenderer.sprite = Sprite.Create(_renderer, new Rect(0, 0, _imageWidth, _imageHeight), new Vector2());
+            _ImageRenderer.sprite = Sprite.Create(_renderer, new Rect(0, 0, _renderer.width, _renderer.height), new Vector2());
             if (_AutoShowOnComplete)
             {
                 _ImageRenderer.color = _normalColor;
