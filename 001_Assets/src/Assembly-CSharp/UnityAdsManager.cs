@@ -11,7 +11,7 @@ public class UnityAdsManager : MonoBehaviour {
 		{
 			if (_instance == null)
 			{
-				_instance = new UnityAdsManager();
+				_instance = new GameObject("UnityAdsManager").AddComponent<UnityAdsManager>();
 			}
 			return _instance;
 		}
