@@ -65,7 +65,7 @@ public class UserProfile : UserProfileBase
 
 	public string GetCountryFlagKey()
 	{
-		return "FLAG_" + base.ConnectionType;
+		return "FLAG_" + base.GeoCountry;
 	}
 
 	public bool IsSuperUser()
