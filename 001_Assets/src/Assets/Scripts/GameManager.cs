@@ -3024,6 +3024,10 @@ public class GameManager : BaseGameManager
                         TraceMessage("Name=" + gameBonus.Name + " BonusId=" + userBonus.BonusId + " processed!");
                         break;
                     }
+                    else
+                    {
+                        mustProcess = false;
+                    }
                 }
             }
 
@@ -3205,6 +3209,9 @@ public class GameManager : BaseGameManager
             {
                 TraceMessage("ID:" + winner.Id + " Name:" + winner.Firstname + " Prize:" + winner.JackpotPrize.ToString() + " Date:" + winner.WonDate.ToString());
             }
+
+            UserDataManager.Instance.UserNotifications.RemoveData(notificationId);
+            ProcessGameNotifications(_transitionState, _gameState.GameSetting.IsMultiplayerGame());
         }
     }
 
