@@ -124,7 +124,7 @@ public class ShopVipEntry : MonoActorBase
             SetPromoSkin();
 
             _ProductName.text = _shopVipData.ProductName;
-            _ProductValue.text = _shopVipData.PromoType > 0 ? _shopVipData.ProductName : string.Empty;
+            _ProductValue.text = _shopVipData.PromoType > 0 ? _shopVipData.ProductValue : string.Empty;
             _TotalValue.text = _shopVipData.TotalValue;
             _IconGlow.SetActive( _shopVipData.IsUnlimited );
 
