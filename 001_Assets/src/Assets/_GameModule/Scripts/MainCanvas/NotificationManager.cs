@@ -299,9 +299,10 @@ public class NotificationManager : MonoSingletonBase<NotificationManager>
 	{
 		if (_onSendGift == null) {
 			_onSendGift = new UnityEvent ();
-			if (onSuccess != null) {
-				_onSendGift.AddListener (onSuccess);
-			}
+		}
+		_onSendGift.RemoveAllListeners ();
+		if (onSuccess != null) {
+			_onSendGift.AddListener (onSuccess);
 		}
 		_smartFoxManager.SendMessage (2, recipientId, referenceId);
 	}
@@ -983,6 +984,8 @@ public class NotificationManager : MonoSingletonBase<NotificationManager>
 				if (_userDataManager.HasPendingTopupDeal ()) {
 					_userDataManager.ClearPendingTopupDealId ();
 					ShowSpecialPrize (notif.ReferenceId, notif.Id, () => OnNotificationComplete (notificationId));
+				} else {
+					OnNotificationComplete (notificationId);
 				}
 				yield break;
 			case UserNotification.NotificationTypes.REFUND_ITEM:
@@ -1068,6 +1071,7 @@ public class NotificationManager : MonoSingletonBase<NotificationManager>
 					TraceLog ("Name=" + gameBonus.Name + " BonusId=" + userBonus.BonusId + " processed!");
 					break;
 				}
+				mustProcess = false;
 				if (sendNotificationUpdate) {
 					_onNotificationUpdate.Invoke (updateData);
 				}
