@@ -129,6 +129,11 @@ public class ResultPopup : PopupBase
             _Content.text = _popupParams.Content;
         }
 
+        if (_VipGlow != null)
+        {
+            _VipGlow.SetActive(_popupParams.IsVIP);
+        }
+
         // Handle result icon
         if (_Icon != null && !string.IsNullOrEmpty(_popupParams.IconKey))
         {
