@@ -100,7 +100,7 @@ public class AppSettingsManager : MonoSingletonBase<AppSettingsManager>
     bool useRewarded = false;
 
     string configVal = _firebaseRemoteConfigManager.GetValue("cfg_sponsor_video_type");
-    if(!string.IsNullOrEmpty(configVal) && configVal.ToUpper() != "REWARDED")
+    if(!string.IsNullOrEmpty(configVal) && configVal.ToUpper() == "REWARDED")
     {
       useRewarded = true;
     }
