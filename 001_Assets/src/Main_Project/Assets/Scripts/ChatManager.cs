@@ -178,6 +178,7 @@ public class ChatManager : MonoSingletonBase<ChatManager>
   // ==============================
   public void ReceiveGameInvitation(string playerId, int battleId, int betId)
   {
+    _userInvitation = new UserInvitation();
     _userInvitation.FromAcctId = System.Convert.ToInt32(playerId);
     _userInvitation.ToAcctId = System.Convert.ToInt32(_userProfile.AcctId);
     _userInvitation.BetId = betId;
