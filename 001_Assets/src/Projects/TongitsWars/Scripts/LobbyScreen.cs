@@ -1823,6 +1823,10 @@ public class LobbyScreen : GameManagerBase
                 _appFramework.OpenExternalLink(gdprTask.TargetUrl);
             });
         }
+        else
+        {
+            InitWithGDPR(false);
+        }
     }
 
     /* INIT WITH GDPR */
@@ -2616,7 +2620,7 @@ public class LobbyScreen : GameManagerBase
                 onValidated();
             }
         }
-        else if (_appFramework.IsWebGL || !_userDataManager.IsUserVIP())
+        else if (!isWebGLSupported)
         {
             _notificationManager.ShowConfirm(_localizationManager.GetLocalizedString("TITLE_MOBILE_ONLY"), "Sorry, the <color=#FFFFFF>" + gameTournament.Title + "</color> is only available for Android and iOS users. You need to become a VIP to be able to play it on your computer. Please upgrade to a VIP subscription or select a different league.", "VIP Upgrade", "Select League", delegate
             {
