@@ -183,6 +183,7 @@ public class RaffleScreen : MonoActorBase
 			switch (index) 
 			{
 				case 0:
+                    if (raffleGame1 == null) break;
                     vipMultiplier = isVIP ? raffleGame1.VipMultiplier : 1;
 					_PrizeIcon1.Show(Convert.ToInt32(raffleGame1.Thumbnail));
 					_Prize.text = raffleGame1.Prize.ToString("N0");
@@ -199,6 +200,7 @@ public class RaffleScreen : MonoActorBase
 					break;
 
 				case 1:
+                    if (raffleGame2 == null) break;
                     vipMultiplier = isVIP ? raffleGame2.VipMultiplier : 1;
 					_PrizeIcon2.Show(Convert.ToInt32(raffleGame2.Thumbnail));
 					_Prize.text = raffleGame2.Prize.ToString("N0");
