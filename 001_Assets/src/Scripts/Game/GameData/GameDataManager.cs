@@ -597,7 +597,9 @@ public class GameDataManager : MonoSingletonBase<GameDataManager>
             Dictionary<int, GameProduct> productsDictionary = new Dictionary<int, GameProduct>();
             foreach(GameProduct gameProduct in gameProducts)
             {
-                productsDictionary.Add(Convert.ToInt32((gameProduct.Price * 1000)), gameProduct);
+                int priceKey = Convert.ToInt32((gameProduct.Price * 1000));
+                while (productsDictionary.ContainsKey(priceKey)) { priceKey++; }
+                productsDictionary.Add(priceKey, gameProduct);
             }
 
             //Sort by price value
