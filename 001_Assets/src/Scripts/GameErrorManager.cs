@@ -10,7 +10,7 @@ public class GameErrorManager : MonoBehaviour {
 		get
 		{
 			if(_instance == null) {
-				_instance = new GameErrorManager();
+				_instance = FindObjectOfType<GameErrorManager>();
 			}
 			return _instance;
 		}
@@ -98,7 +98,7 @@ public class GameErrorManager : MonoBehaviour {
 
 	void Awake()
 	{
-		if(_instance) {
+		if(_instance && _instance != this) {
 			// destroy immediate so that the Awake() of instance won't get called and we can
 			// avoid obliterating the variables of the existing singleton with the new instance
 			DestroyImmediate(gameObject);
