@@ -350,10 +350,14 @@ public class SmartFoxManager : SmartFoxPeerBase
                     _gameActionBuffer.Clear();
                     OpPlayGame(gameActions);
                 }
+                else
+                {
+                    StartCoroutine("CoProcessGameActionBuffer");
+                }
             }
             else
             {
-                StartCoroutine("CoProcessGameActionBuffer");
+                _gameActionBuffer.Clear();
             }
         }
     }
