@@ -245,6 +245,9 @@ namespace com.mirifen.fw.core.facebook
                 case FacebookResponseData.EventCodes.APP_REQUEST:
                     _onAppRequest.AddListener(eventListener);
                     break;
+                case FacebookResponseData.EventCodes.PHOTO_SHARE:
+                    _onPhotoShare.AddListener(eventListener);
+                    break;
             }
         }
 
@@ -300,6 +303,7 @@ namespace com.mirifen.fw.core.facebook
             // Publish
             if (_screenshot != null && HasPublishPermission())
             {
+                _screenshotCaption = title + "\n" + description;
                 PublishScreenshot();
             }
         }
@@ -466,6 +470,7 @@ namespace com.mirifen.fw.core.facebook
             {
                 TraceMessage("Login for Publish Failed: " + response);
                 SendLoginTraceToServer(response, traceType: "LOGIN_PUBLISH_FAILED");
+                _OnFacebookLoginPublishFailed.Invoke();
             }
         }
 
