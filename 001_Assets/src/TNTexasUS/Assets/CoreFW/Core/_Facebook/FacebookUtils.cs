@@ -154,7 +154,7 @@ namespace com.mirifen.fw.core.facebook
             string debug = string.Empty;
             foreach (KeyValuePair<string, object> pair in responseObjs)
             {
-                debug += (pair.Key + ":" + (string)pair.Value + ",");
+                debug += (pair.Key + ":" + Convert.ToString(pair.Value) + ",");
             }
 
             return debug;
