@@ -486,6 +486,10 @@ public class CardController : MonoActorBase
                 }
             }
         }
+        else if (_actionState == ActionStates.CANCEL_DEAL)
+        {
+            StartCoroutine("DealCancel");
+        }
     }
 
     private IEnumerator DealCancel()
