@@ -84,6 +84,8 @@ public class CountdownTransition : TransitionBase
 
             _timerSecs = System.Convert.ToInt32(_transitionParams.Command);
             _showTimer = true;
+            if (_coTimer != null)
+                StopCoroutine(_coTimer);
             _coTimer = StartCoroutine(CoTimerCountdown());
         }
         else
