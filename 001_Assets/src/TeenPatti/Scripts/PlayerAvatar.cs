@@ -131,6 +131,7 @@ public class PlayerAvatar : MonoActorBase
                 _TurnOutlineTweener.ToValue = 0f;
                 _TurnOutlineTweener.StartTween();
 
+                StopCoroutine("TurnCountdown");
                 _turnTimer = timer;
                 StartCoroutine("TurnCountdown");
             }
