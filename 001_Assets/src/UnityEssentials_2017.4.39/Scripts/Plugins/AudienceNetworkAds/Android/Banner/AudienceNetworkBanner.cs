@@ -19,6 +19,9 @@ public class AudienceNetworkBanner : MonoBehaviour
 
         adFormatID = this._AndroidPlacementId;
 
+        if (this._adView != null) {
+            this._adView.Dispose ();
+        }
         this._adView = new AdView (adFormatID, this._AdSize);
         this._adView.Register (this.gameObject);
 
@@ -40,6 +43,13 @@ public class AudienceNetworkBanner : MonoBehaviour
         this._adView.AdViewDidClick = () => {
             this._OnAddClicked.Invoke ();
         };
+    }
+
+    private void OnDestroy () {
+        if (this._adView != null) {
+            this._adView.Dispose ();
+            this._adView = null;
+        }
     }
 
     public void ShowAd() {
