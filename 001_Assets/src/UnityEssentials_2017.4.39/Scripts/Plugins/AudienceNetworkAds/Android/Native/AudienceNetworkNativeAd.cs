@@ -84,7 +84,7 @@ public class AudienceNetworkNativeAd : MonoBehaviour
             {
                 this._CoverImage.color = this._fullColor;
                 this._CoverImage.sprite = this._nativeAd.CoverImage;
-                this._adLoaded = false;
+                this._adLoaded = !this._HideIcon && this._nativeAd.IconImage == null;
             }
 
             if (!this._HideIcon && this._IconImage.sprite != this._nativeAd.IconImage) 
