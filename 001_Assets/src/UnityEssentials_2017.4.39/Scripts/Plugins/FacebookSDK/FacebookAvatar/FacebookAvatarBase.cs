@@ -53,9 +53,12 @@ namespace com.mirifen.fw.core.facebook
 			{
 				this._facebookUserProfile = FacebookManager.Instance.GetUserProfileData(this._FacebookID);
 
-				if(this._facebookUserProfile == null)
+				if(this._facebookUserProfile == null || this._facebookUserProfile.ProfileTexture == null)
 				{
-					this._facebookUserProfile = new FacebookUserProfile ();
+					if(this._facebookUserProfile == null)
+					{
+						this._facebookUserProfile = new FacebookUserProfile ();
+					}
                     Facebook.Unity.FB.API(FacebookUtils.GetPictureURL(this._FacebookID, this._Width, this._Height), Facebook.Unity.HttpMethod.GET, this.ProfilePictureCallback);
 				}
 				else
@@ -92,7 +95,7 @@ namespace com.mirifen.fw.core.facebook
 				this._facebookUserProfile.FbID = this._FacebookID;
 				this._facebookUserProfile.ProfileTexture = result.Texture;
 
-				if(this._CacheResults == true)
+				if(this._CacheResults == true && FacebookManager.Instance.GetUserProfileData(this._FacebookID) == null)
 				{
 					FacebookManager.Instance.AddUserProfileData(this._facebookUserProfile);
 				}
