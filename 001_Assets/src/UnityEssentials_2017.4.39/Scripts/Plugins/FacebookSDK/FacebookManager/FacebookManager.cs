@@ -10,7 +10,11 @@ public class FacebookManager : FacebookManagerBase
         {
             if(_instance == null)
             {
-                _instance = new FacebookManager();
+                _instance = (FacebookManager)FindObjectOfType(typeof(FacebookManager));
+                if(_instance == null)
+                {
+                    _instance = new UnityEngine.GameObject("FacebookManager").AddComponent<FacebookManager>();
+                }
             }
 
             return _instance;
