@@ -84,6 +84,7 @@ public class ActionExecutor : MonoActorBase
         _runExecutor = false;
         _executeActionPtr = 0;
         _gameActions.Clear();
+        StopCoroutine("CompleteAction");
 
         if (_coExecutor != null)
         {
