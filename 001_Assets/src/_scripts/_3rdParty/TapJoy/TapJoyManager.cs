@@ -46,7 +46,7 @@ public class TapJoyManager : MonoBehaviour
         {
             if (_instance == null)
             {
-                _instance = new TapJoyManager();
+                _instance = new GameObject("TapJoyManager").AddComponent<TapJoyManager>();
             }
             return _instance;
         }
@@ -211,6 +211,8 @@ public class TapJoyManager : MonoBehaviour
         string sdkKey = _AndroidSdkKey;
         if (!Tapjoy.IsConnected)
             Tapjoy.Connect(sdkKey);
+        else
+            OnConnectSuccess();
     }
 
     public void SetListeners(EventTypes eventType, UnityAction actionListener)
