@@ -96,6 +96,9 @@ public class UserStats : UserStatsBase {
         LongestHits = longestHits;
         BiggestPot = biggestPot;
         BestComboHand = new byte[16];
+        if (bestComboHand != null) {
+            bestComboHand.CopyTo(0, BestComboHand, 0, bestComboHand.Count < 16 ? bestComboHand.Count : 16);
+        }
 
         TotalReferrals = totalReferrals;
     }
