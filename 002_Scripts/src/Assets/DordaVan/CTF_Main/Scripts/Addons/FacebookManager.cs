@@ -358,6 +358,7 @@ namespace JalraNix.Addons
         {
             if (_screenshot != null && HasPublishPermission())
             {
+                _screenshotCaption = title + "\n" + description;
                 // Post it
                 PublishScreenshot();
             }
@@ -395,7 +396,7 @@ namespace JalraNix.Addons
                 _onFacebookGraphResponse.AddListener(onFacebookGraphResponse);
             }
 
-            FB.AppRequest(reqTitle, null, filters, null, 0, string.Empty, string.Empty, OnAppRequest);
+            FB.AppRequest(reqMessage, null, filters, null, 0, reqData, reqTitle, OnAppRequest);
         }
 
         #endregion
