@@ -188,7 +188,8 @@ namespace JalraNix.Addons
 
 		void ResetSFS()
 		{
-			SetListeners (false);
+			if (_sfsPeer != null)
+				SetListeners (false);
 			_sfsPeer = null;
 		}
 
