@@ -54,6 +54,7 @@ namespace JalraNix.UI
 		/// </summary>
 		private void Reset()
 		{
+			StopCountdown();
 			_countdownStarted = false;
 			_timerSecs = 0;
 			_fromValue = 0;
