@@ -199,6 +199,7 @@ namespace JalraNix.UI
 
                 // Load image in a coroutine
                 TraceLog("Loading image from URL:" + imageURL);
+                StopCoroutine("ImageLoader");
                 StartCoroutine("ImageLoader");
             }
         }
@@ -294,12 +295,20 @@ namespace JalraNix.UI
                 WWW www = new WWW(_imageURL);
                 yield return www;
 
+                if (!string.IsNullOrEmpty(www.error))
+                {
+                    TraceError("Image failed to load: " + www.error);
+                    _responseEventData.Action = Actions.LOAD_FAILURE;
+                    _onImageAction.Invoke(_responseEventData);
+                    yield break;
+                }
+
                 // Import image into texture
                 www.LoadImageIntoTexture(_renderer);
 
                 // Build image sprite
                 _ImageRenderer.sprite = Sprite.Create(_renderer,
-                    new Rect(0f, 0f, _imageWidth, _imageHeight), new Vector2(0f, 0f));
+                    new Rect(0f, 0f, Mathf.Min(_imageWidth, _renderer.width), Mathf.Min(_imageHeight, _renderer.height)), new Vector2(0f, 0f));
                 if (_AutoShowOnComplete)
                     _ImageRenderer.color = _normalColor;
                 if (_ImageBG != null)
