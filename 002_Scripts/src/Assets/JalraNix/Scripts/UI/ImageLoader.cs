@@ -255,11 +255,19 @@ namespace JalraNix.UI
 				WWW www = new WWW(_imageURL);
 				yield return www;
 				
+				if (!string.IsNullOrEmpty(www.error))
+				{
+					TraceError("Image failed to load: " + www.error);
+					_responseEventData.Action = Actions.LOAD_FAILURE;
+					_onImageAction.Invoke(_responseEventData);
+					yield break;
+				}
+				
 				// Import image into texture
 				www.LoadImageIntoTexture(_renderer);
 				
 				// Build image sprite
-				_ImageRenderer.sprite = Sprite.Create(_renderer, new Rect(0f, 0f, _ImageWidth, _ImageHeight), new Vector2(0f, 0f));
+				_ImageRenderer.sprite = Sprite.Create(_renderer, new Rect(0f, 0f, _renderer.width, _renderer.height), new Vector2(0f, 0f));
 				if (_AutoShowOnComplete)
 					_ImageRenderer.color = _normalColor;
 				
