@@ -1,11 +1,12 @@
 // Stand-in for the Unity engine's player loop: frames on a simulated clock (Start, Update, LateUpdate, Invoke,
-// coroutines, deferred Destroy), Time, the yield instructions, and SceneManager by build index. The player and the
-// tests drive it through UnityEngine.StandIn.Engine.
+// coroutines, deferred Destroy, the main thread's SynchronizationContext), Time, the yield instructions, and
+// SceneManager by build index. The player and the tests drive it through UnityEngine.StandIn.Engine.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
@@ -350,6 +351,42 @@ namespace UnityEngine.StandIn
         private static readonly List<DestroyEntry> _destroys = new List<DestroyEntry>();
         private static readonly List<Task> _external = new List<Task>();
         private static readonly Dictionary<string, MethodInfo> _methods = new Dictionary<string, MethodInfo>();
+        private static FrameSynchronizationContext _mainThreadContext = new FrameSynchronizationContext();
+
+        /// <summary>As Unity's main thread: work posted to it runs in the next frame.</summary>
+        private class FrameSynchronizationContext : SynchronizationContext
+        {
+            private readonly List<KeyValuePair<SendOrPostCallback, object>> _posted = new List<KeyValuePair<SendOrPostCallback, object>>();
+
+            public override void Post(SendOrPostCallback callback, object state)
+            {
+                lock (_posted)
+                {
+                    _posted.Add(new KeyValuePair<SendOrPostCallback, object>(callback, state));
+                }
+            }
+
+            internal void RunPosted()
+            {
+                KeyValuePair<SendOrPostCallback, object>[] posted;
+                lock (_posted)
+                {
+                    posted = _posted.ToArray();
+                    _posted.Clear();
+                }
+                foreach (KeyValuePair<SendOrPostCallback, object> work in posted)
+                {
+                    try
+                    {
+                        work.Key(work.Value);
+                    }
+                    catch (Exception e)
+                    {
+                        Report(e);
+                    }
+                }
+            }
+        }
 
         internal static float LevelLoadTime;
 
@@ -374,6 +411,8 @@ namespace UnityEngine.StandIn
             {
                 _external.Clear();
             }
+            _mainThreadContext = new FrameSynchronizationContext();
+            SynchronizationContext.SetSynchronizationContext(_mainThreadContext);
             Exceptions.Clear();
             SceneManager.Reset();
             Time.time = 0;
@@ -420,6 +459,7 @@ namespace UnityEngine.StandIn
                 }
             }
             ForEachActive("Update");
+            _mainThreadContext.RunPosted();
             ProcessInvokes();
             ProcessCoroutines(false);
             ForEachActive("LateUpdate");

@@ -97,7 +97,7 @@ namespace JalraNix.Addons
             }
 
             Task fetchTask = FirebaseRemoteConfig.FetchAsync(TimeSpan.Zero);
-            fetchTask.ContinueWith(OnFetchComplete);
+            fetchTask.ContinueWith(OnFetchComplete, TaskScheduler.FromCurrentSynchronizationContext());
         }
         
         private void OnFetchComplete(Task fetchTask)
