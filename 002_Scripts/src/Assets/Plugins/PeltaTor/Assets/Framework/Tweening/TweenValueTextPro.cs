@@ -41,6 +41,11 @@ namespace JalraNix.UI
             
             if (_TextValue == null)
             {
+                _TextValue = GetComponent<TMPro.TextMeshProUGUI>();
+            }
+
+            if (_TextValue == null)
+            {
                 TraceError("There is no TextMeshProUGUI component attached to " + transform.name);
             }
         }
