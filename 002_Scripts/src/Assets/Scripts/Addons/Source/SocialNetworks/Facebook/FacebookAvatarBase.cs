@@ -62,9 +62,12 @@ namespace JalraNix.Addons
             {
                 LinkExternalManagers();
                 _facebookUserProfile = _facebookManager.GetUserProfileData(_FacebookID);
-                if (_facebookUserProfile == null) // user not in cache
+                if (_facebookUserProfile == null || _facebookUserProfile.ProfileTexture == null) // user or picture not in cache
                 {
-                    _facebookUserProfile = new FacebookUserProfile();
+                    if (_facebookUserProfile == null)
+                    {
+                        _facebookUserProfile = new FacebookUserProfile();
+                    }
                     FB.API(FacebookUtils.GetPictureURL(_FacebookID, _Width, _Height), Facebook.Unity.HttpMethod.GET, ProfilePictureCallback);
                 }
                 else
