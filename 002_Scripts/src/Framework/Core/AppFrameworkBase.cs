@@ -117,9 +117,10 @@ namespace JalraNix
         private void Awake()
         {
             //singleton initialization
-            if (_instance)
+            if (_instance && _instance != this)
             {
                 DestroyImmediate(gameObject);
+                return;
             }
             else
             {
@@ -150,7 +151,11 @@ namespace JalraNix
             {
                 if (_instance == null)
                 {   
-                    _instance = new T();
+                    _instance = FindObjectOfType<T>();
+                    if (_instance == null)
+                    {
+                        _instance = new GameObject(typeof(T).Name).AddComponent<T>();
+                    }
                 } 
 
                 return _instance;
