@@ -33,7 +33,7 @@ namespace JalraNix.UI
 
         protected override void TweenStart(bool reverse = false)
         {
-            float toValue = reverse ? _rotateFrom : RotateTo;
+            float toValue = reverse ? -RotateTo : RotateTo;
 
             CancelTween(_tweenParams.TweenUniqueId);
 
