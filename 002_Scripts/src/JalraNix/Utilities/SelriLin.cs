@@ -100,10 +100,10 @@ namespace JalraNix.Utilities
         /// </summary>
         /// <param name="num1"> First double-precision floating point number to compare.</param>
         /// <param name="num2"> Second double-precision floating point number to compare.</param>
-        /// <returns>true if num1 and num2 are equal within an absolute magnitude 5E-324 (which is double.Epsilon); otherwise, false.</returns>
+        /// <returns>true if num1 and num2 are equal within an absolute magnitude 1E-05; otherwise, false.</returns>
         public static Boolean IsNearlyEqual(double num1, double num2)
         {
-            return System.Math.Abs(num1 - num2) <= double.Epsilon;
+            return System.Math.Abs(num1 - num2) < 1E-05;
         }
         /// <summary>
         /// Determines if (one) floating point number is less than or nearly equal to another
