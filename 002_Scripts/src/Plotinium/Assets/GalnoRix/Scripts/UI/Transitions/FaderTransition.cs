@@ -81,7 +81,11 @@ namespace JalraNix.UI {
 				_FaderTweener.ToAlpha = _AlphaIntensity;
 				_FaderTweener.RestartTween(false, null, OnTweenComplete);
 			} else {
+				_faderColor.a = _AlphaIntensity;
 				_FaderImage.color = _faderColor;
+				_transitionEventData.Action = Actions.FADE_OUT;
+				_onTransition.Invoke(_transitionKey, JsonUtility.ToJson(_transitionEventData));
+				_onTransition.RemoveAllListeners();
 			}
 		}
 
