@@ -14,7 +14,7 @@ namespace JalraNix.UI {
         }
 
         protected override void TweenStart(bool reverse = false) {
-            float rotateTo = reverse ? _rotateFrom : RotateTo;
+            float rotateTo = reverse ? Mathf.DeltaAngle(transform.localRotation.eulerAngles.z, _rotateFrom) : RotateTo;
             CancelTween(_tweenParams.TweenUniqueId);
             _tweenParams.TweenEventId = _TweenEventId;
             LTDescr lt = LeanTween.rotateAroundLocal(gameObject, Vector3.forward, rotateTo, _Duration).setDelay(_StartDelay).setEase(_TweenEaseType);
