@@ -103,15 +103,18 @@ namespace com.mirifen.fw.core {
         }
 
         private IEnumerator DelayedPlay() {
+            AudioClip soundClip = _soundClip;
+            float volume = _volume;
+            bool loopSound = _loopSound;
             yield return new WaitForSeconds(_startDelay);
 
-            _audioSource.loop = _loopSound;
-            _audioSource.clip = _soundClip;
-            if (!_loopSound) {
+            _audioSource.loop = loopSound;
+            _audioSource.clip = soundClip;
+            if (!loopSound) {
                 _audioSource.volume = _sourceVolume;
-                _audioSource.PlayOneShot(_soundClip, _volume * _sourceVolume);
+                _audioSource.PlayOneShot(soundClip, volume * _sourceVolume);
             } else {
-                _audioSource.volume = _volume;
+                _audioSource.volume = volume;
                 _audioSource.Play();
             }
         }
