@@ -13,14 +13,14 @@ public class SoundClipManager : MonoBehaviour {
     public static SoundClipManager Instance {
         get {
             if (_instance == null) {
-                _instance = new SoundClipManager();
+                _instance = FindObjectOfType<SoundClipManager>();
             }
             return _instance;
         }
     }
 
     private void Awake() {
-        if (_instance) {
+        if (_instance && _instance != this) {
             DestroyImmediate(gameObject);
         } else {
             _instance = this;
