@@ -7,14 +7,17 @@ public class ObjectPoolManager : BaseObjectPoolManager {
     public static ObjectPoolManager Instance {
         get {
             if (_instance == null) {
-                _instance = new ObjectPoolManager();
+                _instance = FindObjectOfType<ObjectPoolManager>();
+                if (_instance == null) {
+                    _instance = new GameObject(typeof(ObjectPoolManager).Name).AddComponent<ObjectPoolManager>();
+                }
             }
             return _instance;
         }
     }
 
     private void Awake() {
-        if (_instance) {
+        if (_instance && _instance != this) {
             DestroyImmediate(gameObject);
         } else {
             _instance = this;
