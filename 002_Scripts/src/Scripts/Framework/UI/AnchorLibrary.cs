@@ -23,7 +23,7 @@ namespace JalraNix.UI
 
         private void LoadAnchors()
         {
-            if (AnchorEntries != null && _anchorEntries.Count != AnchorEntries.Length)
+            if (AnchorEntries != null && _anchorEntries.Count == 0)
             {
                 if (_anchorEntries.Count != AnchorEntries.Length)
                     _anchorEntries = new Dictionary<string, AnchorEntry>();
