@@ -21,7 +21,7 @@ namespace JalraNix
             {
                 if (_instance == null)
                 {
-                    _instance = new T();
+                    _instance = new GameObject(typeof(T).Name).AddComponent<T>();
                 }
 
                 return _instance;
@@ -36,6 +36,7 @@ namespace JalraNix
             if (_instance)
             {
                 DestroyImmediate(base.gameObject);
+                return;
             }
             else
             {
