@@ -172,6 +172,9 @@ public class MotionPath2D : BaseSerializableObject {
     private void CreateBezierGroup(List<Vector3> bezierGroup, float moveAxisStart, float moveAxisEnd, float moveSteps, float pulsateAxis,
         float pulsateMin, float pulsateMax, bool isVerticalPath = false) {
         bool isMovingForward = (moveAxisStart < moveAxisEnd);
+        if (moveSteps == 0) {
+            return;
+        }
         while (isMovingForward ? (moveAxisStart <= moveAxisEnd) : (moveAxisStart >= moveAxisEnd)) {
             for (int i = 1; i <= 4; i++) {
                 if (isVerticalPath) {
