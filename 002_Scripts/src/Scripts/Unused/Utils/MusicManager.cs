@@ -13,7 +13,10 @@ public class MusicManager : BaseSoundManager {
     public static MusicManager Instance {
         get {
             if (_instance == null) {
-                _instance = new MusicManager();
+                _instance = FindObjectOfType<MusicManager>();
+                if (_instance == null) {
+                    _instance = new GameObject("MusicManager").AddComponent<MusicManager>();
+                }
             }
 
             return _instance;
@@ -21,7 +24,7 @@ public class MusicManager : BaseSoundManager {
     }
 
     private void Awake() {
-        if (_instance) {
+        if (_instance && _instance != this) {
             DestroyImmediate(gameObject);
         }
         else {
