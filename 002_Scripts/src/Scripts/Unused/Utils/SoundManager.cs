@@ -10,7 +10,10 @@ public class SoundManager : BaseSoundManager {
     public static SoundManager Instance {
         get {
             if (_instance == null) {
-                _instance = new SoundManager();
+                _instance = FindObjectOfType<SoundManager>();
+                if (_instance == null) {
+                    _instance = new GameObject("SoundManager").AddComponent<SoundManager>();
+                }
             }
 
             return _instance;
@@ -18,7 +21,7 @@ public class SoundManager : BaseSoundManager {
     }
 
     private void Awake() {
-        if (_instance) {
+        if (_instance && _instance != this) {
             DestroyImmediate(gameObject);
         }
         else {
