@@ -24,14 +24,20 @@ public class SpriteManager : MonoBehaviour {
     public static SpriteManager Instance {
         get {
             if (_instance == null) {
-                _instance = new SpriteManager();
+                _instance = FindObjectOfType<SpriteManager>();
+                if (_instance == null) {
+                    _instance = new GameObject("SpriteManager").AddComponent<SpriteManager>();
+                }
+                else if (_instance._spriteEntries == null) {
+                    _instance.InitManager();
+                }
             }
             return _instance;
         }
     }
 
     private void Awake() {
-        if (_instance) {
+        if (_instance && _instance != this) {
             DestroyImmediate(gameObject);
         }
         else {
