@@ -25,7 +25,11 @@ namespace com.mirifen.fw.core
 			{
 				if (_instance == null)
 				{
-					_instance = new WebDebug ();
+					_instance = FindObjectOfType<WebDebug> ();
+					if (_instance == null)
+					{
+						_instance = new GameObject ("WebDebug").AddComponent<WebDebug> ();
+					}
 				}
 				return _instance;
 			}
@@ -44,7 +48,7 @@ namespace com.mirifen.fw.core
 		/// </summary>
 		void Awake()
 		{
-			if (_instance)
+			if (_instance && _instance != this)
 			{
 				DestroyImmediate (gameObject);
 			}
