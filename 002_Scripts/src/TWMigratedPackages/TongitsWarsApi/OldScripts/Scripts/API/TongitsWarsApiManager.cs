@@ -227,9 +227,9 @@ namespace JalraNix.Addons.TongitsWarsApi
                 _onWebError.AddListener(onError);
             }
 
-            StartCoroutine(CoSendWebRequest(_WebServerURI + opCode, postData));
+            StartCoroutine(CoSendWebRequest(_WebServerURI + opCode, postData, onResponse, onError));
         }
-        IEnumerator CoSendWebRequest(string url, string postData)
+        IEnumerator CoSendWebRequest(string url, string postData, UnityAction<string> onResponse, UnityAction<string> onError)
         {
             UnityWebRequest webRequest = new UnityWebRequest(url, "POST");
             byte[] bodyRaw = new System.Text.UTF8Encoding().GetBytes(postData);
@@ -247,18 +247,18 @@ namespace JalraNix.Addons.TongitsWarsApi
                 if (IsSuccessfulResponse(response))
                 {
                     TraceLog("WWW Response: " + response);
-                    _onWebResponse.Invoke(response);
+                    if (onResponse != null) onResponse(response);
                 }
                 else
                 {
                     TraceLog("WWW Error: " + response);
-                    _onWebError.Invoke(response);
+                    if (onError != null) onError(response);
                 }
             }
             else
             {
                 TraceLog("WWW Error: " + webRequest.error);
-                _onWebError.Invoke(webRequest.error);
+                if (onError != null) onError(webRequest.error);
             }
         }
         bool IsSuccessfulResponse(string response)
