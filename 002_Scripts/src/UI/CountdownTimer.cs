@@ -184,6 +184,7 @@ public class CountdownTimer : BaseSerializableObject {
     }
 
     private void CheckValue() {
+        _timerParams.CurrentValue = _timerSecs;
         float threshold = Math.Abs(_timerSecs - _timerParams.ToValue);
 
         if (threshold <= WarningThreshold) {
