@@ -88,12 +88,12 @@ namespace com.mirifen.fw.core {
                 _starTier1.SetActive(true);
                 _soundClipLibrary.PlaySound("GOAL_REACHED", 0.5f);
             }
-            else if (newProgress >= _scoreBarParams.Goal2 && !_scoreBarParams.ReachedGoal2) {
+            if (newProgress >= _scoreBarParams.Goal2 && !_scoreBarParams.ReachedGoal2) {
                 _scoreBarParams.ReachedGoal2 = true;
                 _starTier2.SetActive(true);
                 _soundClipLibrary.PlaySound("GOAL_REACHED", 0.5f);
             }
-            else if (newProgress == 1 && !_scoreBarParams.ReachedGoal3) {
+            if (newProgress == 1 && !_scoreBarParams.ReachedGoal3) {
                 _scoreBarParams.ReachedGoal3 = true;
                 _starTier3.SetActive(true);
                 _soundClipLibrary.PlaySound("GOAL_COMPLETED");
