@@ -17,10 +17,10 @@ public class ConnectivityManager : MonoBehaviour
 	private const string COUNTRY_CODE_KEY = "CT-CountryCodeISO";
 	private const string LAST_CHECK_DATE_KEY = "CT-LastCountryCodeCheck";
 
-	private StringUnityEvent _onServerUp;
-	private StringUnityEvent _onServerDown;
-	private StringUnityEvent _onWrongClient;
-	private UnityEvent _onInternetUnavailable;
+	private StringUnityEvent _onServerUp = new StringUnityEvent();
+	private StringUnityEvent _onServerDown = new StringUnityEvent();
+	private StringUnityEvent _onWrongClient = new StringUnityEvent();
+	private UnityEvent _onInternetUnavailable = new UnityEvent();
 
 	private bool _isConnecting;
 	private int _connectionAttempts;
@@ -73,7 +73,11 @@ public class ConnectivityManager : MonoBehaviour
 		{
 			if (_instance == null)
 			{
-				_instance = new ConnectivityManager();
+				_instance = FindObjectOfType<ConnectivityManager>();
+				if (_instance == null)
+				{
+					_instance = new GameObject(typeof(ConnectivityManager).Name).AddComponent<ConnectivityManager>();
+				}
 			}
 			return _instance;
 		}
@@ -82,7 +86,7 @@ public class ConnectivityManager : MonoBehaviour
 
 	private void Awake()
 	{
-		if (_instance)
+		if (_instance && _instance != this)
 		{
 			DestroyImmediate(gameObject);
 		}
@@ -92,10 +96,10 @@ public class ConnectivityManager : MonoBehaviour
 			DontDestroyOnLoad(gameObject);
 		}
 
-		_onServerUp = new StringUnityEvent();
-		_onServerDown = new StringUnityEvent();
-		_onWrongClient = new StringUnityEvent();
-		_onInternetUnavailable = new UnityEvent();
+		_onServerUp = _onServerUp ?? new StringUnityEvent();
+		_onServerDown = _onServerDown ?? new StringUnityEvent();
+		_onWrongClient = _onWrongClient ?? new StringUnityEvent();
+		_onInternetUnavailable = _onInternetUnavailable ?? new UnityEvent();
 	}
 
 
