@@ -16,6 +16,7 @@ namespace UnityEngine.Networking
         private readonly List<KeyValuePair<string, string>> _headers = new List<KeyValuePair<string, string>>();
         private volatile bool _isDone;
         private bool _isNetworkError;
+        private bool _isHttpError;
         private string _error;
 
         public UnityWebRequest(string url, string method)
@@ -31,6 +32,11 @@ namespace UnityEngine.Networking
         public bool isNetworkError
         {
             get { return _isNetworkError; }
+        }
+
+        public bool isHttpError
+        {
+            get { return _isHttpError; }
         }
 
         public string error
@@ -78,6 +84,7 @@ namespace UnityEngine.Networking
         private void Complete(HttpTransport.Result result)
         {
             _isNetworkError = result.IsNetworkError;
+            _isHttpError = result.IsHttpError;
             _error = result.Error;
             if (downloadHandler != null)
             {
@@ -139,6 +146,7 @@ namespace UnityEngine.Networking
         internal class Result
         {
             public bool IsNetworkError;
+            public bool IsHttpError;
             public string Error;
             public byte[] Body = new byte[0];
         }
@@ -198,6 +206,7 @@ namespace UnityEngine.Networking
                         int status = (int)response.StatusCode;
                         if (status >= 400)
                         {
+                            result.IsHttpError = true;
                             result.Error = "HTTP/" + response.Version.ToString(2) + " " + status + " " + response.ReasonPhrase;
                         }
                     }

@@ -92,7 +92,7 @@ public class WebAccessManager : MonoSingletonBase<WebAccessManager>
 
         yield return webRequest.SendWebRequest();
 
-        if (!webRequest.isNetworkError)
+        if (!webRequest.isNetworkError && !webRequest.isHttpError)
         {
             TraceLog("WWW Response: " + webRequest.downloadHandler.text);
             if (onResponse != null)
