@@ -241,7 +241,7 @@ namespace Player
             }
             if (typeof(UnityEngine.Object).IsAssignableFrom(type))
             {
-                if (type.IsAbstract)
+                if (type.IsAbstract || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
                 {
                     return null;
                 }
