@@ -38,8 +38,6 @@ namespace JalraNix.Addons.SimpleRaffle
 		private StringUnityEvent					_onFailure;
 		private UnityEvent							_onRequestComplete;
 
-		private UnityWebRequest						_www;
-
 		private DataManager<int, RaffleGame> 		_raffleGames;
 		private DataManager<int, RaffleWinner>		_raffleWinners;
 		private List<RaffleUserEntry>				_raffleUserEntries;
@@ -344,13 +342,13 @@ namespace JalraNix.Addons.SimpleRaffle
 
 		private IEnumerator CoSendRequest(Requests request, Dictionary<string, string> formData)
 		{
-			_www 			= UnityWebRequest.Post(_WebServerURL, formData);
+			UnityWebRequest www = UnityWebRequest.Post(_WebServerURL, formData);
 			
-			yield return _www.SendWebRequest();
+			yield return www.SendWebRequest();
 
-			if (!_www.isNetworkError)
+			if (!www.isNetworkError)
 			{
-				string jsonResponse		= _www.downloadHandler.text;
+				string jsonResponse		= www.downloadHandler.text;
 
 				if(IsSuccessfulResponse(jsonResponse))
 				{
@@ -377,8 +375,8 @@ namespace JalraNix.Addons.SimpleRaffle
 			}
 			else
 			{
-				TraceLog("WS Error: ["+_www.error+"]");
-				_onFailure.Invoke(_www.error);
+				TraceLog("WS Error: ["+www.error+"]");
+				_onFailure.Invoke(www.error);
 			}
 		}
 
