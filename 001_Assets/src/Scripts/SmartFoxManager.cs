@@ -59,7 +59,11 @@ public class SmartFoxManager : SmartFoxPeerBase
         {
             if (_instance == null)
             {
-                _instance = new SmartFoxManager();
+                _instance = FindObjectOfType<SmartFoxManager>();
+                if (_instance == null)
+                {
+                    _instance = new GameObject(typeof(SmartFoxManager).Name).AddComponent<SmartFoxManager>();
+                }
             }
             return _instance;
         }
@@ -67,7 +71,7 @@ public class SmartFoxManager : SmartFoxPeerBase
 
     private void Awake()
     {
-        if (_instance)
+        if (_instance && _instance != this)
         {
             DestroyImmediate(gameObject);
         }

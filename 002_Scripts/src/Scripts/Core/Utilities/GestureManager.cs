@@ -24,7 +24,10 @@ namespace com.mirifen.fw.core {
         public static GestureManager Instance {
             get {
                 if (_instance == null) {
-                    _instance = new GestureManager();
+                    _instance = FindObjectOfType<GestureManager>();
+                    if (_instance == null) {
+                        _instance = new GameObject(typeof(GestureManager).Name).AddComponent<GestureManager>();
+                    }
                 }
                 return _instance;
             }
@@ -42,7 +45,7 @@ namespace com.mirifen.fw.core {
         #region UNITY
 
         private void Awake() {
-            if (_instance) {
+            if (_instance && _instance != this) {
                 DestroyImmediate(gameObject);
             } else {
                 _instance = this;
