@@ -88,6 +88,14 @@ namespace Tests
 
             Assert.Equal(new[] { "ok", "SERVICE_UNAVAILABLE" }, results);
             Assert.False(api.IsGdprGranted());
+
+            // a second request before the first returns: each answer goes to its own caller
+            _web.SetAnswer("/tw-op", "{\"GameTasks\":[]}");
+            api.GetGameTasks(() => results.Add("first"), status => results.Add(status));
+            api.GetGameTasks(() => results.Add("second"), status => results.Add(status));
+            Engine.Run(0.2f);
+
+            Assert.Equal(new[] { "ok", "SERVICE_UNAVAILABLE", "first", "second" }, results);
             Assert.Empty(Engine.Exceptions);
         }
 

@@ -65,18 +65,30 @@ namespace Tests
             Assert.Contains("LobbyScreen/GameUnits/TextValue: \"166,000\"", lobby);
             Assert.Contains("LobbyScreen/GameCurrency/TextValue: \"315\"", lobby);
             Assert.Contains("LobbyScreen/VipClub/Title: \"Bronze VIP\"", lobby);
+
+            // a bonus that is due but holds nothing ends the bonuses all the same: the notifications follow
+            Player.Program.Start();
+            EnterLobby(data =>
+            {
+                ((JArray)data["DUB"]).Add(JObject.Parse("{\"BUI\":85,\"BBD\":\"2025-06-01 00:00:00\",\"BSV\":\"2025-06-01 12:00:00\",\"BBI\":6,\"BBU\":0,\"BBC\":0,\"BBS\":0}"));
+                data["DUN"] = new JArray(JObject.Parse(Notification(20, 5)));
+            });
+            Expect("LEVEL_UP", "COLLECT", "LevelId: \"5\"");
         }
 
         [Fact]
         public void ShopListsProductsAndABuyComesBackUnpaidUnlessTheStorePasses()
         {
-            EnterLobby();
+            // two VIP products at one price both list
+            EnterLobby(data => ((JArray)data["DGP"]).Add(JObject.Parse("{\"PPI\":33,\"PPC\":3,\"PSI\":1,\"IID\":0,\"PMP\":0,\"PPV\":30,\"PVB\":0,\"PPP\":60.0,"
+                + "\"PBC\":\"GOL\",\"PCO\":\"vip30days\",\"PPN\":\"VIP 30 Days\",\"PPT\":\"-\",\"PPD\":\"VIP for 30 days\",\"PTH\":\"-\",\"PMO\":\"\"}")));
             Do("call LobbyScreen OnLobbyAction SHOP", "wait 1");
             Shows("SHOP_CURRENCY(Clone)/", "ProductName: \"500 Gold\"", "TotalValue: \"600\"", "Price: \"1.00\"", "ProductName: \"100 Gold\"", "TotalValue: \"100\"", "Price: \"1.00\"");
             Do("call SHOP/Tab1 set_isOn true");
             Shows("SHOP_CURRENCY(Clone)/", "ProductName: \"10K Chips\"", "Price: \"10\"");
             Do("call SHOP/Tab2 set_isOn true");
-            Shows("SHOP_VIP(Clone)/", "ProductName: \"VIP Club\"", "TotalValue: \"UNLIMITED\"", "Price: \"300\"", "TotalValue: \"7 DAYS\"", "Price: \"60\"");
+            Shows("SHOP_VIP(Clone)/", "ProductName: \"VIP Club\"", "TotalValue: \"UNLIMITED\"", "Price: \"300\"", "TotalValue: \"7 DAYS\"", "Price: \"60\"",
+                "TotalValue: \"30 DAYS\"");
             Buy(72);
             Assert.Equal(11, GameServer.LastRequest("OPD", "GPO").Params.GetInt("PPI"));
             Assert.Contains("PopupWindowManager/ALERT/Title: \"Purchase Failed\"", Shown());
@@ -394,6 +406,12 @@ namespace Tests
             Do("firebase push " + news, "wait 1");
             Expect("PUSH_MESSAGE", "CONFIRM", "Title: \"News\"");
             Assert.Equal(new[] { "https://tongitswars.example/news" }, Application.OpenedUrls);
+            // the web API lists no consent to ask for: the lobby goes on to a message that came before it
+            Player.Program.Start();
+            EnterLobby(data => Do("firebase push " + news), tasks: """
+                "GameTasks":[{"TaskId":"1","TaskCode":"TUTORIAL"},{"TaskId":"3","TaskCode":"PROFILE_DATA"}],"UserTasks":[{"TaskId":"1","TierStatus":"1"},{"TaskId":"3","TierStatus":"1"}]
+                """);
+            Expect("PUSH_MESSAGE", "CANCEL", "Title: \"News\"");
         }
 
         [Fact]
@@ -452,9 +470,9 @@ namespace Tests
         /// Signs in as a guest (or by the sign-in given) and answers the lobby data. Quiet: without notifications and with
         /// the daily bonus not due (the other bonuses show no popup).
         /// </summary>
-        private JObject EnterLobby(Action<JObject> change = null, bool quiet = true, string[] signIn = null)
+        private JObject EnterLobby(Action<JObject> change = null, bool quiet = true, string[] signIn = null, string tasks = Tasks)
         {
-            Api();
+            Api(tasks: tasks);
             Do("web web-tools/loadbalancer.php SERVER_UP,127.0.0.1,127.0.0.1,127.0.0.1", "web web-tools/geolocator.php PH", "wait 5");
             Do(signIn ?? new[] { "call WelcomeScreen OnButtonAction PLAY_GUEST", "call CONFIRM OnPopupAction CONFIRM", "wait 3" });
             JObject data = JObject.Parse(LobbyData.Json);
@@ -487,9 +505,9 @@ namespace Tests
         }
 
         /// <summary>What the web API answers every request: the game tasks and more.</summary>
-        private void Api(string more = "")
+        private void Api(string more = "", string tasks = Tasks)
         {
-            Do("web api/tw-op {" + (Tasks + more).ReplaceLineEndings("") + "}");
+            Do("web api/tw-op {" + (tasks + more).ReplaceLineEndings("") + "}");
         }
 
         /// <summary>The popup shows the lines; then its button is pressed.</summary>
