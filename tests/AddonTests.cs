@@ -77,7 +77,7 @@ namespace Tests
             var body = Newtonsoft.Json.Linq.JObject.Parse(request.Body);
             Assert.Equal("1001", (string)body["acct_id"]);
             Assert.Equal("get-game-tasks", (string)body["op_code"]);
-            Assert.Equal(MiveVio.MD5Hash("get-game-tasks:TOKEN:"), (string)body["digest"]);
+            Assert.Equal(StringUtils.MD5Hash("get-game-tasks:TOKEN:"), (string)body["digest"]);
             Assert.Equal(new[] { "ok" }, results);
             Assert.True(api.IsGdprGranted());
             Assert.False(api.IsTutorialCompleted());
@@ -158,7 +158,7 @@ namespace Tests
             RecordedRequest request = _web.Requests.Single();
             Assert.Equal("INIT", request.Form["req"]);
             Assert.Equal("1001", request.Form["id"]);
-            Assert.Equal(MiveVio.MD5Hash("KEY:1001:INIT"), request.Form["time"]);
+            Assert.Equal(StringUtils.MD5Hash("KEY:1001:INIT"), request.Form["time"]);
             Assert.Equal("juan", request.Form["un"]);
             Assert.Equal(new[] { "ok" }, results);
             Assert.True(raffle.IsInitialized());

@@ -165,19 +165,19 @@ namespace Tests
         [Fact]
         public void ScreensFormatTimesAndAmounts()
         {
-            Assert.Equal("1D 1H", ObviMex.FormatRemainingTime(90061));
-            Assert.Equal("1H 2M 5S", ObviMex.FormatRemainingTime(3725));
-            Assert.Equal("2M 5S", ObviMex.FormatRemainingTime(-125));
-            Assert.Equal("9S", ObviMex.FormatRemainingTime(9));
-            Assert.Equal(120, ObviMex.GetTimeDiff(new System.DateTime(2024, 1, 1, 10, 0, 0), new System.DateTime(2024, 1, 1, 12, 0, 0), ObviMex.TimeIntervals.MINUTES));
+            Assert.Equal("1D 1H", DateTimeUtils.FormatRemainingTime(90061));
+            Assert.Equal("1H 2M 5S", DateTimeUtils.FormatRemainingTime(3725));
+            Assert.Equal("2M 5S", DateTimeUtils.FormatRemainingTime(-125));
+            Assert.Equal("9S", DateTimeUtils.FormatRemainingTime(9));
+            Assert.Equal(120, DateTimeUtils.GetTimeDiff(new System.DateTime(2024, 1, 1, 10, 0, 0), new System.DateTime(2024, 1, 1, 12, 0, 0), DateTimeUtils.TimeIntervals.MINUTES));
 
-            Assert.Equal("1.23M", MiveVio.ShortHandValue(1234567));
-            Assert.Equal("100K", MiveVio.ShortHandValue(100000));
-            Assert.Equal("99,999", MiveVio.ShortHandValue(99999));
-            Assert.Equal("1.5K", MiveVio.ShortHandValue(1500, true, true));
-            Assert.Equal("$1,500", MiveVio.IntToCurrency(1500));
-            Assert.Equal(string.Empty, MiveVio.IntToCurrency(0));
-            Assert.Equal("007", MiveVio.NormalizeDigits(7, 3));
+            Assert.Equal("1.23M", StringUtils.ShortHandValue(1234567));
+            Assert.Equal("100K", StringUtils.ShortHandValue(100000));
+            Assert.Equal("99,999", StringUtils.ShortHandValue(99999));
+            Assert.Equal("1.5K", StringUtils.ShortHandValue(1500, true, true));
+            Assert.Equal("$1,500", StringUtils.IntToCurrency(1500));
+            Assert.Equal(string.Empty, StringUtils.IntToCurrency(0));
+            Assert.Equal("007", StringUtils.NormalizeDigits(7, 3));
         }
     }
 }

@@ -1450,13 +1450,13 @@ public class CardController : MonoActorBase
         {
             if (card._Area == area)
             {
-                tempList.Add(Convert.ToInt32((10 + card._Order).ToString() + MiveVio.NormalizeDigits(card._Value - 1, 2)));
+                tempList.Add(Convert.ToInt32((10 + card._Order).ToString() + StringUtils.NormalizeDigits(card._Value - 1, 2)));
             }
         }
         tempList.Sort();
         foreach (int tempIdx in tempList)
         {
-            finalIndeces.Add(MiveVio.RightParseInt(tempIdx.ToString(), 2));
+            finalIndeces.Add(StringUtils.RightParseInt(tempIdx.ToString(), 2));
         }
         return finalIndeces;
     }

@@ -102,7 +102,7 @@ public class ChatPanel : MonoActorBase
                 chatParams.DataId = (_MessageContainer.childCount - 1).ToString();
                 chatParams.Name = string.Empty;
                 chatParams.Avatar = senderAvatar;
-                chatParams.Content = MiveVio.CleanForDbEntry(message);
+                chatParams.Content = StringUtils.CleanForDbEntry(message);
                 chatParams.IsPlayerMessage = isFromSender;
 
                 chatEntry.ShowEntry(JsonUtility.ToJson(chatParams), null);

@@ -8,7 +8,7 @@ using TMPro;
 
 using ModalDialogParams = com.mirifen.fw.core.ModalDialogParams;
 
-using ObviMex = JalraNix.Utilities.ObviMex;
+using DateTimeUtils = JalraNix.Utilities.DateTimeUtils;
 
 public class MegaJackpotDialog : BaseModalDialog
 {
@@ -130,7 +130,7 @@ public class MegaJackpotDialog : BaseModalDialog
         List<GameWinner> winners = GameDataManager.Instance.GetJackpotWinnersByType(winnerType);
         foreach (GameWinner winner in winners)
         {
-            _MegaJackpotWinners[count].Show(_SpriteLibrary.GetSpriteByKey("DEFAULT"), winner.AcctId, winner.FacebookId, winner.Firstname, winner.JackpotPrize.ToString("N0"), (ObviMex.DateToStr(winner.WonDate, "dd MMM yyyy HH:mm:ss") + " UTC"), null);
+            _MegaJackpotWinners[count].Show(_SpriteLibrary.GetSpriteByKey("DEFAULT"), winner.AcctId, winner.FacebookId, winner.Firstname, winner.JackpotPrize.ToString("N0"), (DateTimeUtils.DateToStr(winner.WonDate, "dd MMM yyyy HH:mm:ss") + " UTC"), null);
             count++;
         }
     }

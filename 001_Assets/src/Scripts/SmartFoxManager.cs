@@ -677,7 +677,7 @@ public class SmartFoxManager : SmartFoxPeerBase
                 OpType = soData.GetUtfString("MSI"),
                 OpData = soData.GetUtfString("MSN"),
                 OpValue = (string)evt.Params["message"],
-                OpStatus = SelriLin.BoolToInt(isItMe).ToString(),
+                OpStatus = NumberUtils.BoolToInt(isItMe).ToString(),
             });
         }
     }
@@ -849,7 +849,7 @@ public class SmartFoxManager : SmartFoxPeerBase
             if (!soResponse.IsNull("GP1"))
                 responseData.OpValue = soResponse.GetInt("GP1").ToString();
             if (!soResponse.IsNull("GP2"))
-                responseData.OpType = SelriLin.BoolToInt(soResponse.GetBool("GP2")).ToString();
+                responseData.OpType = NumberUtils.BoolToInt(soResponse.GetBool("GP2")).ToString();
             if (!soResponse.IsNull("GP3"))
                 responseData.OpValue = soResponse.GetUtfString("GP3");
         }
@@ -1055,7 +1055,7 @@ public class SmartFoxManager : SmartFoxPeerBase
 
     private void OnGetLobbyData(ISFSObject soResponse)
     {
-        _networkLatency = (int)ObviMex.GetTimeDiff(_startDate, DateTime.Now, ObviMex.TimeIntervals.MILLISECONDS);
+        _networkLatency = (int)DateTimeUtils.GetTimeDiff(_startDate, DateTime.Now, DateTimeUtils.TimeIntervals.MILLISECONDS);
 
         //Populate data manager
         PopulateGameLevels(soResponse.GetSFSArray("DGL"));
@@ -1071,7 +1071,7 @@ public class SmartFoxManager : SmartFoxPeerBase
         PopulateGameGrandTongits(soResponse.GetSFSArray("DGT"));
         PopulateGameLeaderboards(soResponse.GetSFSObject("DLB"));
 
-        _gameDataManager.SetServerDate(ObviMex.StrToDate(soResponse.GetUtfString("DSD")));
+        _gameDataManager.SetServerDate(DateTimeUtils.StrToDate(soResponse.GetUtfString("DSD")));
 
         if (!soResponse.IsNull("DUP"))
         {
@@ -1223,7 +1223,7 @@ public class SmartFoxManager : SmartFoxPeerBase
                     Interval = item.GetInt("BIV"),
                     IntervalUnit = (GameBonus.IntervalUnits)(byte)item.GetInt("BIU"),
                     Name = item.GetUtfString("BBN"),
-                    SpecialDate = ObviMex.StrToDate(item.GetUtfString("BSD"))
+                    SpecialDate = DateTimeUtils.StrToDate(item.GetUtfString("BSD"))
                 };
 
                 _gameDataManager.GameBonuses.PutData(gameBonus.BonusId, gameBonus);
@@ -1307,7 +1307,7 @@ public class SmartFoxManager : SmartFoxPeerBase
         {
             foreach (ISFSObject item in saData)
             {
-                byte[] tqBytes = SelriLin.HexStringToByteArray(item.GetUtfString("TRQ"));
+                byte[] tqBytes = NumberUtils.HexStringToByteArray(item.GetUtfString("TRQ"));
 
                 GameTournament gameTour = new GameTournament
                 {
@@ -1322,11 +1322,11 @@ public class SmartFoxManager : SmartFoxPeerBase
                     Thumbnail = item.GetUtfString("TTH"),
                     PrizeUrl = item.GetUtfString("TPU"),
                     StatsUrl = item.GetUtfString("TSU"),
-                    StartDate = ObviMex.StrToDate(item.GetUtfString("TSD")),
-                    EndDate = ObviMex.StrToDate(item.GetUtfString("TED")),
-                    ServerDate = ObviMex.StrToDate(item.GetUtfString("TTD")),
-                    MustNonGuest = SelriLin.IntToBool(tqBytes[0]),
-                    MustLikePage = SelriLin.IntToBool(tqBytes[1])
+                    StartDate = DateTimeUtils.StrToDate(item.GetUtfString("TSD")),
+                    EndDate = DateTimeUtils.StrToDate(item.GetUtfString("TED")),
+                    ServerDate = DateTimeUtils.StrToDate(item.GetUtfString("TTD")),
+                    MustNonGuest = NumberUtils.IntToBool(tqBytes[0]),
+                    MustLikePage = NumberUtils.IntToBool(tqBytes[1])
                 };
 
                 _gameDataManager.GameTournaments.PutData(gameTour.TournamentId, gameTour);
@@ -1370,7 +1370,7 @@ public class SmartFoxManager : SmartFoxPeerBase
                     JackpotPrize = item.GetInt("JJP"),
                     FacebookId = item.GetUtfString("JFI"),
                     Firstname = item.GetUtfString("JWN"),
-                    WonDate = ObviMex.StrToDate(item.GetUtfString("JWD"))
+                    WonDate = DateTimeUtils.StrToDate(item.GetUtfString("JWD"))
                 };
 
                 _gameDataManager.GameLuckyAces.PutData(gameWinner.Id, gameWinner);
@@ -1394,7 +1394,7 @@ public class SmartFoxManager : SmartFoxPeerBase
                     JackpotPrize = item.GetInt("JJP"),
                     FacebookId = item.GetUtfString("JFI"),
                     Firstname = item.GetUtfString("JWN"),
-                    WonDate = ObviMex.StrToDate(item.GetUtfString("JWD"))
+                    WonDate = DateTimeUtils.StrToDate(item.GetUtfString("JWD"))
                 };
 
                 _gameDataManager.GameGrandTongits.PutData(gameWinner.Id, gameWinner);
@@ -1480,10 +1480,10 @@ public class SmartFoxManager : SmartFoxPeerBase
         userProfile.Gender = soData.GetUtfString("FGE");
         userProfile.LoginType = soData.GetUtfString("LLT");
         userProfile.ConnectionType = soData.GetUtfString("FCO");
-        userProfile.BirthDate = ObviMex.StrToDate(soData.GetUtfString("FBD"));
-        userProfile.PlayerSinceDate = ObviMex.StrToDate(soData.GetUtfString("FPS"));
-        userProfile.LastLoginDate = ObviMex.StrToDate(soData.GetUtfString("FLL"));
-        userProfile.VipExpiryDate = ObviMex.StrToDate(soData.GetUtfString("FVE"));
+        userProfile.BirthDate = DateTimeUtils.StrToDate(soData.GetUtfString("FBD"));
+        userProfile.PlayerSinceDate = DateTimeUtils.StrToDate(soData.GetUtfString("FPS"));
+        userProfile.LastLoginDate = DateTimeUtils.StrToDate(soData.GetUtfString("FLL"));
+        userProfile.VipExpiryDate = DateTimeUtils.StrToDate(soData.GetUtfString("FVE"));
         userProfile.Membership = soData.GetInt("FUC");
         userProfile.EventId = soData.GetInt("FEV");
         userProfile.Status = soData.GetInt("FUS");
@@ -1528,7 +1528,7 @@ public class SmartFoxManager : SmartFoxPeerBase
         us.LongestHits = soData.GetInt("SLH");
         us.BiggestPot = soData.GetInt("SPO");
         us.TotalReferrals = soData.GetInt("STR");
-        us.BestComboHand = SelriLin.HexStringToByteArray(soData.GetUtfString("SCB"));
+        us.BestComboHand = NumberUtils.HexStringToByteArray(soData.GetUtfString("SCB"));
 
         //Initialize external api access
         _tongitsWarsApi.InitAccess(userProfile.AcctId, soData.GetUtfString("FAT"));
@@ -1568,8 +1568,8 @@ public class SmartFoxManager : SmartFoxPeerBase
                 UserBonus userBonus = new UserBonus
                 {
                     Id = item.GetInt("BUI"),
-                    BonusDate = ObviMex.StrToDate(item.GetUtfString("BBD")),
-                    ServerDate = ObviMex.StrToDate(item.GetUtfString("BSV")),
+                    BonusDate = DateTimeUtils.StrToDate(item.GetUtfString("BBD")),
+                    ServerDate = DateTimeUtils.StrToDate(item.GetUtfString("BSV")),
                     BonusId = item.GetInt("BBI"),
                     BonusUnits = item.GetInt("BBU"),
                     BonusCurrency = item.GetInt("BBC"),
@@ -1593,10 +1593,10 @@ public class SmartFoxManager : SmartFoxPeerBase
                 {
                     Id = item.GetInt("OUI"),
                     ProductId = item.GetInt("OPI"),
-                    PlaceDate = ObviMex.StrToDate(item.GetUtfString("OOD")),
-                    DisputeDate = ObviMex.StrToDate(item.GetUtfString("ODD")),
-                    RefundDate = ObviMex.StrToDate(item.GetUtfString("ORD")),
-                    PurchaseDate = ObviMex.StrToDate(item.GetUtfString("OPD")),
+                    PlaceDate = DateTimeUtils.StrToDate(item.GetUtfString("OOD")),
+                    DisputeDate = DateTimeUtils.StrToDate(item.GetUtfString("ODD")),
+                    RefundDate = DateTimeUtils.StrToDate(item.GetUtfString("ORD")),
+                    PurchaseDate = DateTimeUtils.StrToDate(item.GetUtfString("OPD")),
                     ExternalId = item.GetUtfString("OEI"),
                     OrderStatus = item.GetUtfString("OOS")
                 };
@@ -1620,7 +1620,7 @@ public class SmartFoxManager : SmartFoxPeerBase
                     Id = item.GetInt("AUI"),
                     AchievementId = item.GetInt("AAI"),
                     Status = item.GetInt("AAS"),
-                    AchievedDate = ObviMex.StrToDate(item.GetUtfString("AAD"))
+                    AchievedDate = DateTimeUtils.StrToDate(item.GetUtfString("AAD"))
                 };
 
                 if (userAchievements == null)
@@ -1651,7 +1651,7 @@ public class SmartFoxManager : SmartFoxPeerBase
                     ReferenceId = item.GetInt("NRI"),
                     ExternalId = item.GetUtfString("NEI"),
                     Details = item.GetUtfString("NDE"),
-                    NotifiedDate = ObviMex.StrToDate(item.GetUtfString("NND"))
+                    NotifiedDate = DateTimeUtils.StrToDate(item.GetUtfString("NND"))
                 };
 
                 _userDataManager.UserNotifications.PutData(userNotify.Id, userNotify);
@@ -1677,7 +1677,7 @@ public class SmartFoxManager : SmartFoxPeerBase
                     Status = 1,
                     Subject = item.GetUtfString("MSU"),
                     Content = item.GetUtfString("MCO"),
-                    SendDate = ObviMex.StrToDate(item.GetUtfString("MSD"))
+                    SendDate = DateTimeUtils.StrToDate(item.GetUtfString("MSD"))
                 };
 
                 _userDataManager.UserMessages.PutData(userMessage.Id, userMessage);
@@ -1742,14 +1742,14 @@ public class SmartFoxManager : SmartFoxPeerBase
         {
             foreach (ISFSObject item in saData)
             {
-                byte[] sgBytes = SelriLin.HexStringToByteArray(item.GetUtfString("GMS"));
-                bool isHitter = SelriLin.IntToBool(sgBytes[5]);
+                byte[] sgBytes = NumberUtils.HexStringToByteArray(item.GetUtfString("GMS"));
+                bool isHitter = NumberUtils.IntToBool(sgBytes[5]);
 
                 SavedGame savedGame = new SavedGame
                 {
                     Status = (GameState.GameStatus)(sgBytes[0] != 0 ? sgBytes[0] : 50),
                     GameMode = (GameSettings.GameModes)(sgBytes[3] != 0 ? sgBytes[3] : 21),
-                    LastUpdate = ObviMex.StrToDate(item.GetUtfString("GLU")),
+                    LastUpdate = DateTimeUtils.StrToDate(item.GetUtfString("GLU")),
                     TableName = item.GetUtfString("GTN"),
                     P2AcctId = item.GetUtfString("GI2"),
                     P3AcctId = item.GetUtfString("GI3"),
@@ -2171,11 +2171,11 @@ public class SmartFoxManager : SmartFoxPeerBase
         gsBytes[17] = (byte)gameSetting.QuestId;
         gsBytes[18] = (byte)gameSetting.MinimumRounds;
         gsBytes[19] = (byte)gameSetting.TurnDuration;
-        gsBytes[20] = (byte)SelriLin.BoolToInt(gameSetting.SapawMandatory);
-        gsBytes[21] = (byte)SelriLin.BoolToInt(gameSetting.PayDroppedBonusCards);
-        gsBytes[22] = (byte)SelriLin.BoolToInt(gameSetting.InvitationOnly);
-        gsBytes[23] = (byte)SelriLin.BoolToInt(gameSetting.ContinuousHits);
-        gsBytes[24] = (byte)SelriLin.BoolToInt(gameSetting.PlayRight);
+        gsBytes[20] = (byte)NumberUtils.BoolToInt(gameSetting.SapawMandatory);
+        gsBytes[21] = (byte)NumberUtils.BoolToInt(gameSetting.PayDroppedBonusCards);
+        gsBytes[22] = (byte)NumberUtils.BoolToInt(gameSetting.InvitationOnly);
+        gsBytes[23] = (byte)NumberUtils.BoolToInt(gameSetting.ContinuousHits);
+        gsBytes[24] = (byte)NumberUtils.BoolToInt(gameSetting.PlayRight);
         gsBytes[25] = bEmpty; //EMPTY
         gsBytes[26] = bEmpty; //EMPTY
         gsBytes[27] = bEmpty; //EMPTY
@@ -2185,7 +2185,7 @@ public class SmartFoxManager : SmartFoxPeerBase
         gsBytes[31] = bEmpty; //EMPTY
 
         //Convert byte array to HEX string and put into param
-        soParams.PutUtfString("GGS", SelriLin.ByteArrayToHexString(gsBytes));
+        soParams.PutUtfString("GGS", NumberUtils.ByteArrayToHexString(gsBytes));
 
         return soParams;
     }
@@ -2213,15 +2213,15 @@ public class SmartFoxManager : SmartFoxPeerBase
             gaBytes[3] = (byte)TranslatePlayerId(ga.TargetPlayer);
             gaBytes[4] = (byte)ga.TurnTimer;
             gaBytes[5] = (byte)ga.TargetCard;
-            gaBytes[6] = (byte)SelriLin.BoolToInt(ga.FightEnabled);
-            gaBytes[7] = (byte)SelriLin.BoolToInt(ga.DeckEnabled);
-            gaBytes[8] = (byte)SelriLin.BoolToInt(ga.DumpEnabled);
+            gaBytes[6] = (byte)NumberUtils.BoolToInt(ga.FightEnabled);
+            gaBytes[7] = (byte)NumberUtils.BoolToInt(ga.DeckEnabled);
+            gaBytes[8] = (byte)NumberUtils.BoolToInt(ga.DumpEnabled);
             gaBytes[9] = (byte)ga.Status;
-            gaBytes[10] = (byte)SelriLin.BoolToInt(ga.Penalty);
+            gaBytes[10] = (byte)NumberUtils.BoolToInt(ga.Penalty);
             gaBytes[11] = bEmpty; //EMPTY
 
-            sfsGameAction.PutUtfString("XAP", SelriLin.ByteArrayToHexString(gaBytes));
-            sfsGameAction.PutUtfString("XSC", SelriLin.ByteArrayToHexString(ga.SourceCards));
+            sfsGameAction.PutUtfString("XAP", NumberUtils.ByteArrayToHexString(gaBytes));
+            sfsGameAction.PutUtfString("XSC", NumberUtils.ByteArrayToHexString(ga.SourceCards));
 
             saGameActions.AddSFSObject(sfsGameAction);
         }
@@ -2283,11 +2283,11 @@ public class SmartFoxManager : SmartFoxPeerBase
         gameSetting.QuestId = gsBytes[17];
         gameSetting.MinimumRounds = gsBytes[18];
         gameSetting.TurnDuration = gsBytes[19];
-        gameSetting.SapawMandatory = SelriLin.IntToBool(gsBytes[20]);
-        gameSetting.PayDroppedBonusCards = SelriLin.IntToBool(gsBytes[21]);
-        gameSetting.InvitationOnly = SelriLin.IntToBool(gsBytes[22]);
-        gameSetting.ContinuousHits = SelriLin.IntToBool(gsBytes[23]);
-        gameSetting.PlayRight = SelriLin.IntToBool(gsBytes[24]);
+        gameSetting.SapawMandatory = NumberUtils.IntToBool(gsBytes[20]);
+        gameSetting.PayDroppedBonusCards = NumberUtils.IntToBool(gsBytes[21]);
+        gameSetting.InvitationOnly = NumberUtils.IntToBool(gsBytes[22]);
+        gameSetting.ContinuousHits = NumberUtils.IntToBool(gsBytes[23]);
+        gameSetting.PlayRight = NumberUtils.IntToBool(gsBytes[24]);
 
         gameSetting.BetAmount = _gameDataManager.GameItems.GetData(gameSetting.BetUnitsId).BonusUnits;
     }
@@ -2304,7 +2304,7 @@ public class SmartFoxManager : SmartFoxPeerBase
 
             foreach (ISFSObject soData in saGameActions)
             {
-                byte[] gaBytes = SelriLin.HexStringToByteArray(soData.GetUtfString("XAP"));
+                byte[] gaBytes = NumberUtils.HexStringToByteArray(soData.GetUtfString("XAP"));
 
                 GameAction ga = new GameAction
                 {
@@ -2314,12 +2314,12 @@ public class SmartFoxManager : SmartFoxPeerBase
                     TargetPlayer = (byte)RotatePlayerId(gaBytes[3]),
                     TurnTimer = gaBytes[4],
                     TargetCard = gaBytes[5],
-                    FightEnabled = SelriLin.IntToBool(gaBytes[6]),
-                    DeckEnabled = SelriLin.IntToBool(gaBytes[7]),
-                    DumpEnabled = SelriLin.IntToBool(gaBytes[8]),
+                    FightEnabled = NumberUtils.IntToBool(gaBytes[6]),
+                    DeckEnabled = NumberUtils.IntToBool(gaBytes[7]),
+                    DumpEnabled = NumberUtils.IntToBool(gaBytes[8]),
                     Status = (GameAction.ExecutionStatus)gaBytes[9],
-                    Penalty = SelriLin.IntToBool(gaBytes[10]),
-                    SourceCards = SelriLin.HexStringToByteArray(soData.GetUtfString("XSC"))
+                    Penalty = NumberUtils.IntToBool(gaBytes[10]),
+                    SourceCards = NumberUtils.HexStringToByteArray(soData.GetUtfString("XSC"))
                 };
 
                 _battleActions.Add(ga);
@@ -2346,10 +2346,10 @@ public class SmartFoxManager : SmartFoxPeerBase
         _gameState.WinnerId = RotatePlayerId(tsBytes[8]);
         _gameState.HitterId = RotatePlayerId(tsBytes[9]);
         _gameState.SlammerId = RotatePlayerId(tsBytes[10]);
-        _gameState.IsBisaklatPhase = SelriLin.IntToBool(tsBytes[11]);
-        _gameState.IsTwoHits = SelriLin.IntToBool(tsBytes[12]);
-        _gameState.IsKillerHits = SelriLin.IntToBool(tsBytes[13]);
-        _gameState.IsGrandSlam = SelriLin.IntToBool(tsBytes[14]);
+        _gameState.IsBisaklatPhase = NumberUtils.IntToBool(tsBytes[11]);
+        _gameState.IsTwoHits = NumberUtils.IntToBool(tsBytes[12]);
+        _gameState.IsKillerHits = NumberUtils.IntToBool(tsBytes[13]);
+        _gameState.IsGrandSlam = NumberUtils.IntToBool(tsBytes[14]);
         _gameState.BattleTimer = tsBytes[15];
     }
 
@@ -2368,7 +2368,7 @@ public class SmartFoxManager : SmartFoxPeerBase
                 pState.RoundsWon = soData.GetInt("GR1");
                 pState.StraightWins = soData.GetInt("GS1");
 
-                DeserializePlayerGameStats(pState, SelriLin.HexStringToByteArray(soData.GetUtfString("GP1")));
+                DeserializePlayerGameStats(pState, NumberUtils.HexStringToByteArray(soData.GetUtfString("GP1")));
                 break;
 
             case 2:
@@ -2382,7 +2382,7 @@ public class SmartFoxManager : SmartFoxPeerBase
                 pState.RoundsWon = soData.GetInt("GR2");
                 pState.StraightWins = soData.GetInt("GS2");
 
-                DeserializePlayerGameStats(pState, SelriLin.HexStringToByteArray(soData.GetUtfString("GP2")));
+                DeserializePlayerGameStats(pState, NumberUtils.HexStringToByteArray(soData.GetUtfString("GP2")));
                 break;
 
             case 3:
@@ -2396,7 +2396,7 @@ public class SmartFoxManager : SmartFoxPeerBase
                 pState.RoundsWon = soData.GetInt("GR3");
                 pState.StraightWins = soData.GetInt("GS3");
 
-                DeserializePlayerGameStats(pState, SelriLin.HexStringToByteArray(soData.GetUtfString("GP3")));
+                DeserializePlayerGameStats(pState, NumberUtils.HexStringToByteArray(soData.GetUtfString("GP3")));
                 break;
         }
     }
@@ -2412,29 +2412,29 @@ public class SmartFoxManager : SmartFoxPeerBase
         pState.BonusOffense = psBytes[5];
         pState.BonusDefense = psBytes[6];
         pState.ScoreFactor = psBytes[7];
-        pState.DrawPhaseEnabled = SelriLin.IntToBool(psBytes[8]);
-        pState.DiscardPhaseEnabled = SelriLin.IntToBool(psBytes[9]);
+        pState.DrawPhaseEnabled = NumberUtils.IntToBool(psBytes[8]);
+        pState.DiscardPhaseEnabled = NumberUtils.IntToBool(psBytes[9]);
         charLog.Status = (GameState.GameStatus)psBytes[10];
         charLog.HandsValue = psBytes[11];
-        charLog.NormalPayoutUnits = SelriLin.JavaBytesToCsharp(psBytes[12]);
-        charLog.NormalScore = SelriLin.JavaBytesToCsharp(psBytes[13]);
-        charLog.TongitsPayoutUnits = SelriLin.JavaBytesToCsharp(psBytes[14]);
-        charLog.TongitsScore = SelriLin.JavaBytesToCsharp(psBytes[15]);
-        charLog.SecretsPayoutUnits = SelriLin.JavaBytesToCsharp(psBytes[16]);
-        charLog.SecretsScore = SelriLin.JavaBytesToCsharp(psBytes[17]);
-        charLog.BonusPayoutUnits = SelriLin.JavaBytesToCsharp(psBytes[18]);
-        charLog.BonusScore = SelriLin.JavaBytesToCsharp(psBytes[19]);
-        charLog.BurnedPayoutUnits = SelriLin.JavaBytesToCsharp(psBytes[20]);
-        charLog.BurnedScore = SelriLin.JavaBytesToCsharp(psBytes[21]);
-        charLog.FightPayoutUnits = SelriLin.JavaBytesToCsharp(psBytes[22]);
-        charLog.FightScore = SelriLin.JavaBytesToCsharp(psBytes[23]);
-        charLog.DeltaPayoutUnits = SelriLin.JavaBytesToCsharp(psBytes[24]);
-        charLog.DeltaScore = SelriLin.JavaBytesToCsharp(psBytes[25]);
-        charLog.ExtraScore = SelriLin.JavaBytesToCsharp(psBytes[26]);
-        pState.IsNpc = SelriLin.IntToBool(psBytes[27]);
-        pState.IsSeated = SelriLin.IntToBool(psBytes[28]);
-        pState.IsConnected = SelriLin.IntToBool(psBytes[29]);
-        pState.IsReserved = SelriLin.IntToBool(psBytes[30]);
+        charLog.NormalPayoutUnits = NumberUtils.JavaBytesToCsharp(psBytes[12]);
+        charLog.NormalScore = NumberUtils.JavaBytesToCsharp(psBytes[13]);
+        charLog.TongitsPayoutUnits = NumberUtils.JavaBytesToCsharp(psBytes[14]);
+        charLog.TongitsScore = NumberUtils.JavaBytesToCsharp(psBytes[15]);
+        charLog.SecretsPayoutUnits = NumberUtils.JavaBytesToCsharp(psBytes[16]);
+        charLog.SecretsScore = NumberUtils.JavaBytesToCsharp(psBytes[17]);
+        charLog.BonusPayoutUnits = NumberUtils.JavaBytesToCsharp(psBytes[18]);
+        charLog.BonusScore = NumberUtils.JavaBytesToCsharp(psBytes[19]);
+        charLog.BurnedPayoutUnits = NumberUtils.JavaBytesToCsharp(psBytes[20]);
+        charLog.BurnedScore = NumberUtils.JavaBytesToCsharp(psBytes[21]);
+        charLog.FightPayoutUnits = NumberUtils.JavaBytesToCsharp(psBytes[22]);
+        charLog.FightScore = NumberUtils.JavaBytesToCsharp(psBytes[23]);
+        charLog.DeltaPayoutUnits = NumberUtils.JavaBytesToCsharp(psBytes[24]);
+        charLog.DeltaScore = NumberUtils.JavaBytesToCsharp(psBytes[25]);
+        charLog.ExtraScore = NumberUtils.JavaBytesToCsharp(psBytes[26]);
+        pState.IsNpc = NumberUtils.IntToBool(psBytes[27]);
+        pState.IsSeated = NumberUtils.IntToBool(psBytes[28]);
+        pState.IsConnected = NumberUtils.IntToBool(psBytes[29]);
+        pState.IsReserved = NumberUtils.IntToBool(psBytes[30]);
         pState.TurnTimer = psBytes[31];
     }
     
@@ -2450,12 +2450,12 @@ public class SmartFoxManager : SmartFoxPeerBase
         PlayerState ps2 = _gameState.P2State;
         PlayerState ps3 = _gameState.P3State;
 
-        DeserializeGameSettings(SelriLin.HexStringToByteArray(soData.GetUtfString("GGS")));
-        DeserializeTableState(SelriLin.HexStringToByteArray(soData.GetUtfString("GTS")));
+        DeserializeGameSettings(NumberUtils.HexStringToByteArray(soData.GetUtfString("GGS")));
+        DeserializeTableState(NumberUtils.HexStringToByteArray(soData.GetUtfString("GTS")));
         DeserializePlayerState(soData, ps1, TranslatePlayerId(1));
         DeserializePlayerState(soData, ps2, TranslatePlayerId(2));
         DeserializePlayerState(soData, ps3, TranslatePlayerId(3));
-        _gameState.DeserializeCardsFromByteArray(SelriLin.HexStringToByteArray(soData.GetUtfString("GCP")));
+        _gameState.DeserializeCardsFromByteArray(NumberUtils.HexStringToByteArray(soData.GetUtfString("GCP")));
         _gameState.RotatePlayerCards(_seatId);
         _gameState.TableName = soData.GetUtfString("GTN");
         _gameState.BattleMessage = soData.GetUtfString("GBM");

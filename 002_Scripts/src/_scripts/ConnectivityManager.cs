@@ -237,7 +237,7 @@ public class ConnectivityManager : MonoBehaviour
 		{
 			isTimeToCheck = true;
 		}
-		else if (ObviMex.GetTimeDiff(ObviMex.StrToDate(lastCheckDate), default(DateTime), ObviMex.TimeIntervals.DAYS) > _CountryCodeCheckInterval)
+		else if (DateTimeUtils.GetTimeDiff(DateTimeUtils.StrToDate(lastCheckDate), default(DateTime), DateTimeUtils.TimeIntervals.DAYS) > _CountryCodeCheckInterval)
 		{
 			isTimeToCheck = true;
 		}
@@ -261,8 +261,8 @@ public class ConnectivityManager : MonoBehaviour
 		{
 			if (_wwwCountryCode.text.Length >= 2)
 			{
-				CountryCode = MiveVio.Left(_wwwCountryCode.text, 2);
-				PlayerPrefs.SetString(LAST_CHECK_DATE_KEY, ObviMex.DateToStr(default(DateTime), "yyyy-MM-dd HH:mm:ss"));
+				CountryCode = StringUtils.Left(_wwwCountryCode.text, 2);
+				PlayerPrefs.SetString(LAST_CHECK_DATE_KEY, DateTimeUtils.DateToStr(default(DateTime), "yyyy-MM-dd HH:mm:ss"));
 			}
 			else
 			{

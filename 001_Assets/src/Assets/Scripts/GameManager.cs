@@ -2954,7 +2954,7 @@ public class GameManager : BaseGameManager
                 int bonusType = 2;
                 GameBonus gameBonus = GameDataManager.Instance.GameBonuses.GetData(userBonus.BonusId);
                 TraceMessage("Name=" + gameBonus.Name + " BonusId=" + userBonus.BonusId + " Status=" + userBonus.Status.ToString() + " Units=" + userBonus.BonusUnits.ToString() +
-                            " WaitTime:" + ObviMex.GetTimeDiff(userBonus.BonusDate, userBonus.ServerDate, ObviMex.TimeIntervals.SECONDS) + "s");
+                            " WaitTime:" + DateTimeUtils.GetTimeDiff(userBonus.BonusDate, userBonus.ServerDate, DateTimeUtils.TimeIntervals.SECONDS) + "s");
 
                 if (gameBonus.Interval > 0)
                 {

@@ -843,7 +843,7 @@ public class LobbyScreenController : MonoBehaviour
 
 	public void UpdateTongJar(int value)
 	{
-		_TongJarValue.text = value > 0 ? MiveVio.ShortHandValue(value, true) : string.Empty;
+		_TongJarValue.text = value > 0 ? StringUtils.ShortHandValue(value, true) : string.Empty;
 	}
 	#endregion
 }

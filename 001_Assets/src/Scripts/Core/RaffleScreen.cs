@@ -315,7 +315,7 @@ public class RaffleScreen : MonoActorBase
 
                 if (prizeWinner != null) {
                     string dateId = winner.DateId.ToString();
-                    string logDate = MiveVio.Left(dateId, 4) + "-" + MiveVio.Mid(dateId, 4, 2) + "-" + MiveVio.Right(dateId, 2) + " 00:00:00 UTC";
+                    string logDate = StringUtils.Left(dateId, 4) + "-" + StringUtils.Mid(dateId, 4, 2) + "-" + StringUtils.Right(dateId, 2) + " 00:00:00 UTC";
                     
                     prizeWinner.Show(
                         _spriteLibrary.GetSpriteByKey("DEFAULT"),

@@ -62,7 +62,7 @@ public class SendMessageScreen : MonoActorBase
 		bool okToSend = false;
 
 		if (_lastRecipientId != string.Empty) {
-			long minElapsed = ObviMex.GetTimeDiff(_lastSentDate, DateTime.Now, ObviMex.TimeIntervals.MINUTES);
+			long minElapsed = DateTimeUtils.GetTimeDiff(_lastSentDate, DateTime.Now, DateTimeUtils.TimeIntervals.MINUTES);
 
 			if ((_lastRecipientId == _recipientId && minElapsed > 15) || (_lastRecipientId != _recipientId && minElapsed > 5)) {
 				okToSend = true;
@@ -84,7 +84,7 @@ public class SendMessageScreen : MonoActorBase
 	{
 		if (_MessageInput.text != string.Empty) 
 		{
-			_onSendMessage.Invoke(MiveVio.CleanForDbEntry(_MessageInput.text));
+			_onSendMessage.Invoke(StringUtils.CleanForDbEntry(_MessageInput.text));
 			_lastSentDate = DateTime.Now;
 			_lastRecipientId = _recipientId;
 			Hide();

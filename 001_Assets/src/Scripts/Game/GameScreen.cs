@@ -779,14 +779,14 @@ public class GameScreen : GameManagerBase
     private void SetRandomDisconnection()
     {
         int dcnSeconds = UnityEngine.Random.Range(55, 120) * 60;
-        _nextDisconnection = ObviMex.GetTimeAdd(DateTime.Now, dcnSeconds, ObviMex.TimeIntervals.SECONDS);
-        TraceLog(string.Concat(">>> NEXT DISCONNECTION : ", ObviMex.DateToStr(_nextDisconnection, "yyyy-MM-dd HH:mm:ss")));
+        _nextDisconnection = DateTimeUtils.GetTimeAdd(DateTime.Now, dcnSeconds, DateTimeUtils.TimeIntervals.SECONDS);
+        TraceLog(string.Concat(">>> NEXT DISCONNECTION : ", DateTimeUtils.DateToStr(_nextDisconnection, "yyyy-MM-dd HH:mm:ss")));
     }
 
     //-----------------------------------------------------------------
     private bool IsTimeToDisconnect()
     {
-        return ObviMex.GetTimeDiff(_nextDisconnection, DateTime.Now, ObviMex.TimeIntervals.SECONDS) > 0;
+        return DateTimeUtils.GetTimeDiff(_nextDisconnection, DateTime.Now, DateTimeUtils.TimeIntervals.SECONDS) > 0;
     }
 
     //-----------------------------------------------------------------
@@ -1399,7 +1399,7 @@ public class GameScreen : GameManagerBase
     //-----------------------------------------------------------------
     private void OnLowWifi(string wifiStatus)
     {
-        string[] playerArray = MiveVio.StrToArray(wifiStatus, ",");
+        string[] playerArray = StringUtils.StrToArray(wifiStatus, ",");
         for (int i = 0; i < playerArray.Length; i++)
         {
             int player = _smartFoxManager.TranslatePlayerId(Convert.ToInt32(playerArray[i]));
@@ -2903,8 +2903,8 @@ public class GameScreen : GameManagerBase
             "Burned Players", 
             "Challengers", 
             "Variable Pay",
-            MiveVio.FormatInt(_gameState.IsTwoHits ? _gameState.HitterPot : 0, 0, true),
-            MiveVio.FormatInt(_gameState.IsKillerHits ? _gameState.KillerPot : 0, 0, true),
+            StringUtils.FormatInt(_gameState.IsTwoHits ? _gameState.HitterPot : 0, 0, true),
+            StringUtils.FormatInt(_gameState.IsKillerHits ? _gameState.KillerPot : 0, 0, true),
             GetPlayerPayoutDetails(1, betAmount),
             GetPlayerPayoutDetails(2, betAmount),
             GetPlayerPayoutDetails(3, betAmount),
@@ -2995,7 +2995,7 @@ public class GameScreen : GameManagerBase
         bool isWinner = player == _gameState.WinnerId;
         bool isBurned = endTitle.IndexOf("Burn") >= 0;
         bool isTournament = _gameState.GameSetting.IsTournamentGame();
-        string scoreDelta = isOnlineGame ? MiveVio.IntToCurrency((int)Mathf.Ceil(endResult.GetTotalScore() * scoreFactor), "+", 0, true) : string.Empty;
+        string scoreDelta = isOnlineGame ? StringUtils.IntToCurrency((int)Mathf.Ceil(endResult.GetTotalScore() * scoreFactor), "+", 0, true) : string.Empty;
         string baseScore = isTournament && !isWinner ? "0" : endResult.GetTotalScore().ToString("N0");
         ResultPopup.PlayerResultDetails details = new ResultPopup.PlayerResultDetails()
         {
@@ -3004,7 +3004,7 @@ public class GameScreen : GameManagerBase
             Name = playerAvatar.GetPlayerName(),
             EndResult = isBurned ? string.Empty : endTitle,
             WinnerTitle = isWinner ? GetWinnerTitle("Winner!") : string.Empty,
-            Winnings = MiveVio.FormatInt(_gameState.GetPayoutForPlayer(player), 0, false),
+            Winnings = StringUtils.FormatInt(_gameState.GetPayoutForPlayer(player), 0, false),
             Score = string.IsNullOrEmpty(scoreDelta) ? "0 EXP" : scoreDelta + " EXP",
             BaseScore = baseScore,
             HandsValue = endResult.HandsValue.ToString(),
@@ -3025,20 +3025,20 @@ public class GameScreen : GameManagerBase
         {
             IconKey = "P" + player,
             Name = playerAvatar.GetPlayerName(),
-            NormalValue = MiveVio.FormatInt(endResult.NormalPayoutUnits * betAmount, 0, true),
-            TongitsValue = MiveVio.FormatInt(endResult.TongitsPayoutUnits * betAmount, 0, true),
-            BonusValue = MiveVio.FormatInt(endResult.BonusPayoutUnits * betAmount, 0, true),
-            SecretsValue = MiveVio.FormatInt(endResult.SecretsPayoutUnits * betAmount, 0, true),
-            BurnedValue = MiveVio.FormatInt(endResult.BurnedPayoutUnits * betAmount, 0, true),
-            FightValue = MiveVio.FormatInt(endResult.FightPayoutUnits * betAmount, 0, true),
-            DeltaValue = MiveVio.FormatInt(endResult.DeltaPayoutUnits * betAmount, 0, true),
-            NormalScore = MiveVio.IntToCurrency(endResult.NormalScore, "+", 0, true),
-            TongitsScore = MiveVio.IntToCurrency(endResult.TongitsScore, "+", 0, true),
-            BonusScore = MiveVio.IntToCurrency(endResult.BonusScore, "+", 0, true),
-            SecretsScore = MiveVio.IntToCurrency(endResult.SecretsScore, "+", 0, true),
-            BurnedScore = MiveVio.IntToCurrency(endResult.BurnedScore, "+", 0, true),
-            FightScore = MiveVio.IntToCurrency(endResult.FightScore, "+", 0, true),
-            DeltaScore = MiveVio.IntToCurrency(endResult.DeltaScore, "+", 0, true),
+            NormalValue = StringUtils.FormatInt(endResult.NormalPayoutUnits * betAmount, 0, true),
+            TongitsValue = StringUtils.FormatInt(endResult.TongitsPayoutUnits * betAmount, 0, true),
+            BonusValue = StringUtils.FormatInt(endResult.BonusPayoutUnits * betAmount, 0, true),
+            SecretsValue = StringUtils.FormatInt(endResult.SecretsPayoutUnits * betAmount, 0, true),
+            BurnedValue = StringUtils.FormatInt(endResult.BurnedPayoutUnits * betAmount, 0, true),
+            FightValue = StringUtils.FormatInt(endResult.FightPayoutUnits * betAmount, 0, true),
+            DeltaValue = StringUtils.FormatInt(endResult.DeltaPayoutUnits * betAmount, 0, true),
+            NormalScore = StringUtils.IntToCurrency(endResult.NormalScore, "+", 0, true),
+            TongitsScore = StringUtils.IntToCurrency(endResult.TongitsScore, "+", 0, true),
+            BonusScore = StringUtils.IntToCurrency(endResult.BonusScore, "+", 0, true),
+            SecretsScore = StringUtils.IntToCurrency(endResult.SecretsScore, "+", 0, true),
+            BurnedScore = StringUtils.IntToCurrency(endResult.BurnedScore, "+", 0, true),
+            FightScore = StringUtils.IntToCurrency(endResult.FightScore, "+", 0, true),
+            DeltaScore = StringUtils.IntToCurrency(endResult.DeltaScore, "+", 0, true),
             WinnerTittle = isWinner ? GetWinnerTitle("Winner!") : string.Empty,
             IsWinner = isWinner
         };

@@ -148,9 +148,9 @@ public class SendReportPopup : PopupBase
 	{
 		_popupEventData.Action = SerializedEvent.GetSerializedAction<Actions>(popupAction);
 		_popupEventData.Data = string.Format(_popupParams.IsGameIssue ? "Email={0}, Name={1}, TableInfo={2}, Details={3}" : "Email={0}, Name={1}, Subject={2}, Details={3}", 
-			_Email.text, MiveVio.CleanForDbEntry(_Name.text), 
-				_popupParams.IsGameIssue ? _Content.text : MiveVio.CleanForDbEntry(_Subject.text),
-				MiveVio.CleanForDbEntry(_Description.text));
+			_Email.text, StringUtils.CleanForDbEntry(_Name.text), 
+				_popupParams.IsGameIssue ? _Content.text : StringUtils.CleanForDbEntry(_Subject.text),
+				StringUtils.CleanForDbEntry(_Description.text));
 
 		_onPopupAction.Invoke(_popupKey, JsonUtility.ToJson(_popupEventData));
 

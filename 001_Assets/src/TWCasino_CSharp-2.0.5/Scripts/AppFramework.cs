@@ -1283,7 +1283,7 @@ public class AppFramework : AppFrameworkBase<AppFramework>
                     OnForceDisconnect();
                 break;
 			case SmartFoxManager.ServerEventCodes.PUBLIC_MESSAGE:
-				_chatManager.ReceivePublicMessage(serverResponseData.OpData, serverResponseData.OpType, serverResponseData.OpValue, SelriLin.IntToBool(Convert.ToInt32(serverResponseData.OpStatus)));
+				_chatManager.ReceivePublicMessage(serverResponseData.OpData, serverResponseData.OpType, serverResponseData.OpValue, NumberUtils.IntToBool(Convert.ToInt32(serverResponseData.OpStatus)));
 				break;
 			case SmartFoxManager.ServerEventCodes.BUDDY_MESSAGE:
 				ChatManager.MessageTypes messageType = (ChatManager.MessageTypes) Convert.ToInt32(serverResponseData.OpType);

@@ -69,7 +69,7 @@ public class PlayerAvatar : MonoActorBase
         {
             _PlayerPic.gameObject.SetActive(true);
             _PlayerPic.sprite = playerPic;
-            if (!string.IsNullOrEmpty(facebookID) && MiveVio.IsNumeric(facebookID))
+            if (!string.IsNullOrEmpty(facebookID) && StringUtils.IsNumeric(facebookID))
             {
                 _FacebookAvatar._FacebookID = facebookID;
                 _FacebookAvatar.FetchProfilePic();

@@ -182,9 +182,9 @@ namespace JalraNix.Addons.SimpleRaffle
 
 			int raffleId 				= raffleGame.RaffleId;
 
-			DateTime lastRaffleEntry	= JalraNix.Utilities.ObviMex.StrToDate(AppPrefs.GetString( GetLastRaffleEntryKey(raffleId), "1970-01-01 00:00:00" ));
-			long elapsedMinutes 			= JalraNix.Utilities.ObviMex.GetTimeDiff(lastRaffleEntry, DateTime.Now, 
-																		JalraNix.Utilities.ObviMex.TimeIntervals.MINUTES);
+			DateTime lastRaffleEntry	= JalraNix.Utilities.DateTimeUtils.StrToDate(AppPrefs.GetString( GetLastRaffleEntryKey(raffleId), "1970-01-01 00:00:00" ));
+			long elapsedMinutes 			= JalraNix.Utilities.DateTimeUtils.GetTimeDiff(lastRaffleEntry, DateTime.Now, 
+																		JalraNix.Utilities.DateTimeUtils.TimeIntervals.MINUTES);
 
 			if((elapsedMinutes > raffleGame.CooldownMins || raffleGame.CooldownMins == 0) )
 			{
@@ -283,7 +283,7 @@ namespace JalraNix.Addons.SimpleRaffle
 			formData.Add("gc", userProfile.GeoCountry);
 
 			SendRequest(Requests.INIT, 
-				JalraNix.Utilities.MiveVio.MD5Hash(_ApiKey+":"+_userProfile.AcctId+":"+Requests.INIT.ToString()), formData);
+				JalraNix.Utilities.StringUtils.MD5Hash(_ApiKey+":"+_userProfile.AcctId+":"+Requests.INIT.ToString()), formData);
 		}
 
 		private void OpPlayRaffle(int raffleId, bool isVIP, UnityAction onRequestComplete)
@@ -298,7 +298,7 @@ namespace JalraNix.Addons.SimpleRaffle
 			formData.Add("iv", playTypeId);
 
 			SendRequest(Requests.PLAY, 
-				JalraNix.Utilities.MiveVio.MD5Hash(_ApiKey+":"+_userProfile.AcctId+":"+Requests.PLAY.ToString()+":"+raffleId.ToString()+":"+playTypeId), formData);
+				JalraNix.Utilities.StringUtils.MD5Hash(_ApiKey+":"+_userProfile.AcctId+":"+Requests.PLAY.ToString()+":"+raffleId.ToString()+":"+playTypeId), formData);
 		}
 
 		private void OpClaimPrize(int winnerId, int donation, UnityAction onRequestComplete)
@@ -312,7 +312,7 @@ namespace JalraNix.Addons.SimpleRaffle
 			formData.Add("da", donation.ToString());
 
 			SendRequest(Requests.CLAIM, 
-				JalraNix.Utilities.MiveVio.MD5Hash(_ApiKey+":"+_userProfile.AcctId+":"+Requests.CLAIM.ToString()+":"+winnerId.ToString()), formData);
+				JalraNix.Utilities.StringUtils.MD5Hash(_ApiKey+":"+_userProfile.AcctId+":"+Requests.CLAIM.ToString()+":"+winnerId.ToString()), formData);
 		}
 
 		#endregion
@@ -450,7 +450,7 @@ namespace JalraNix.Addons.SimpleRaffle
 			
 			if(jsonData.Length == 8)
 			{
-				AppPrefs.SetString(GetLastRaffleEntryKey(raffleId),  JalraNix.Utilities.ObviMex.DateToStr(DateTime.Now, "yyyy-MM-dd HH:mm:ss"));
+				AppPrefs.SetString(GetLastRaffleEntryKey(raffleId),  JalraNix.Utilities.DateTimeUtils.DateToStr(DateTime.Now, "yyyy-MM-dd HH:mm:ss"));
 				UpdateUserEntry(raffleId, Convert.ToInt32(jsonData));
 
 				_onRequestComplete.Invoke();

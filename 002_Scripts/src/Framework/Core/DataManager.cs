@@ -105,7 +105,7 @@ namespace JalraNix
 
         public List<V> GetDataList(int sortMode = SORT_ASC)
         {
-            return TalsaTia.SortValuesByKey(_dataObjects, sortMode);
+            return CollectionUtils.SortValuesByKey(_dataObjects, sortMode);
         }
 
         public K[] GetKeyList(int sortMode = SORT_ASC)

@@ -92,7 +92,7 @@ namespace JalraNix.UI
             //$ symbol must be before the '-' notation -$100
             var isNegative = (value < 0)? true : false;
 
-            if (MiveVio.Left(NumericFormat, 1) == "C")
+            if (StringUtils.Left(NumericFormat, 1) == "C")
             {   
                 numerFormat = NumericFormat.Replace('C', 'N');
                 value = Mathf.Abs(value);

@@ -50,22 +50,22 @@ public class GameBonus : GameBonusBase
 
 	public DateTime GetNextBonusDate(int offsetMultiplier = 1)
 	{
-		return ObviMex.GetTimeAdd(DateTime.Now, base.Interval * offsetMultiplier, this.GetIntervalTimeUnits());
+		return DateTimeUtils.GetTimeAdd(DateTime.Now, base.Interval * offsetMultiplier, this.GetIntervalTimeUnits());
 	}
 
-	public ObviMex.TimeIntervals GetIntervalTimeUnits()
+	public DateTimeUtils.TimeIntervals GetIntervalTimeUnits()
 	{
-		ObviMex.TimeIntervals result = ObviMex.TimeIntervals.HOURS;
+		DateTimeUtils.TimeIntervals result = DateTimeUtils.TimeIntervals.HOURS;
 		switch (this.IntervalUnit)
 		{
 		case GameBonus.IntervalUnits.MINUTE:
-			result = ObviMex.TimeIntervals.MINUTES;
+			result = DateTimeUtils.TimeIntervals.MINUTES;
 			break;
 		case GameBonus.IntervalUnits.HOUR:
-			result = ObviMex.TimeIntervals.HOURS;
+			result = DateTimeUtils.TimeIntervals.HOURS;
 			break;
 		case GameBonus.IntervalUnits.DAY:
-			result = ObviMex.TimeIntervals.DAYS;
+			result = DateTimeUtils.TimeIntervals.DAYS;
 			break;
 		}
 		return result;

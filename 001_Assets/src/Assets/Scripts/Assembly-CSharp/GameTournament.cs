@@ -77,7 +77,7 @@ public class GameTournament
 
 	public string GetStartTime()
 	{
-		return ObviMex.FormatRemainingTime(this.GetStartTimeSeconds(), "D", "H", "M", "S");
+		return DateTimeUtils.FormatRemainingTime(this.GetStartTimeSeconds(), "D", "H", "M", "S");
 	}
 
 	public long GetStartTimeSeconds()
@@ -87,7 +87,7 @@ public class GameTournament
 
 	public string GetEndTime()
 	{
-		return ObviMex.FormatRemainingTime(this.GetEndTimeSeconds(), "D", "H", "M", "S");
+		return DateTimeUtils.FormatRemainingTime(this.GetEndTimeSeconds(), "D", "H", "M", "S");
 	}
 
 	public long GetEndTimeSeconds()
@@ -97,7 +97,7 @@ public class GameTournament
 
 	private long GetWaitTimeSeconds(DateTime refDate)
 	{
-		long timeDiff = ObviMex.GetTimeDiff(refDate, this.ServerDate, ObviMex.TimeIntervals.SECONDS);
+		long timeDiff = DateTimeUtils.GetTimeDiff(refDate, this.ServerDate, DateTimeUtils.TimeIntervals.SECONDS);
 		if (timeDiff > 0L)
 		{
 			timeDiff = 0L;

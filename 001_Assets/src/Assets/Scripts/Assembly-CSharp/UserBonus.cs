@@ -23,14 +23,14 @@ public class UserBonus : UserBonusBase
 		return this.GetWaitTimeSeconds() >= 0L;
 	}
 
-	public bool IsOverdue(int interval, ObviMex.TimeIntervals intervalTimeUnits)
+	public bool IsOverdue(int interval, DateTimeUtils.TimeIntervals intervalTimeUnits)
 	{
-		return ObviMex.GetTimeDiff(base.BonusDate, this.ServerDate, intervalTimeUnits) > (long)interval;
+		return DateTimeUtils.GetTimeDiff(base.BonusDate, this.ServerDate, intervalTimeUnits) > (long)interval;
 	}
 
 	public long GetWaitTimeSeconds()
 	{
-		long timeDiff = ObviMex.GetTimeDiff(base.BonusDate, this.ServerDate, ObviMex.TimeIntervals.SECONDS);
+		long timeDiff = DateTimeUtils.GetTimeDiff(base.BonusDate, this.ServerDate, DateTimeUtils.TimeIntervals.SECONDS);
 		if (timeDiff > 0L)
 		{
 			timeDiff = 0L;
@@ -40,7 +40,7 @@ public class UserBonus : UserBonusBase
 
 	public string GetWaitTime()
 	{
-		return ObviMex.FormatRemainingTime(this.GetWaitTimeSeconds(), "D", "H", "M", "S");
+		return DateTimeUtils.FormatRemainingTime(this.GetWaitTimeSeconds(), "D", "H", "M", "S");
 	}
 
 	public void Reschedule(DateTime newDate)

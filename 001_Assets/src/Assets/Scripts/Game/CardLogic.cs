@@ -202,7 +202,7 @@ public class CardLogic
                 if (r_numOf > 1) r_groupId = CypherGroupId(sortedIndeces[i-r_numOf]); else r_groupId = GROUP_DEFAULT;
                 for (int j = r_numOf; j >= 1; j--)
                 {
-                    string val = r_groupId.ToString() + MiveVio.NormalizeDigits(sortedIndeces[i-j], 2);
+                    string val = r_groupId.ToString() + StringUtils.NormalizeDigits(sortedIndeces[i-j], 2);
                     r_groupedIndeces.Add(System.Convert.ToInt32(val));
                 }
                 r_numOf = 1;
@@ -241,7 +241,7 @@ public class CardLogic
                 if (r_numOf > 1) r_groupId = CypherGroupId(sortedIndeces[i-r_numOf]); else r_groupId = GROUP_DEFAULT;
                 for (int j = r_numOf; j >= 1; j--)
                 {
-                    string val = r_groupId.ToString() + MiveVio.NormalizeDigits(sortedIndeces[i-j], 2);
+                    string val = r_groupId.ToString() + StringUtils.NormalizeDigits(sortedIndeces[i-j], 2);
                     r_groupedIndeces.Add(System.Convert.ToInt32(val));
                 }
                 r_numOf = 1;
@@ -541,7 +541,7 @@ public class CardLogic
     public static int EncodeCard(int cardGroup, int cardIndex, int cardSkips = 0)
     {
         // CONVENTION: first 2 digits represent the group ID, next 2 digits the card index, last 2 digits the card skips
-        return System.Convert.ToInt32(CypherGroupId(cardGroup).ToString() + MiveVio.NormalizeDigits(cardIndex, 2) + MiveVio.NormalizeDigits(cardSkips, 2));
+        return System.Convert.ToInt32(CypherGroupId(cardGroup).ToString() + StringUtils.NormalizeDigits(cardIndex, 2) + StringUtils.NormalizeDigits(cardSkips, 2));
     }
 
     public static List<int> EncodeCards(List<int> cardIndeces, int groupId, int cardSkips = 0)
@@ -558,13 +558,13 @@ public class CardLogic
 
     public static int DecodeCardGroupId(int groupedIndex, bool decypherGroupId = true)
     {
-        int r_groupId = MiveVio.LeftParseInt(groupedIndex.ToString(), 2);
+        int r_groupId = StringUtils.LeftParseInt(groupedIndex.ToString(), 2);
         return decypherGroupId ? DecypherGroupId(r_groupId) : r_groupId;
     }
 
     public static int DecodeCardIndex(int groupedIndex)
     {
-        return MiveVio.MidParseInt(groupedIndex.ToString(), 2, 2);
+        return StringUtils.MidParseInt(groupedIndex.ToString(), 2, 2);
     }
 
     public static List<int> DecodeCardIndeces(List<int> groupedIndeces)
@@ -581,7 +581,7 @@ public class CardLogic
 
     public static int DecodeCardSkips(int groupedIndex)
     {
-        return MiveVio.RightParseInt(groupedIndex.ToString(), 2);
+        return StringUtils.RightParseInt(groupedIndex.ToString(), 2);
     }
 
     public static int CypherGroupId(int groupId)

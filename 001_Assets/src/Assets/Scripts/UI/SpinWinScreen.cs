@@ -118,13 +118,13 @@ public class SpinWinScreen : MonoActorBase
             delegate (TongitsWarsApiManager.SpinWinData spinWin) {
                 TraceLog("SPIN WIN DATA: " + spinWin.GameInfo);
 
-                string[] game_prizes = MiveVio.StrToArray(spinWin.GameInfo, ":");
+                string[] game_prizes = StringUtils.StrToArray(spinWin.GameInfo, ":");
                 List<string> prize_list = new List<string>();
 
                 foreach (string game_prize in game_prizes)
                 {
                     GamePrize game_data = _gameDataManager.GamePrizes.GetData(Convert.ToInt32(game_prize));
-                    prize_list.Add(game_data.BonusCurrency > 0 ? game_data.BonusCurrency.ToString() : MiveVio.ShortHandValue(game_data.BonusUnits, true, true));
+                    prize_list.Add(game_data.BonusCurrency > 0 ? game_data.BonusCurrency.ToString() : StringUtils.ShortHandValue(game_data.BonusUnits, true, true));
                 }
 
                 _prizes = prize_list.ToArray();
@@ -170,7 +170,7 @@ public class SpinWinScreen : MonoActorBase
 
     public void OnSpinClick()
     {
-        _onSpinClick.Invoke(SelriLin.BoolToInt(_showAltAds));
+        _onSpinClick.Invoke(NumberUtils.BoolToInt(_showAltAds));
     }
 
     public void StartSpin()

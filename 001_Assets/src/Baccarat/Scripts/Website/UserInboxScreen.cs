@@ -181,7 +181,7 @@ public class UserInboxScreen : MonoActorBase
                 _userDataManager.GetSenderName(userMessage.SenderId),
                 senderAvatar,
                 senderAvatar == "TW",
-                ObviMex.DateToStr(userMessage.SendDate, "dd MMM yyyy HH:mm:ss") + " UTC",
+                DateTimeUtils.DateToStr(userMessage.SendDate, "dd MMM yyyy HH:mm:ss") + " UTC",
                 userMessage.Content,
                 OnReplyMessage
             );

@@ -1523,7 +1523,7 @@ public class LobbyScreen : GameManagerBase
     /* ON INBOX ACTION */
     private void OnInboxAction(UserInboxScreen.ResponseEventData responseData)
     {
-        if (MiveVio.IsNumeric(responseData.Data))
+        if (StringUtils.IsNumeric(responseData.Data))
         {
             int messageId = Convert.ToInt32(responseData.Data);
             UserMessage userMessage = _userDataManager.UserMessages.GetData(messageId);
@@ -1881,13 +1881,13 @@ public class LobbyScreen : GameManagerBase
             int pos = dynamicLinkData.IndexOf("?");
             if (pos > 0)
             {
-                string opParams = MiveVio.Right(dynamicLinkData, (dynamicLinkData.Length - pos) - 1);
+                string opParams = StringUtils.Right(dynamicLinkData, (dynamicLinkData.Length - pos) - 1);
                 if (!string.IsNullOrEmpty(opParams))
                 {
-                    string[] arrParams = MiveVio.StrToArray(opParams, "=");
+                    string[] arrParams = StringUtils.StrToArray(opParams, "=");
                     if (arrParams.Length == 2)
                     {
-                        string[] arrValues = MiveVio.StrToArray(arrParams[1], "-");
+                        string[] arrValues = StringUtils.StrToArray(arrParams[1], "-");
                         if (arrValues.Length == 3)
                         {
                             ProcessFirebaseDynamicLink(arrValues[0], arrValues[1], arrValues[2]);
@@ -2724,7 +2724,7 @@ public class LobbyScreen : GameManagerBase
         if (_userDataManager.IsUserVIP())
         {
             string sponsorViewedDate = AppPrefs.GetString(GetSponsorViewedKey(), "19700101");
-            string todaysDate = ObviMex.DateToStr(DateTime.Now, "yyyyMMdd");
+            string todaysDate = DateTimeUtils.DateToStr(DateTime.Now, "yyyyMMdd");
             if (sponsorViewedDate != todaysDate)
             {
                 AppPrefs.SetString(GetSponsorViewedKey(), todaysDate);
@@ -2781,7 +2781,7 @@ public class LobbyScreen : GameManagerBase
         {
             _SpinWinScreen.Show(delegate(int showAltAds)
             {
-                OnSpinClick(SelriLin.IntToBool(showAltAds));
+                OnSpinClick(NumberUtils.IntToBool(showAltAds));
             }, OnSpinCancel, OnPlayerWin);
         }
         else
@@ -2891,7 +2891,7 @@ public class LobbyScreen : GameManagerBase
     /* UPDATE TONGJAR */
     public void UpdateTongJar(int value)
     {
-        _TongJar.SetValue(value > 0 ? MiveVio.ShortHandValue(value) : string.Empty);
+        _TongJar.SetValue(value > 0 ? StringUtils.ShortHandValue(value) : string.Empty);
         _userDataManager.GetUserProfile().GetUserStats().TongJar = value;
     }
 

@@ -246,7 +246,7 @@ public class GameDataManager : MonoSingletonBase<GameDataManager>
         if (IsMembershipBasicVIP(membership))
         {
             string minExpiryDt = "1970-01-01 00:00:00";
-            long expiryDateDiff = ObviMex.GetTimeDiff(userProfile.VipExpiryDate, ObviMex.StrToDate(minExpiryDt), ObviMex.TimeIntervals.MINUTES);
+            long expiryDateDiff = DateTimeUtils.GetTimeDiff(userProfile.VipExpiryDate, DateTimeUtils.StrToDate(minExpiryDt), DateTimeUtils.TimeIntervals.MINUTES);
             IsMembershipVOD = expiryDateDiff != 0;
         }
 
@@ -355,7 +355,7 @@ public class GameDataManager : MonoSingletonBase<GameDataManager>
     //GET VIP TIME REMAINING IN SECONDS
     public long GetVipExpiryTimeSeconds(DateTime expiryDate)
     {
-        long remainingDays = ObviMex.GetTimeDiff(expiryDate, _serverDate, ObviMex.TimeIntervals.SECONDS);
+        long remainingDays = DateTimeUtils.GetTimeDiff(expiryDate, _serverDate, DateTimeUtils.TimeIntervals.SECONDS);
         if (remainingDays > 0)
         {
             remainingDays = 0;
@@ -603,7 +603,7 @@ public class GameDataManager : MonoSingletonBase<GameDataManager>
             }
 
             //Sort by price value
-            sortedProducts = TalsaTia.SortValuesByKey(productsDictionary, CTConstants.BY_KEY_ASC);
+            sortedProducts = CollectionUtils.SortValuesByKey(productsDictionary, CTConstants.BY_KEY_ASC);
         }
 
         return sortedProducts;

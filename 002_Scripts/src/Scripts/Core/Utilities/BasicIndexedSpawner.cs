@@ -59,7 +59,7 @@ namespace com.mirifen.fw.core {
         }
 
         public void SpawnRandom(Vector3 pos, string serializedParams = "", BaseSerializableObject parentSerializableObj = null, bool useIndexedName = false) {
-            IndexedPrefabEntry indexedPrefabEntry = TalsaTia.GetRandomValue<string, IndexedPrefabEntry>(_indexedPrefabs);
+            IndexedPrefabEntry indexedPrefabEntry = CollectionUtils.GetRandomValue<string, IndexedPrefabEntry>(_indexedPrefabs);
             Spawn(indexedPrefabEntry.PrefabKey, pos, serializedParams, parentSerializableObj, useIndexedName);
         }
 

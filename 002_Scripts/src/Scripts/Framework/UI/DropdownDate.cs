@@ -69,7 +69,7 @@ namespace JalraNix.UI
         {
             _Year.options.Clear();
 
-            int curYear = ObviMex.GetCurrentYear() - _EndYearOffset;
+            int curYear = DateTimeUtils.GetCurrentYear() - _EndYearOffset;
             for (int year = _StartYear; year <= curYear; year++)
             {
                 _Year.options.Add(new Dropdown.OptionData() { text = year.ToString() });
@@ -88,8 +88,8 @@ namespace JalraNix.UI
 
             while (!isValid && dayValue >= 1)
             {
-                string date = yearValue + "-" + monthValue + "-" + MiveVio.NormalizeDigits(dayValue, 2);
-                isValid = ObviMex.IsValidDateTime(date, "yyyy-MMM-dd");
+                string date = yearValue + "-" + monthValue + "-" + StringUtils.NormalizeDigits(dayValue, 2);
+                isValid = DateTimeUtils.IsValidDateTime(date, "yyyy-MMM-dd");
                 if (!isValid)
                 {
                     dayValue--;
@@ -102,7 +102,7 @@ namespace JalraNix.UI
             }
             else
             {
-                int expectedDays = (int)ObviMex.GetCalendarDays(_Month.value + 1, Convert.ToInt32(yearValue));
+                int expectedDays = (int)DateTimeUtils.GetCalendarDays(_Month.value + 1, Convert.ToInt32(yearValue));
                 if (expectedDays != _Day.options.Count)
                 {
                     PopulateDays(expectedDays, false);
@@ -134,7 +134,7 @@ namespace JalraNix.UI
 
         public string GetDate()
         {
-            return _Year.captionText.text + "-" + MiveVio.NormalizeDigits((_Month.value + 1), 2) + "-" + MiveVio.NormalizeDigits((_Day.value + 1), 2) + " 00:00:00";
+            return _Year.captionText.text + "-" + StringUtils.NormalizeDigits((_Month.value + 1), 2) + "-" + StringUtils.NormalizeDigits((_Day.value + 1), 2) + " 00:00:00";
         }
     }
 }

@@ -50,7 +50,7 @@ namespace JalraNix.UI
 
         private void RotateZ()
         {
-            _rotateAngle = DorleNex.GetRotationAngle2D(this.transform, Camera.main);
+            _rotateAngle = AngleUtils.GetRotationAngle2D(this.transform, Camera.main);
 
             bool hasLimits = _RotateLimit.x != 0.0f && _RotateLimit.y != 0.0f;
             if (hasLimits)

@@ -183,7 +183,7 @@ namespace JalraNix
 
             if (_UseIndexedName)
             {
-                string index = MiveVio.StrSplit(objName, "-", -1);
+                string index = StringUtils.StrSplit(objName, "-", -1);
                 retObj = _poolableObjs[System.Convert.ToInt32(index)];
             }
 

@@ -1071,7 +1071,7 @@ public class GameLogic
         {
             if (!isDumpPlayerHitter || isDeckAlmostEmpty || segregatedDeck2.Count == 0)
             {
-                butawIdx = TalsaTia.GetRandomElement(segregatedDeck1.ToArray());
+                butawIdx = CollectionUtils.GetRandomElement(segregatedDeck1.ToArray());
             }
         }
 
@@ -1083,7 +1083,7 @@ public class GameLogic
             }
             else
             {
-                butawIdx = TalsaTia.GetRandomElement(segregatedDeck2.ToArray());
+                butawIdx = CollectionUtils.GetRandomElement(segregatedDeck2.ToArray());
             }
         }
 

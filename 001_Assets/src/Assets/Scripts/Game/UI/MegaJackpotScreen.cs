@@ -184,7 +184,7 @@ public class MegaJackpotScreen : MonoActorBase
                         winner.FacebookId,
                         winner.Firstname,
                         winner.JackpotPrize.ToString("N0"),
-                        ObviMex.DateToStr(winner.WonDate, "dd MMM yyyy HH:mm:ss") + " UTC",
+                        DateTimeUtils.DateToStr(winner.WonDate, "dd MMM yyyy HH:mm:ss") + " UTC",
                         OnWinnerAction);
 
                     jackpotWinner.transform.SetAsLastSibling();

@@ -342,7 +342,7 @@ public class NotificationManager : MonoSingletonBase<NotificationManager>
 			if (isSuccessful) {
 				GameProduct prepaidProduct = _gameDataManager.GameProducts.GetData (opData);
 				if (prepaidProduct.IsVipOnDemand ()) {
-					_userDataManager.GetUserProfile ().VipExpiryDate = ObviMex.StrToDate (serverResponseData.OpValue);
+					_userDataManager.GetUserProfile ().VipExpiryDate = DateTimeUtils.StrToDate (serverResponseData.OpValue);
 				}
 				_onProcessOrder.Invoke (opData);
 			} else {
@@ -1024,7 +1024,7 @@ public class NotificationManager : MonoSingletonBase<NotificationManager>
 				mustProcess = false;
 				sendNotificationUpdate = false;
 				updateData.Clear ();
-				TraceLog ("Bonus Name=" + gameBonus.Name + " BonusId=" + userBonus.BonusId + " Status=" + userBonus.Status + " Units=" + userBonus.BonusUnits + " WaitTime:" + ObviMex.GetTimeDiff (userBonus.BonusDate, userBonus.ServerDate, ObviMex.TimeIntervals.SECONDS) + "s");
+				TraceLog ("Bonus Name=" + gameBonus.Name + " BonusId=" + userBonus.BonusId + " Status=" + userBonus.Status + " Units=" + userBonus.BonusUnits + " WaitTime:" + DateTimeUtils.GetTimeDiff (userBonus.BonusDate, userBonus.ServerDate, DateTimeUtils.TimeIntervals.SECONDS) + "s");
 				if (gameBonus.Interval > 0) {
 					intervalUnits = 1;
 					if (userBonus.IsMega ()) {
@@ -1180,7 +1180,7 @@ public class NotificationManager : MonoSingletonBase<NotificationManager>
 				data.VipClubUpgrade = true;
 				mustNotify = true;
 				userProfile.Membership = notifRefId;
-				userProfile.VipExpiryDate = ObviMex.StrToDate ("1970-01-01 00:00:00");
+				userProfile.VipExpiryDate = DateTimeUtils.StrToDate ("1970-01-01 00:00:00");
 				break;
 			case UserNotification.NotificationTypes.VOD_UPGRADE:
 				GameProduct vodUpgrade = _gameDataManager.GameProducts.GetData (notifRefId);
@@ -2903,7 +2903,7 @@ public class NotificationManager : MonoSingletonBase<NotificationManager>
 
 		ModalPopup.PopupParams popupParams = new ModalPopup.PopupParams {
 			Title = gameMembership.Name,
-			Content = isVipOnDemand ? ObviMex.DateToStr (userProfile.VipExpiryDate, "ddd, dd MMM yyyy h:mm:ss tt") + " (UTC)" : "UNLIMITED",
+			Content = isVipOnDemand ? DateTimeUtils.DateToStr (userProfile.VipExpiryDate, "ddd, dd MMM yyyy h:mm:ss tt") + " (UTC)" : "UNLIMITED",
 			ButtonLabel1 = _localizationManager.GetLocalizedString ("BTN_OK"),
 			IconKey = gameMembership.Thumbnail + "_BIG",
 			Data = notificationId.ToString ()
@@ -3156,7 +3156,7 @@ public class NotificationManager : MonoSingletonBase<NotificationManager>
 			VipPointsNext = 0,
 			MembershipId = userProfile.Membership,
 			Winnings = userStats.Winnings.ToString ("N0"),
-			PlayerSince = ObviMex.DateToStr (userProfile.PlayerSinceDate, "dd MMM yyyy"),
+			PlayerSince = DateTimeUtils.DateToStr (userProfile.PlayerSinceDate, "dd MMM yyyy"),
 			AppVersion = isUser ? "v" + _appFramework.GetAppVersion () : string.Empty,
 			ProfilePage = profilePage,
 			ItemsEnabled = isUser,

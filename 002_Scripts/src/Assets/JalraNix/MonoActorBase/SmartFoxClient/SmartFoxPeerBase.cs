@@ -306,12 +306,12 @@ namespace JalraNix.Addons
 				if (string.IsNullOrEmpty(_LDI))
 				{
 					_LDI = "UDID:" + _Username;
-					_LDI = MiveVio.MD5Hash(_LDI);
+					_LDI = StringUtils.MD5Hash(_LDI);
 				}
 				if (string.IsNullOrEmpty(_LSI))
 				{
 					_LSI = "SID:" + _Username;
-					_LSI = MiveVio.MD5Hash(_LSI);
+					_LSI = StringUtils.MD5Hash(_LSI);
 				}
 			
 				ISFSObject _login_params = new SFSObject();

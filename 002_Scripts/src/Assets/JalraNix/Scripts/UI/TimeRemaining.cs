@@ -166,7 +166,7 @@ namespace JalraNix.UI
 				string timeRemaining = string.Empty;
 				if (_remainingSecs > 0)
 				{
-					timeRemaining = ObviMex.FormatRemainingTime(_remainingSecs, _DaySign, _HourSign, _MinuteSign, _SecondSign);
+					timeRemaining = DateTimeUtils.FormatRemainingTime(_remainingSecs, _DaySign, _HourSign, _MinuteSign, _SecondSign);
 				}
 				else
 				{

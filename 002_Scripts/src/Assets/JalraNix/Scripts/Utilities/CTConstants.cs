@@ -5,7 +5,7 @@ namespace JalraNix.Utilities
 	/// </summary>
 	public static class CTConstants
 	{
-		// sort mode for DataManager.GetDataList and TalsaTia.SortValuesByKey: by key, ascending (= SORT_ASC)
-		public const int BY_KEY_ASC = TalsaTia.SORT_ASC;
+		// sort mode for DataManager.GetDataList and CollectionUtils.SortValuesByKey: by key, ascending (= SORT_ASC)
+		public const int BY_KEY_ASC = CollectionUtils.SORT_ASC;
 	}
 }

@@ -79,7 +79,7 @@ public class ChestBonusScreen : MonoActorBase
 
 		_multiplierIndex = multiplierIndex - 1;
 		_bonusMultipliers = bonusMultipliers;
-		_shuffledIndeces = TalsaTia.ShuffleElements(_megaBonusIndeces);
+		_shuffledIndeces = CollectionUtils.ShuffleElements(_megaBonusIndeces);
 		_chosenChestId = -1;
 
 		gameObject.SetActive(true);

@@ -308,7 +308,7 @@ public class InAppShopPopup : PopupBase
 						ProductName = gameProduct.ProdName,
 						ProductValue = gameProduct.Value.ToString("N0"),
 						ProductBonus = (gameProduct.ValueBonus > 0) ? gameProduct.ValueBonus.ToString("N0") + "%\nmore" : string.Empty,
-						TotalValue = isGold ? totalPrice.ToString("N0") : MiveVio.ShortHandValue(totalPrice, true, false),
+						TotalValue = isGold ? totalPrice.ToString("N0") : StringUtils.ShortHandValue(totalPrice, true, false),
 						VipIconKey = _gameDataManager.GetVipIconKey(_membership),
 						VipBonus = "+" + vipBonusVal.ToString("N0") + "%",
 						ThumbnailId = thumbnailId,

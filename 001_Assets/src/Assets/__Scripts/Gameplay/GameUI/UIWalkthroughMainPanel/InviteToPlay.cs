@@ -80,7 +80,7 @@ public class InviteToPlay : JalraNix.MonoActorBase
 			ClearPanels();
 		}
 
-		if (ObviMex.GetTimeDiff(_lastSentDate, DateTime.Now, ObviMex.TimeIntervals.SECONDS) > _AutoClearInviteeListSecs) 
+		if (DateTimeUtils.GetTimeDiff(_lastSentDate, DateTime.Now, DateTimeUtils.TimeIntervals.SECONDS) > _AutoClearInviteeListSecs) 
 		{
 			_invitedBuddyList.Clear();
 		}
@@ -143,7 +143,7 @@ public class InviteToPlay : JalraNix.MonoActorBase
 	public void OnInviteClick()
 	{
 		List<string> invitedList = new List<string>();
-		long secsElapsed = ObviMex.GetTimeDiff(_lastSentDate, DateTime.Now, ObviMex.TimeIntervals.SECONDS);
+		long secsElapsed = DateTimeUtils.GetTimeDiff(_lastSentDate, DateTime.Now, DateTimeUtils.TimeIntervals.SECONDS);
 		foreach (InviteEntry entry in _inviteList)
 		{
 			InviteEntry.InviteEntryAction action = entry.GetData();

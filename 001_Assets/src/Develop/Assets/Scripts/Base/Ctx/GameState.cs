@@ -637,7 +637,7 @@ public class GameState
         {
             if (state.Area == area)
             {
-                orderPrefixStrings.Add(int.Parse((10 + state.Order).ToString() + MiveVio.NormalizeDigits(state.Value - 1, 2)));
+                orderPrefixStrings.Add(int.Parse((10 + state.Order).ToString() + StringUtils.NormalizeDigits(state.Value - 1, 2)));
             }
         }
 
@@ -645,7 +645,7 @@ public class GameState
 
         foreach (int op in orderPrefixStrings)
         {
-            indeces.Add(MiveVio.RightParseInt(op.ToString(), 2));
+            indeces.Add(StringUtils.RightParseInt(op.ToString(), 2));
         }
 
         return indeces;
@@ -851,9 +851,9 @@ public class GameState
 
         foreach (int op in orderPrefixStrings)
         {
-            int indexLength6 = MiveVio.RightParseInt(op.ToString(), 6);
+            int indexLength6 = StringUtils.RightParseInt(op.ToString(), 6);
 
-            byte area = (byte)MiveVio.LeftParseInt(op.ToString(), 2);
+            byte area = (byte)StringUtils.LeftParseInt(op.ToString(), 2);
             byte groupId = (byte)CardLogic.DecodeCardGroupId(indexLength6, true);
             byte index = (byte)CardLogic.DecodeCardIndex(indexLength6);
             byte skip = (byte)CardLogic.DecodeCardSkips(indexLength6);

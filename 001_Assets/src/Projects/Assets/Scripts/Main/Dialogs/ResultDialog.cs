@@ -140,32 +140,32 @@ public class ResultDialog : BaseModalDialog
 
             if (_P1Winnings != null)
             {
-                _P1Winnings.text = MiveVio.FormatInt(_resultDialogParams.P1Winnings);
+                _P1Winnings.text = StringUtils.FormatInt(_resultDialogParams.P1Winnings);
             }
             if (_P2Winnings != null)
             {
-                _P2Winnings.text = MiveVio.FormatInt(_resultDialogParams.P2Winnings);
+                _P2Winnings.text = StringUtils.FormatInt(_resultDialogParams.P2Winnings);
             }
             if (_P3Winnings != null)
             {
-                _P3Winnings.text = MiveVio.FormatInt(_resultDialogParams.P3Winnings);
+                _P3Winnings.text = StringUtils.FormatInt(_resultDialogParams.P3Winnings);
             }
 
             details = "x " + scoreFactor.ToString();
             _P1ScoreBonus.text = details;
             _P1VipBonus.SetActive(isVipMember);
 
-            details = MiveVio.IntToCurrency((int)Mathf.Ceil(_resultDialogParams.P1Score * scoreFactor), "+");
+            details = StringUtils.IntToCurrency((int)Mathf.Ceil(_resultDialogParams.P1Score * scoreFactor), "+");
             if (_P1Score != null)
             {
                 _P1Score.text = details == string.Empty ? "0 EXP" : details + " EXP";
             }
-            details = MiveVio.IntToCurrency(_resultDialogParams.P2Score, "+");
+            details = StringUtils.IntToCurrency(_resultDialogParams.P2Score, "+");
             if (_P2Score != null)
             {
                 _P2Score.text = details == string.Empty ? "0 EXP" : details + " EXP";
             }
-            details = MiveVio.IntToCurrency(_resultDialogParams.P3Score, "+");
+            details = StringUtils.IntToCurrency(_resultDialogParams.P3Score, "+");
             if (_P3Score != null)
             {
                 _P3Score.text = details == string.Empty ? "0 EXP" : details + " EXP";

@@ -385,6 +385,6 @@ public class UserDataManager : MonoSingletonBase<UserDataManager>
 	public void ResetVipStatus()
 	{
 		_userProfile.Membership = 100;
-		_userProfile.VipExpiryDate = ObviMex.StrToDate("1970-01-01 00:00:00");
+		_userProfile.VipExpiryDate = DateTimeUtils.StrToDate("1970-01-01 00:00:00");
 	}
 }

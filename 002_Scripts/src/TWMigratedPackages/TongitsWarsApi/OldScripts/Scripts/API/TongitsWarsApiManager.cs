@@ -272,7 +272,7 @@ namespace JalraNix.Addons.TongitsWarsApi
         }
         string GenerateDigest(string opCode, string opData)
         {
-            return MiveVio.MD5Hash(opCode + ":" + _AccessToken + ":" + opData);
+            return StringUtils.MD5Hash(opCode + ":" + _AccessToken + ":" + opData);
         }
         TWFormData GeneratePostData(string opCode, string opData)
         {
@@ -531,7 +531,7 @@ namespace JalraNix.Addons.TongitsWarsApi
                 {
                     if (data.TaskId == gameTask.TaskId)
                     {
-                        isTaskCompleted = SelriLin.IntToBool(Convert.ToInt32(data.TierStatus));
+                        isTaskCompleted = NumberUtils.IntToBool(Convert.ToInt32(data.TierStatus));
                         break;
                     }
                 }
@@ -1110,7 +1110,7 @@ namespace JalraNix.Addons.TongitsWarsApi
         void OpLinkApp(string acctId, string referenceId, string cmd, UnityAction<string> onSuccess, UnityAction<string> onFailure)
         {
             string opCode = "gt-link-app";
-            string digest = MiveVio.MD5Hash(opCode + ":" + _AccessToken + ":" + referenceId + ":" + cmd);
+            string digest = StringUtils.MD5Hash(opCode + ":" + _AccessToken + ":" + referenceId + ":" + cmd);
             GTFormData postData = new GTFormData();
             postData.acct_id = _ClientId;
             postData.ref_id = referenceId;
@@ -1197,7 +1197,7 @@ namespace JalraNix.Addons.TongitsWarsApi
         void OpFulfillOrder(string acctId, string referenceId, string cmd, UnityAction<GTProductData> onSuccess, UnityAction<string> onFailure)
         {
             string opCode = "gt-fulfill-order";
-            string digest = MiveVio.MD5Hash(opCode + ":" + _AccessToken + ":" + referenceId + ":" + cmd);
+            string digest = StringUtils.MD5Hash(opCode + ":" + _AccessToken + ":" + referenceId + ":" + cmd);
             GTFormData postData = new GTFormData();
             postData.acct_id = _ClientId;
             postData.ref_id = referenceId;

@@ -85,7 +85,7 @@ namespace com.mirifen.fw.core
 			RecyclableObject recycleObj = null;
 			if (_useIndexedName)
 			{
-				string objIndex = MiveVio.StrSplit(objName, "-", -1);
+				string objIndex = StringUtils.StrSplit(objName, "-", -1);
 				recycleObj = _recyclableObjs[System.Convert.ToInt32(objIndex)];
 			}
 			

@@ -326,7 +326,7 @@ public class TournamentScreen : MonoActorBase
 		string mobileNum = _MobileNumber.text;
 		if(!string.IsNullOrEmpty(mobileNum))
 		{
-			if((MiveVio.Left(mobileNum, 2) == "09" && mobileNum.Length == 11) || (MiveVio.Left(mobileNum, 1) == "9" && mobileNum.Length == 10))
+			if((StringUtils.Left(mobileNum, 2) == "09" && mobileNum.Length == 11) || (StringUtils.Left(mobileNum, 1) == "9" && mobileNum.Length == 10))
 			{
 				_MobileInput.SetActive(false);
 
@@ -550,7 +550,7 @@ public class TournamentScreen : MonoActorBase
 		{
 			_DropSelectedLeague.options.Add(new TMP_Dropdown.OptionData()
 			{
-				text = "S" + MiveVio.NormalizeDigits(tournament.Season, 3) + " - " + tournament.Title
+				text = "S" + StringUtils.NormalizeDigits(tournament.Season, 3) + " - " + tournament.Title
 			});
 		}
 	}
@@ -617,8 +617,8 @@ public class TournamentScreen : MonoActorBase
 			if(_gameDataManager.IsTournamentActive(tournamentId) && !_isJoined)
 			{
 				_InfoPanel.SetActive(true);
-				_StartDate.text = ObviMex.DateToStr(ObviMex.StrToDate(_selectedLeague.StartDate), "dd-MMM-yyyy HH:mm:ss");
-				_EndDate.text = ObviMex.DateToStr(ObviMex.StrToDate(_selectedLeague.EndDate), "dd-MMM-yyyy HH:mm:ss");
+				_StartDate.text = DateTimeUtils.DateToStr(DateTimeUtils.StrToDate(_selectedLeague.StartDate), "dd-MMM-yyyy HH:mm:ss");
+				_EndDate.text = DateTimeUtils.DateToStr(DateTimeUtils.StrToDate(_selectedLeague.EndDate), "dd-MMM-yyyy HH:mm:ss");
 				GameProduct gameProduct = _gameDataManager.GameProducts.GetData(gameTournament.BuyinId);
 				string _buyinValue = gameProduct.Price.ToString("N0");
 				switch(gameProduct.BaseCurrency)
@@ -681,7 +681,7 @@ public class TournamentScreen : MonoActorBase
 		{
 			_TimerLabel.text = "Ended on:";
 			_TimeRemaining.StopTimer();
-			_TimeRemaining.SetTimerText(ObviMex.DateToStr(ObviMex.StrToDate(_selectedLeague.EndDate), "dd-MMM-yyyy"));
+			_TimeRemaining.SetTimerText(DateTimeUtils.DateToStr(DateTimeUtils.StrToDate(_selectedLeague.EndDate), "dd-MMM-yyyy"));
 		}
 	}
 	

@@ -3,7 +3,7 @@ using System.Globalization;
 
 namespace JalraNix.Utilities
 {
-    public static class ObviMex
+    public static class DateTimeUtils
     {
         public enum TimeIntervals
         {
@@ -107,7 +107,7 @@ namespace JalraNix.Utilities
 
             while (!isValid && days >= 1)
             {
-                String strDate = year.ToString() + "-" + MiveVio.NormalizeDigits(month, 2) + "-" + MiveVio.NormalizeDigits(days, 2);
+                String strDate = year.ToString() + "-" + StringUtils.NormalizeDigits(month, 2) + "-" + StringUtils.NormalizeDigits(days, 2);
                 isValid = IsValidDateTime(strDate, "yyyy-MM-dd");
 
                 if (!isValid)

@@ -2,7 +2,7 @@ using System;
 
 namespace JalraNix.Utilities
 {
-    public static class SelriLin
+    public static class NumberUtils
     {
         /**
          * Check if a number is even or not

@@ -6,7 +6,7 @@ namespace JalraNix.Utilities
 	/// <summary>
 	/// A collection of global transform methods for the application
 	/// </summary>
-	public static class DorleNex
+	public static class AngleUtils
 	{
 		/// <summary>
 		/// Calculates the rotation angle in space of a target Transform relative to the main camera
@@ -47,7 +47,7 @@ namespace JalraNix.Utilities
 		public static float GetOppositeAngle(float angle)
 		{
 			// Determine if target angle is a positive or negative value
-			if (SelriLin.IsLessThanOrNearlyEqual(angle, 0f))
+			if (NumberUtils.IsLessThanOrNearlyEqual(angle, 0f))
 				return angle + 180f;
 			return angle - 180f;
 		}
@@ -61,7 +61,7 @@ namespace JalraNix.Utilities
 		{
 			float targetAngle = angle2 - angle1;
 			float targetAngleAbs = Mathf.Abs(targetAngle);
-			return SelriLin.IsNearlyEqual(targetAngleAbs, 90f);
+			return NumberUtils.IsNearlyEqual(targetAngleAbs, 90f);
 		}
 	}
 }

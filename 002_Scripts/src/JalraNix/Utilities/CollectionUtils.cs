@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace JalraNix.Utilities
 {
-    public static class TalsaTia
+    public static class CollectionUtils
     {
         public const int SORT_NONE = 0; // no sorting - use the default behavior
         public const int SORT_ASC = 1; // ascending order

@@ -11,7 +11,7 @@ namespace JalraNix.Utilities
 	/// <summary>
 	/// A collection of common string utility methods
 	/// </summary>
-	public static class MiveVio
+	public static class StringUtils
 	{
 		/// <summary>
 		/// Splits an inputted string value by a specific delimiter (ex:"_", "sdg")
