@@ -805,7 +805,7 @@ public class LobbyScreenController : MonoBehaviour
 
 		if (messageData.Content != System.String.Empty)
 		{
-			_AppFramework.RelaySendMessage((int)UserMessage.MessageTypes.MAIL, System.Convert.ToInt32(messageData.DataId), (int)0, messageData.Content);
+			_AppFramework.RelaySendMessage((int)UserMessage.MessageTypes.MAIL, System.Convert.ToInt32(messageData.DataId), 0, messageData.Content);
 		}
 	}
 
