@@ -130,6 +130,9 @@ public class MegaJackpotDialog : BaseModalDialog
         List<GameWinner> winners = GameDataManager.Instance.GetJackpotWinnersByType(winnerType);
         foreach (GameWinner winner in winners)
         {
+            if (count >= _MegaJackpotWinners.Length)
+                break;
+
             _MegaJackpotWinners[count].Show(_SpriteLibrary.GetSpriteByKey("DEFAULT"), winner.AcctId, winner.FacebookId, winner.Firstname, winner.JackpotPrize.ToString("N0"), (DateTimeUtils.DateToStr(winner.WonDate, "dd MMM yyyy HH:mm:ss") + " UTC"), null);
             count++;
         }
